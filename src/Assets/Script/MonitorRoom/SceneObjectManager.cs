@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SceneObjectManager : MonoBehaviour {
+    void Start() {
+        
+    }
+
+    void Update() {
+
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class RubCounter : MonoBehaviour {
+
+	private int m_rubCount;
+
+	public int rubCount{
+		get{ return m_rubCount;}
+		set{ m_rubCount = value;}
+	}
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HidePopView : MonoBehaviour
+{
+	public PopView popView;
+
+	public void OnMouseUp()
+	{
+		popView.hide ();
+	}
+}

@@ -1,0 +1,459 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.UI;
+using DG.Tweening;
+using UnityEngine.Events;
+
+public class BasePopUp : MonoBehaviour {
+    public enum AnimType
+    { TopToCenter,
+        Scale,
+    }
+
+    [Header("预加载的资源")]
+    public BaseView checkViewLoaded;
+    public BasePageManager.Asset[] preLoadTextures;
+    public Dictionary<string, Sprite> loadedSprite = new Dictionary<string, Sprite>();
+    public Dictionary<string, Texture2D> loadedTexture2D = new Dictionary<string, Texture2D>();
+    private int m_loadIndex;
+    private int m_loadTotal;
+
+    public Graphic mask;
+    public RectTransform container;
+    public AnimType animType;
+    public Graphic[] animDisables;
+
+    public UnityEvent onStartEvent;
+    public UnityEvent onShowEvent;
+    public UnityEvent onCloseEvent;
+
+    [HideInInspector]
+    public Transform scaleCenter;
+
+    Vector3 m_ContainerPos;
+
+    protected virtual IEnumerator Start()
+    {
+        m_ContainerPos = container.position;
+        foreach (var i in animDisables)
+        {
+            if (i != null)
+                i.raycastTarget = false;
+        }
+        if(checkViewLoaded)
+        {
+            while (!checkViewLoaded.isPreloaded)
+            {
+                yield return new WaitForEndOfFrame();
+            }
+        }        
+        StartPreLoad();
+        Messenger.AddListener("event_unlock_content", OnUnlockContents);
+        Messenger.AddListener("event_unlock_level", OnUnlockLevels);
+    }
+
+    protected virtual void OnUnlockContents()
+    { }
+
+    protected virtual void OnUnlockLevels()
+    { }
+
+    public virtual void StartPreLoad()
+    {
+        if (preLoadTextures != null && preLoadTextures.Length > 0)
+        {
+            m_loadTotal = preLoadTextures.Length;
+            foreach (var asset in preLoadTextures)
+            {
+                StartCoroutine(LoadAsset(asset));
+            }
+        }
+        else
+        {
+            StartCoroutine(PreLoadComplete());
+        }
+    }
+
+    IEnumerator LoadAsset(BasePageManager.Asset asset)
+    {
+        if (asset.folder == BasePageManager.AssetPath.Resources)
+        {
+            switch (asset.type)
+            {
+                case BasePageManager.AssetType.Sprite:
+                    if (!loadedSprite.ContainsKey(asset.path))
+                    {
+                        ResourceRequest rr = Resources.LoadAsync<Sprite>(asset.path);
+                        yield return rr;
+                        if (rr.isDone)
+                        {
+                            loadedSprite[asset.path] = rr.asset as Sprite;
+                        }
+                    }
+                    break;
+                case BasePageManager.AssetType.Texture2D:
+                    if (!loadedTexture2D.ContainsKey(asset.path))
+                    {
+                        ResourceRequest rr = Resources.LoadAsync<Texture2D>(asset.path);
+                        yield return rr;
+                        if (rr.isDone)
+                        {
+                            loadedTexture2D[asset.path] = rr.asset as Texture2D;
+                        }
+                    }
+                    break;
+                case BasePageManager.AssetType.Sprites:
+                    if (!loadedTexture2D.ContainsKey(asset.path))
+                    {
+                        Sprite[] sprites = Resources.LoadAll<Sprite>(asset.path);
+                        for (int i = 0; i < sprites.Length; i++)
+                        {
+                            loadedSprite[asset.path + "/" + sprites[i].name] = sprites[i];
+                        }
+
+                        loadedTexture2D[asset.path] = sprites[0].texture;
+                    }
+                    break;
+            }
+
+            m_loadIndex++;
+        }
+        else
+        {
+            bool check = true;
+            if (asset.type == BasePageManager.AssetType.Texture2D)
+            {
+                if (loadedTexture2D.ContainsKey(asset.path))
+                {
+                    check = false;
+                }
+            }
+            else if (asset.type == BasePageManager.AssetType.Sprite)
+            {
+                if (loadedSprite.ContainsKey(asset.path))
+                {
+                    check = false;
+                }
+            }
+
+            if (check)
+            {
+                WWW www = new WWW(FileUtil.streamingAssetPath + asset.path);
+                yield return www;
+                if (www.error == null || www.error.Length == 0)
+                {
+                    switch (asset.type)
+                    {
+                        case BasePageManager.AssetType.Sprite:
+                        case BasePageManager.AssetType.Texture2D:
+                            Texture2D texture = null;
+                            if (asset.readable)
+                            {
+                                texture = www.texture;
+                            }
+                            else
+                            {
+                                texture = www.textureNonReadable;
+                            }
+
+                            texture.wrapMode = asset.warpMode == BasePageManager.WrapMode.Repeat ? TextureWrapMode.Repeat : TextureWrapMode.Clamp;
+                            texture.filterMode = FilterMode.Bilinear;
+                            loadedTexture2D[asset.path] = texture;
+
+                            if (asset.type == BasePageManager.AssetType.Sprite)
+                            {
+                                Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), asset.pivot, 100f, 0, asset.meshType);
+                                loadedSprite[asset.path] = sprite;
+                            }
+                            break;
+                    }
+                }
+                else
+                {
+                    print(www.error);
+                }
+                www.Dispose();
+            }            
+
+            m_loadIndex++;
+        }
+        
+
+        if (m_loadIndex == m_loadTotal)
+        {
+            yield return new WaitForSeconds(0.1f);
+            StartCoroutine(PreLoadComplete());
+        }
+        else
+        {
+            yield return new WaitForEndOfFrame();
+        }        
+    }
+
+    IEnumerator PreLoadComplete()
+    {        
+        OnStart();
+        yield return new WaitForSeconds(0.05f);
+        AudioManager.Instance.PlaySoundEffect("UI/pop_up_open");
+
+        if (animType == AnimType.TopToCenter)
+        {
+            yield return container.DOAnchorPosY(0, 0.6f).SetEase(Ease.OutBack).WaitForCompletion();
+        }
+        else
+        {
+            if (scaleCenter)
+            {
+                container.position = scaleCenter.position;
+                container.DOMove(m_ContainerPos, 0.8f).SetEase(Ease.OutQuart);
+            }
+            yield return container.DOScale(1, 0.8f).SetEase(Ease.OutQuart).WaitForCompletion();
+        }
+
+        foreach (var i in animDisables)
+        {
+            if (i != null)
+                i.raycastTarget = true;
+        }
+        OnShow();
+    }
+
+
+    protected IEnumerator LoadSpriteAndReplace(string url, SpriteRenderer sr, System.Action<Texture2D> callBack = null)
+    {
+        WWW www = new WWW(FileUtil.streamingAssetPath + url);
+        yield return www;
+        if (www.isDone)
+        {
+            if (sr)
+            {
+                if (sr.sprite && !sr.sprite.packed && sr.sprite.texture)
+                {
+                    DestroyImmediate(sr.sprite.texture, false);
+                    DestroyImmediate(sr.sprite, false);
+                }
+                else
+                {
+                    sr.sprite = null;
+                }
+            }
+
+            if (www.error == null || www.error.Length == 0)
+            {
+                Texture2D texture = www.textureNonReadable;
+                texture.wrapMode = TextureWrapMode.Clamp;
+                if (sr)
+                {
+                    sr.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f, 100f, 0, SpriteMeshType.FullRect);
+                }
+                texture.name = url;
+                if (callBack != null)
+                {
+                    callBack(texture);
+                }
+            }
+            else
+            {
+                if (callBack != null)
+                {
+                    callBack(null);
+                }
+            }
+        }
+        www.Dispose();
+    }
+
+    protected IEnumerator LoadSpriteAndReplace(string url, Image sr, System.Action<Texture2D> callBack = null)
+    {
+        WWW www = new WWW(FileUtil.streamingAssetPath + url);
+        yield return www;
+        if (www.isDone)
+        {
+            if (sr)
+            {
+                if (sr.sprite && !sr.sprite.packed && sr.sprite.texture)
+                {
+                    DestroyImmediate(sr.sprite.texture, false);
+                    DestroyImmediate(sr.sprite, false);
+                }
+                else
+                {
+                    sr.sprite = null;
+                }
+            }
+
+            if (www.error == null || www.error.Length == 0)
+            {
+                Texture2D texture = www.textureNonReadable;
+                texture.wrapMode = TextureWrapMode.Clamp;
+                if (sr)
+                {
+                    sr.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f, 100f, 0, SpriteMeshType.FullRect);
+                    sr.SetNativeSize();
+                }
+                texture.name = url;
+                if (callBack != null)
+                {
+                    callBack(texture);
+                }
+            }
+            else
+            {
+                Debug.LogError("Loading image error" + url);
+                if (callBack != null)
+                {
+                    callBack(null);
+                }
+            }
+        }
+        www.Dispose();
+    }
+
+    protected IEnumerator LoadSpriteAndReplace(string url, RawImage sr, System.Action<Texture2D> callBack = null)
+    {
+        WWW www = new WWW(FileUtil.streamingAssetPath + url);
+        yield return www;
+        if (www.isDone)
+        {
+            if (sr)
+            {
+                if (sr.texture)
+                {
+                    DestroyImmediate(sr.texture, false);
+                }
+            }
+
+            if (www.error == null || www.error.Length == 0)
+            {
+                Texture2D texture = www.textureNonReadable;
+                texture.wrapMode = TextureWrapMode.Clamp;
+                if (sr)
+                {
+                    sr.texture = texture;
+                }
+                texture.name = url;
+
+                if (callBack != null)
+                {
+                    callBack(texture);
+                }
+            }
+            else
+            {
+                if (callBack != null)
+                {
+                    callBack(null);
+                }
+            }
+        }
+        www.Dispose();
+    }
+
+    protected IEnumerator LoadTexture(string url, System.Action<Texture2D> callBack = null)
+    {
+        WWW www = new WWW(FileUtil.streamingAssetPath + url);
+        yield return www;
+        if (www.isDone)
+        {
+            if (www.error == null || www.error.Length == 0)
+            {
+                Texture2D texture = www.textureNonReadable;
+                texture.wrapMode = TextureWrapMode.Clamp;
+                texture.name = url;
+                if (callBack != null)
+                {
+                    callBack(texture);
+                }
+            }
+            else
+            {
+                if (callBack != null)
+                {
+                    callBack(null);
+                }
+            }
+        }
+        www.Dispose();
+    }
+
+    protected virtual void OnStart()
+    {
+        onStartEvent.Invoke();
+    }
+
+    protected virtual void OnShow()
+    {
+        onShowEvent.Invoke();
+    }
+    public virtual void Close()
+    {
+        StartCoroutine(_Close());
+    }
+
+    IEnumerator _Close()
+    {        
+        BlockLayer.Show();
+        yield return new WaitForSeconds(0.5f);
+        AudioManager.Instance.PlaySoundEffect("UI/pop_up_close");
+        if (animType == AnimType.TopToCenter)
+        {
+            yield return container.DOAnchorPosY(1200, 0.6f).SetEase(Ease.InBack).WaitForCompletion();
+        }
+        else
+        {
+            if (scaleCenter)
+            container.DOMove(scaleCenter.position, 0.6f).SetEase(Ease.OutQuart);
+            yield return container.DOScale(0, 0.6f).SetEase(Ease.OutQuart).WaitForCompletion();
+        }
+        yield return mask.DOFade(0, 0.35f).WaitForCompletion();
+        BlockLayer.Remove(0);
+        OnClose();
+        Destroy(gameObject);
+    }
+
+    protected virtual void OnClose()
+    {
+        onCloseEvent.Invoke();
+    }
+
+    protected virtual void OnDestroy()
+    {
+        foreach (var i in loadedSprite.Values)
+        {
+            if (i != null)
+            {
+                if (i.textureRect.width == i.texture.width && i.textureRect.height == i.texture.height)
+                {
+                    DestroyImmediate(i);
+                }
+            }
+        }
+        foreach (var i in loadedTexture2D.Values)
+        {
+            if (i != null)
+                DestroyImmediate(i);
+        }
+        loadedSprite.Clear();
+        loadedTexture2D.Clear();
+        Messenger.RemoveListener("event_unlock_content", OnUnlockContents);
+        Messenger.RemoveListener("event_unlock_level", OnUnlockLevels);
+    }
+
+    public static T Show<T>(string name, Transform scaleCenter = null)
+    {
+        var popUp = Instantiate(Resources.Load<Transform>(name));
+        GameObject canvasUI = GameObject.Find("Level/CanvasUI");
+
+        popUp.SetParent(canvasUI.transform);
+		popUp.transform.localScale = Vector3.one;
+		popUp.transform.localPosition = Vector3.zero;
+        
+        var basePopUp = popUp.GetComponent<BasePopUp>();
+        if (basePopUp)
+        {
+            basePopUp.scaleCenter = scaleCenter;
+        }
+        return popUp.GetComponent<T>();
+    }
+}
