@@ -23,7 +23,7 @@ public class FingerTips : MonoBehaviour {
 	void Start () {
 	}
 
-	public void showTips(Vector3 startPos, Vector3 toPos, float tweenTime, int loopCount)
+	public void showTips(Vector3 startPos, Vector3 toPos, float tweenTime, int loopCount = -1)
 	{
 		transform.position = startPos;
 		transform.DOMove (toPos, tweenTime, false).SetEase(Ease.OutCubic).SetLoops(loopCount).OnComplete(()=>
@@ -45,7 +45,7 @@ public class FingerTips : MonoBehaviour {
 				});
 	}
 
-	public void showScale(Vector3 pos, Vector3 startScale, Vector3 toScale, float tweenTime, int loopCount)
+	public void showScale(Vector3 pos, Vector3 startScale, Vector3 toScale, float tweenTime, int loopCount = -1)
 	{
 		transform.DOKill (false);
 		transform.position = pos;

@@ -24,6 +24,7 @@ public class GameData
 	{
 		Messenger.AddListener("event_unlock_levels", UnLockLevels);
 		Messenger.AddListener("event_unlock_full", UnLockLevels);
+		loadDatas();
 	}
 
 	public bool AudioOn

@@ -13,7 +13,7 @@ public class GameManager
 	}
 
 	public const string EVENT_UNLOCK_CONTENT = "event_unlock_content";
-	public const string EVENT_UNLOCK_LEVEL = "event_unlock_level";
+	public const string EVENT_UNLOCK_LEVEL = "event_unlock_levels";
 	public const string EVENT_POPUP = "event_popup";
     public const string EVENT_UIEVENT_SET_PROGRESS = "EVENT_UIEVENT_SET_PROGRESS";
 }

@@ -381,7 +381,7 @@ public class FitnessRoomController : UIController
 
     void HideProgressBar()
     {
-        secondTools.hideTools(animation: false);
+        secondTools.hideTools(0, false);
         toolsPlate.PopTools();
     }
 
@@ -415,7 +415,7 @@ public class FitnessRoomController : UIController
 		toolsFinishedCount++;
 		Debug.Log(toolsFinishedCount + " / " + toolsTotalCount);
 
-		publicBtnListController.UpdateCheckList(toolName);
+		publicBtnListController.UpdateCheckList(toolName, true);
 
 		if (toolsFinishedCount == toolsTotalCount)
 		{

@@ -122,7 +122,7 @@ public class LockIcon : MonoBehaviour, IPointerClickHandler
     //按表情解锁
     private void UnLockTools()
     {
-        if (this.m_shopType == MiniShopController.ShopType.Expressions)
+        if (this.m_shopType == MiniShopController.ShopType.Tools)
         {
             this.SetUnlocked();
         }

@@ -50,7 +50,7 @@ public class BasePopUp : MonoBehaviour {
         }        
         StartPreLoad();
         Messenger.AddListener("event_unlock_content", OnUnlockContents);
-        Messenger.AddListener("event_unlock_level", OnUnlockLevels);
+        Messenger.AddListener("event_unlock_levels", OnUnlockLevels);
     }
 
     protected virtual void OnUnlockContents()
@@ -437,7 +437,7 @@ public class BasePopUp : MonoBehaviour {
         loadedSprite.Clear();
         loadedTexture2D.Clear();
         Messenger.RemoveListener("event_unlock_content", OnUnlockContents);
-        Messenger.RemoveListener("event_unlock_level", OnUnlockLevels);
+        Messenger.RemoveListener("event_unlock_levels", OnUnlockLevels);
     }
 
     public static T Show<T>(string name, Transform scaleCenter = null)

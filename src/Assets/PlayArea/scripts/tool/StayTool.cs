@@ -1,0 +1,139 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// 停留工具：拖到目标碰撞体上停留，每隔一段时间完成一次，停留够次数后该目标完成
+/// </summary>
+public class StayTool : BaseTool
+{
+    [Space()]
+    [Header("Stay Tool")]
+    public Collider2D[] colliders;
+    public ToolTips toolTipsPrefab;
+    public bool IsShowToolTips = true;
+    public float stayInterval = 0.5f;   //每次停留的时间
+    public int stayTimes = 3;           //停留几次后目标完成
+
+    protected Collider2D currentCollider;
+    protected bool isToolInPlace;
+    private float m_stayTime;
+    private int m_stayCount;
+
+    void Update()
+    {
+        if (!m_drag || !m_drag.isDragging)
+            return;
+
+        Collider2D col = getStayCollider();
+        if (isToolInPlace && col != currentCollider)
+        {
+            toolLeavePlace();
+        }
+        if (!isToolInPlace && col != null && canToolInPlace())
+        {
+            currentCollider = col;
+            toolInPlace(col.transform.position);
+        }
+        if (isToolInPlace)
+        {
+            m_stayTime += Time.deltaTime;
+            if (m_stayTime >= stayInterval)
+            {
+                m_stayTime = 0;
+                m_stayCount++;
+                oneTimeDone();
+                if (m_stayCount >= stayTimes)
+                {
+                    toolDone();
+                }
+            }
+        }
+    }
+
+    //触发点下的目标碰撞体
+    Collider2D getStayCollider()
+    {
+        Transform trigger = m_drag.triggerPos != null ? m_drag.triggerPos : m_drag.dragTarget;
+        foreach (RaycastHit2D hit in Physics2D.RaycastAll(trigger.position, Vector2.zero, 0, -1))
+        {
+            if (Array.IndexOf(colliders, hit.collider) >= 0)
+                return hit.collider;
+        }
+        return null;
+    }
+
+    protected virtual bool canToolInPlace()
+    {
+        return !toolFinished && IsToolEnable();
+    }
+
+    protected virtual void toolInPlace(Vector3 colliderPos)
+    {
+        isToolInPlace = true;
+        m_stayTime = 0;
+        m_stayCount = 0;
+    }
+
+    protected virtual void toolLeavePlace()
+    {
+        isToolInPlace = false;
+        currentCollider = null;
+    }
+
+    protected virtual void oneTimeDone()
+    {
+    }
+
+    //当前目标完成
+    protected virtual void toolDone()
+    {
+        isToolInPlace = false;
+    }
+
+    protected override void OnDragToolBegin(UGUIDrag drag, PointerEventData eventData)
+    {
+        base.OnDragToolBegin(drag, eventData);
+        if (IsShowToolTips && IsToolEnable())
+        {
+            showIndicators();
+        }
+    }
+
+    protected override void OnDragToolEnd(UGUIDrag drag, PointerEventData eventData)
+    {
+        base.OnDragToolEnd(drag, eventData);
+        removeIndicators();
+        if (isToolInPlace)
+        {
+            toolLeavePlace();
+        }
+    }
+
+    //去掉已销毁的碰撞体
+    public void updateContainer()
+    {
+        colliders = Array.FindAll(colliders, col => col != null);
+    }
+
+    public void showIndicators()
+    {
+        foreach (Collider2D col in colliders)
+        {
+            if (col != null && col.enabled && col.gameObject.activeSelf)
+            {
+                Indicators.Instance.showIndicator(col.bounds.center, col.gameObject.name, ToolTips.Direction.FACE_DEFAULT, toolTipsPrefab);
+            }
+        }
+    }
+
+    public void removeIndicators()
+    {
+        Indicators.Instance.removeIndicators();
+    }
+
+    public void removeIndicator(string indicatorName)
+    {
+        Indicators.Instance.removeIndicator(indicatorName);
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// 按名字派发的同步事件
+/// </summary>
+public static class Messenger
+{
+    private static Dictionary<string, List<Delegate>> m_listeners = new Dictionary<string, List<Delegate>>();
+
+    public static void AddListener(string eventName, Action handler)
+    {
+        Add(eventName, handler);
+    }
+
+    public static void AddListener<T>(string eventName, Action<T> handler)
+    {
+        Add(eventName, handler);
+    }
+
+    public static void RemoveListener(string eventName, Action handler)
+    {
+        Remove(eventName, handler);
+    }
+
+    public static void RemoveListener<T>(string eventName, Action<T> handler)
+    {
+        Remove(eventName, handler);
+    }
+
+    public static void DispatchEvent(string eventName)
+    {
+        foreach (Delegate d in GetListeners(eventName))
+        {
+            if (d is Action && IsListening(eventName, d))
+                ((Action)d)();
+        }
+    }
+
+    public static void DispatchEvent<T>(string eventName, T arg)
+    {
+        foreach (Delegate d in GetListeners(eventName))
+        {
+            if (!IsListening(eventName, d))
+                continue;
+            if (d is Action<T>)
+                ((Action<T>)d)(arg);
+            else if (d is Action)
+                ((Action)d)();
+        }
+    }
+
+    public static void Cleanup()
+    {
+        m_listeners.Clear();
+    }
+
+    private static void Add(string eventName, Delegate handler)
+    {
+        List<Delegate> list;
+        if (!m_listeners.TryGetValue(eventName, out list))
+        {
+            list = new List<Delegate>();
+            m_listeners[eventName] = list;
+        }
+        list.Add(handler);
+    }
+
+    private static void Remove(string eventName, Delegate handler)
+    {
+        List<Delegate> list;
+        if (m_listeners.TryGetValue(eventName, out list))
+        {
+            list.Remove(handler);
+        }
+    }
+
+    private static bool IsListening(string eventName, Delegate handler)
+    {
+        List<Delegate> list;
+        return m_listeners.TryGetValue(eventName, out list) && list.Contains(handler);
+    }
+
+    private static List<Delegate> GetListeners(string eventName)
+    {
+        List<Delegate> list;
+        if (m_listeners.TryGetValue(eventName, out list))
+        {
+            return new List<Delegate>(list);
+        }
+        return new List<Delegate>();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class SpriteLoader
+{
+    public static Sprite LoadSprite(string name)
+    {
+        return Resources.Load<Sprite>(name);
+    }
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+
+/// <summary>
+/// 屏幕锚点的世界坐标（主相机）
+/// </summary>
+public static class Native2dScreenUtil
+{
+    public static Vector3 GetScreenCenter()
+    {
+        return ScreenToWorld(0.5f, 0.5f);
+    }
+
+    public static Vector3 GetScreenTopCenter()
+    {
+        return ScreenToWorld(0.5f, 1f);
+    }
+
+    public static Vector3 GetScreenBottomCenter()
+    {
+        return ScreenToWorld(0.5f, 0f);
+    }
+
+    public static Vector3 GetScreenMiddleLeft()
+    {
+        return ScreenToWorld(0f, 0.5f);
+    }
+
+    public static Vector3 GetScreenMiddleRight()
+    {
+        return ScreenToWorld(1f, 0.5f);
+    }
+
+    public static Vector3 GetScreenTopLeft()
+    {
+        return ScreenToWorld(0f, 1f);
+    }
+
+    public static Vector3 GetScreenTopRight()
+    {
+        return ScreenToWorld(1f, 1f);
+    }
+
+    public static Vector3 GetScreenBottomLeft()
+    {
+        return ScreenToWorld(0f, 0f);
+    }
+
+    public static Vector3 GetScreenBottomRight()
+    {
+        return ScreenToWorld(1f, 0f);
+    }
+
+    private static Vector3 ScreenToWorld(float x, float y)
+    {
+        Vector3 pos = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * x, Screen.height * y, 0));
+        pos.z = 0;
+        return pos;
+    }
+}
