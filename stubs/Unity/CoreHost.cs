@@ -159,9 +159,11 @@ namespace UnityEngine
         // SendMessage / Invoke: a method with one parameter taking the value, else one with none.
         internal static bool Send(MonoBehaviour mb, string name, object value)
         {
-            var m = Find(mb.GetType(), name, 1);
-            var ps = m?.GetParameters();
-            if (ps != null && ps.Length == 1 && value != null && !ps[0].ParameterType.IsInstanceOfType(value)) m = Find(mb.GetType(), name, 0);
+            MethodInfo m = null;
+            for (var t = mb.GetType(); m == null && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 1 && (value == null ? !x.GetParameters()[0].ParameterType.IsValueType : x.GetParameters()[0].ParameterType.IsInstanceOfType(value)));
+            if (m == null) m = Find(mb.GetType(), name, 0);
             if (m == null) return false;
             Invoke(m, mb, m.GetParameters().Length == 1 ? new[] { value } : null);
             return true;

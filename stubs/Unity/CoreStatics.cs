@@ -87,10 +87,10 @@ namespace UnityEngine
 
         public static void UnloadUnusedAssets() { }
 
-        // A blank stand-in for art and sound, named after the path's last part, one per path and type.
+        // A blank stand-in for art and sound, named after its path, one per path and type.
         static Object Placeholder(string path, Type type)
         {
-            string key = type.Name + ":" + path, name = path.Substring(path.LastIndexOf('/') + 1);
+            string key = type.Name + ":" + path, name = path;
             if (Host.placeholders.TryGetValue(key, out var cached)) return cached;
             Object blank =
                 type == typeof(Sprite) ? Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100f, 0, SpriteMeshType.FullRect) :
