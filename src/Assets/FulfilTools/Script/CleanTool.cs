@@ -146,6 +146,8 @@ public class CleanTool : CollisionTriggerTool
     {
         this.tool_default_Image.gameObject.SetActive(true);
         this.m_drag.BackImmediate();
+        this.SetDragEnable(true);
+        this.SetTouchEnable(true);
         plate.hidePlate();
         m_cleanedCount++;
         if (m_cleanedCount == cleanCount)

@@ -1,0 +1,354 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Builders for the UGUI tools of a level's tool bar (jobs C1–C9).</summary>
+public abstract class ToolsAKit : GameTest
+{
+    protected readonly Transform ui;
+    protected readonly List<string> log = new List<string>();
+
+    protected ToolsAKit()
+    {
+        ui = BaseScene();
+        Host.NewPrefab("1toolstar");
+        Indicators ind = New<Indicators>(null, "Indicators");
+        ind.tipsPrefab = Host.NewPrefab("ToolTips").AddComponent<ToolTips>();
+        Messenger.AddListener<BaseTool>(BaseTool.EVENT_TOOL_DONE, x => log.Add("done " + x.toolName));
+    }
+
+    /// <summary>A tool as its prefab holds it: root Image + tool + UGUIDrag, the tool image, done icon, trigger point.</summary>
+    protected T Tool<T>(Vector3 pos, params Collider2D[] targets) where T : BaseTool
+    {
+        GameObject go = New<Image>(ui, typeof(T).Name, pos).gameObject;
+        T t = go.AddComponent<T>();
+        t.tool_default_Image = New<Image>(go.transform, "img");
+        t.tool_done_img = New<Image>(go.transform, "done");
+        go.AddComponent<UGUIDrag>().triggerPos = New<Transform>(go.transform, "trigger");
+        if (t is CollisionTriggerTool c)
+            c.colliders = targets;
+        t.onToolStart.AddListener(() => log.Add("start"));
+        t.onToolEnd.AddListener(() => log.Add("end"));
+        t.OnFinished += x => log.Add("finished");
+        return t;
+    }
+
+    protected static BoxCollider2D Target(string name, float x, float y, Transform parent = null) =>
+        New<BoxCollider2D>(parent, name, new Vector3(x, y, 0));
+
+    /// <summary>A whole drag, then the time the tool takes to tween back.</summary>
+    protected static void DragBack(Component c, Vector3 to, int steps = 5)
+    {
+        Host.Drag(c.gameObject, to, steps);
+        Run(0.4f);
+    }
+
+    protected static Vector3 At(float x, float y) => new Vector3(x, y, 0);
+
+    protected static int Tips => Indicators.Instance.transform.childCount;
+}
+
+public class ToolsABaseToolTests : ToolsAKit
+{
+    [Fact]
+    public void C1_BaseTool_taps_drags_back_and_finishes_once()
+    {
+        BaseTool t = Tool<BaseTool>(At(-2, -2));
+        Sprite used = Resources.Load<Sprite>("Tools/used");
+        t.tool_used_sprite = used;
+        t.dragingToolSoundPath = "Tools/drag";
+        t.onToolClick.AddListener(() => log.Add("click"));
+        t.OnToolTweenOver += x => log.Add("back");
+        Host.Frame();
+
+        Host.Click(t.gameObject);
+        Host.Frame(6);
+        Assert.True(t.tool_default_Image.transform.localPosition.y > 10);
+        Assert.False(t.drag.enabled);
+        Run(0.5f);
+        Assert.Equal(0, t.tool_default_Image.transform.localPosition.y, 3);
+        Assert.True(t.drag.enabled);
+
+        Host.BeginDrag(t.gameObject);
+        Assert.Same(used, t.tool_default_Image.sprite);
+        Host.DragTo(t.gameObject, At(1, 1));
+        Assert.Equal(At(1, 1), t.transform.position);
+        Host.EndDrag(t.gameObject);
+        Run(0.5f);
+        Assert.Equal(At(-2, -2), t.transform.position);
+        Assert.Null(t.tool_default_Image.sprite);
+        Assert.Equal(new[] { "click", "start", "end", "back" }, log);
+        Assert.Equal(new[] { "UI/button36", "UI/button36", "Tools/drag", "UI/hd_fx_sys_popup" }, Host.Sounds);
+
+        Assert.False(t.tool_done_img.gameObject.activeSelf);
+        t.finishTool();
+        t.finishTool();
+        Assert.Equal(new[] { "done BaseTool", "finished", "finished" }, log.GetRange(4, 3));
+        Assert.True(t.tool_done_img.gameObject.activeSelf);
+        Assert.Equal(At(-2, -2) + Vector3.forward, GameObject.Find("1toolstar(Clone)").transform.position);
+    }
+
+    [Fact]
+    public void C1_BaseTool_canUse_restrict_and_edge_flip()
+    {
+        BaseTool t = Tool<BaseTool>(At(0, -2));
+        t.canUseSprite = Resources.Load<Sprite>("Tools/mask");
+        Host.Frame();
+        t.canUse = false;
+        Transform overlay = t.transform.Find("canUseImg");
+        Assert.NotNull(overlay);
+        Host.Drag(t.gameObject, At(1, 1));
+        Assert.Equal(At(0, -2), t.transform.position);
+        Assert.Empty(log);
+
+        t.canUse = true;
+        Host.Frame();
+        Assert.True(overlay == null);
+        t.restrict = t.canEdgeFlip = true;
+        Host.BeginDrag(t.gameObject);
+        Host.DragTo(t.gameObject, At(-5, 6));
+        Assert.Equal(At(-3.84f, 5), t.transform.position);
+        Assert.Equal(-1, t.tool_default_Image.transform.localScale.x);
+        Host.DragTo(t.gameObject, At(5.1f, 0));
+        Assert.Equal(At(3.84f, 0), t.transform.position);
+        Assert.Equal(1, t.tool_default_Image.transform.localScale.x);
+        Host.EndDrag(t.gameObject);
+        Assert.Equal(new[] { "start", "end" }, log);
+    }
+}
+
+public class ToolsAHoverTests : ToolsAKit
+{
+    void Hover(CollisionTriggerTool t)
+    {
+        t.OnHoverEvent += (x, cols) => log.Add("hover " + string.Join(",", System.Array.ConvertAll(cols, c => c.name)));
+        t.OnHoverOutEvent += x => log.Add("out");
+        Host.Frame();
+    }
+
+    [Fact]
+    public void C2_CollisionTriggerTool_reports_hover_and_shows_indicators_while_dragging()
+    {
+        Target("other", 0, 2);
+        var t = Tool<CollisionTriggerTool>(At(0, -2), Target("a", 2, 0), Target("b", -2, 2));
+        Hover(t);
+        Host.BeginDrag(t.gameObject);
+        Host.Frame();
+        Assert.Equal(2, Tips);
+        Assert.Equal("a", Indicators.Instance.transform.GetChild(0).name);
+        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.DragTo(t.gameObject, At(0, 2), 1);
+        Host.DragTo(t.gameObject, At(0, 0), 1);
+        Host.DragTo(t.gameObject, At(-2, 2), 1);
+        Host.EndDrag(t.gameObject);
+        Host.Frame();
+        Assert.Equal(0, Tips);
+        Assert.Equal(new[] { "start", "hover a", "out", "hover b", "end" }, log);
+    }
+
+    [Fact]
+    public void C3_CollisionClickTool_tap_squashes_then_pastes_its_index()
+    {
+        var pasted = new List<int>();
+        var tools = new[] { Tool<CollisionClickTool>(At(-1, -3)), Tool<CollisionClickTool>(At(1, -3)) };
+        tools[1].toolIndex = 1;
+        foreach (var t in tools)
+        {
+            Object.DestroyImmediate(t.GetComponent<UGUIDrag>());
+            t.OnPastered += x => pasted.Add(x.toolIndex);
+        }
+        Host.Frame();
+        Host.Click(tools[1].gameObject);
+        Host.Frame(6);
+        Assert.True(tools[1].tool_default_Image.transform.localScale.x < 0.8f);
+        Host.Click(tools[1].gameObject);
+        Assert.Empty(pasted);
+        Run(0.3f);
+        Assert.Equal(1, tools[1].tool_default_Image.transform.localScale.x, 3);
+        Host.Click(tools[0].gameObject);
+        Run(0.4f);
+        Assert.Equal(new[] { 1, 0 }, pasted);
+        Assert.Equal(new[] { "UI/button36", "UI/button36", "UI/button36" }, Host.Sounds);
+    }
+
+    [Fact]
+    public void C4_CollisionEnterTool_reports_each_zone_entered()
+    {
+        var t = Tool<CollisionEnterTool>(At(0, -2), Target("z1", 2, 0), Target("z2", -2, 0));
+        t.OnEnterZone += (x, col) => log.Add("enter " + col.name);
+        t.OnDragStart += x => log.Add("dragStart");
+        t.OnDragEnd += x => log.Add("dragEnd");
+        Host.Frame();
+        DragBack(t, At(0, 2), 1);
+        Host.BeginDrag(t.gameObject);
+        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.Frame();
+        Assert.Equal(0, Tips);
+        Host.DragTo(t.gameObject, At(-2, 0), 1);
+        Host.EndDrag(t.gameObject);
+        Assert.Equal(new[] { "start", "dragStart", "end", "dragEnd", "start", "dragStart", "enter z1", "enter z2", "end", "dragEnd" }, log);
+    }
+
+    [Fact]
+    public void C5_CollisionReplaceTool_pastes_on_a_target_and_goes_back()
+    {
+        BoxCollider2D a = Target("a", 2, 0), b = Target("b", -2, 0);
+        var t1 = Tool<CollisionReplaceTool>(At(-1, -3), a, b);
+        var t2 = Tool<CollisionReplaceTool>(At(1, -3), a, b);
+        t2.toolIndex = 1;
+        foreach (var t in new[] { t1, t2 })
+            t.OnPastered += (x, col) => log.Add(x.toolIndex + " on " + col.name);
+        Host.Frame();
+        DragBack(t1, At(2, 0));
+        Assert.False(a.enabled);
+        DragBack(t2, At(2, 0));
+        DragBack(t2, At(-2, 0));
+        Assert.Equal(At(1, -3), t2.transform.position);
+        Assert.False(b.enabled || t1.drag.canDrag || t2.GetComponent<Image>().raycastTarget);
+        Host.Drag(t1.gameObject, At(-2, 0));
+        Assert.Equal(At(-1, -3), t1.transform.position);
+        Assert.Equal(new[] { "start", "0 on a", "end", "start", "end", "start", "1 on b", "end" }, log);
+    }
+
+    [Fact]
+    public void C6_CollisionSpriteTool_hovers_with_a_SpriteDrag()
+    {
+        var t = New<BoxCollider2D>(null, "spriteTool", At(0, -2)).gameObject.AddComponent<CollisionSpriteTool>();
+        t.gameObject.AddComponent<SpriteDrag>();
+        t.colliders = new Collider2D[] { Target("a", 2, 0), Target("b", -2, 0) };
+        Target("other", 0, 2);
+        Hover(t);
+        Host.MouseDown(t.gameObject);
+        foreach (Vector3 p in new[] { At(2, 0), At(0, 2), At(0, 0), At(-2, 0) })
+        {
+            Host.SetPointer(p, true);
+            Host.Frame();
+            Assert.Equal(p, t.transform.position);
+        }
+        Host.MouseUp(t.gameObject);
+        Run(0.4f);
+        Assert.Equal(At(0, -2), t.transform.position);
+        Assert.Equal(new[] { "hover a", "out", "hover b" }, log);
+    }
+}
+
+public class ToolsACleanFixRubTests : ToolsAKit
+{
+    /// <summary>A clean tool with its plate (hidden off the left edge) and the items to clean under one container.</summary>
+    T Cleaner<T>(params Vector3[] items) where T : CleanTool
+    {
+        var t = Tool<T>(At(0, -3));
+        t.plate = New<SpriteRenderer>(null, "plate", At(-6, -2)).gameObject.AddComponent<Plate>();
+        t.plate.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("plate");
+        t.plate.gameObject.AddComponent<BoxCollider2D>();
+        t.plate.emptySprite = New<SpriteRenderer>(t.plate.transform, "empty").transform;
+        t.plate.spritesLayer = New<Transform>(t.plate.transform, "sprites");
+        t.collidersContainer = New<Transform>(null, "items");
+        foreach (Vector3 p in items)
+            Target("item", p.x, p.y, t.collidersContainer).gameObject.AddComponent<RubCounter>();
+        Host.Frame();
+        return t;
+    }
+
+    [Fact]
+    public void C7_CleanTool_puts_each_item_on_the_plate_then_finishes()
+    {
+        var t = Cleaner<CleanTool>(At(2, 0), At(2, 2));
+        t.cleanCount = 2;
+        Transform item = t.collidersContainer.GetChild(0);
+        DragBack(t, At(-2, 1));
+        Assert.Equal(new[] { "start", "end" }, log);
+        Host.BeginDrag(t.gameObject);
+        Host.DragTo(t.gameObject, At(2, 0.1f), 1);
+        Assert.False(item.gameObject.activeSelf);
+        Run(1);
+        Assert.Equal(-4.6f, t.plate.transform.position.x, 3);
+        Assert.Equal(1, Tips);
+        Host.DragTo(t.gameObject, At(-4.6f, -2), 1);
+        Host.EndDrag(t.gameObject);
+        Run(1);
+        Assert.Equal(At(0, -3), t.transform.position);
+        Host.BeginDrag(t.gameObject);
+        Host.DragTo(t.gameObject, At(2, 2), 1);
+        Run(1);
+        Host.DragTo(t.gameObject, At(-4.6f, -2), 1);
+        Run(1);
+        Host.EndDrag(t.gameObject);
+        Assert.Equal(new[] { "start", "end", "start", "end", "start", "done CleanTool", "finished", "end" }, log);
+        Assert.Contains("Tools/place", Host.Sounds);
+    }
+
+    [Fact]
+    public void C7_RubCleanTool_rubs_the_item_small_before_taking_it()
+    {
+        var t = Cleaner<RubCleanTool>(At(2, 0));
+        t.hoverCount = 3;
+        Transform item = t.collidersContainer.GetChild(0);
+        Host.BeginDrag(t.gameObject);
+        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.DragTo(t.gameObject, At(2, 0.2f), 2);
+        Assert.Equal(0.6f, item.localScale.x, 3);
+        Assert.True(item.gameObject.activeSelf);
+        Host.DragTo(t.gameObject, At(2, 0.1f), 1);
+        Assert.False(item.gameObject.activeSelf);
+        Run(1);
+        Host.DragTo(t.gameObject, At(-4.6f, -2), 1);
+        Run(1);
+        Host.EndDrag(t.gameObject);
+        Assert.Equal(new[] { "start", "done RubCleanTool", "finished", "end" }, log);
+    }
+
+    [Fact]
+    public void C8_FixTool_snaps_each_part_on_its_own_slot()
+    {
+        var slots = new[] { Target("slotA", 2, 0, New<Transform>(null, "A slots")), Target("slotB", -2, 0, New<Transform>(null, "B slots")) };
+        var parts = new[] { Tool<FixTool>(At(-1, -3)), Tool<FixTool>(At(1, -3)) };
+        for (int i = 0; i < 2; i++)
+        {
+            FixTool t = parts[i];
+            t.name = "AB".Substring(i, 1);
+            t.collidersContainer = slots[i].transform.parent;
+            t.fixPistion = New<Transform>(t.transform, "fix", t.transform.position + At(0.5f, 0));
+            t.OnToolFixed.AddListener(() => log.Add("fixed " + t.name));
+        }
+        Host.Frame();
+        DragBack(parts[0], At(-2, 0));
+        Assert.Equal(At(-1, -3), parts[0].transform.position);
+        DragBack(parts[0], At(2, 0));
+        DragBack(parts[1], At(-2, 0));
+        Assert.Equal(At(2, 0), parts[0].fixPistion.position);
+        Assert.Equal(At(-2, 0), parts[1].fixPistion.position);
+        Assert.True(parts[1].tool_done_img.gameObject.activeSelf);
+        Assert.Equal(new[] { "start", "end", "start", "fixed A", "done A", "finished", "start", "fixed B", "done B", "finished" }, log);
+    }
+
+    [Fact]
+    public void C9_SpriteRubFadeTool_fades_each_sprite_then_finishes()
+    {
+        var sprites = new[] { Target("a", 2, 0), Target("b", -2, 0) };
+        Target("c", 0, 2).gameObject.AddComponent<SpriteRenderer>();
+        var t = Tool<SpriteRubFadeTool>(At(0, -3), sprites);
+        t.rubCount = 2;
+        t.spriteCount = 2;
+        t.OnRubEvent += (x, col) => log.Add("rub " + col.name);
+        t.OnRubSuccessEvent += (x, col) => log.Add("rubbed " + col.name);
+        foreach (var c in sprites)
+            c.gameObject.AddComponent<SpriteRenderer>();
+        Host.Frame();
+        Host.BeginDrag(t.gameObject);
+        foreach (Vector3 p in new[] { At(2, 0), At(0, 2), At(-2, 0) })
+            Host.DragTo(t.gameObject, p, 1);
+        Assert.Equal(0.5f, sprites[1].GetComponent<SpriteRenderer>().color.a);
+        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.DragTo(t.gameObject, At(2, 0.3f), 3);
+        Assert.False(sprites[0].enabled);
+        Host.DragTo(t.gameObject, At(-2, 0), 1);
+        Host.DragTo(t.gameObject, At(-2, 0.3f), 3);
+        Host.EndDrag(t.gameObject);
+        Run(0.4f);
+        Assert.Equal(At(0, -3), t.transform.position);
+        Assert.True(t.tool_done_img.gameObject.activeSelf);
+        Assert.Equal(new[] { "start", "rub a", "rub b", "rub a", "rubbed a", "rub b", "rubbed b", "done SpriteRubFadeTool", "finished", "end" }, log);
+    }
+}
