@@ -148,6 +148,22 @@ public class ToolsAHoverTests : ToolsAKit
     }
 
     [Fact]
+    public void C2_hover_is_read_at_the_trigger_point()
+    {
+        var t = Tool<CollisionTriggerTool>(At(0, -2), Target("a", 2, 0));
+        t.GetComponent<UGUIDrag>().triggerPos.position = At(0, -1);
+        t.IsShowToolTips = false;
+        Hover(t);
+        Host.BeginDrag(t.gameObject);
+        Host.Frame();
+        Assert.Equal(0, Tips);
+        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.DragTo(t.gameObject, At(2, -1), 1);
+        Host.EndDrag(t.gameObject);
+        Assert.Equal(new[] { "start", "hover a", "end" }, log);
+    }
+
+    [Fact]
     public void C3_CollisionClickTool_tap_squashes_then_pastes_its_index()
     {
         var pasted = new List<int>();
@@ -299,28 +315,72 @@ public class ToolsACleanFixRubTests : ToolsAKit
         Assert.Equal(new[] { "start", "done RubCleanTool", "finished", "end" }, log);
     }
 
+    /// <summary>A part (FixTool) whose fix point is 0.5 right of its centre; its slot alone in its container.</summary>
+    FixTool Part(string name, float x, float slotX)
+    {
+        var t = Tool<FixTool>(At(x, -3));
+        t.name = name;
+        t.collidersContainer = Target("slot" + name, slotX, 0, New<Transform>(null, name + " slots")).transform.parent;
+        t.fixPistion = New<Transform>(t.transform, "fix", At(x + 0.5f, -3));
+        t.OnToolFixed.AddListener(() => log.Add("fixed " + name));
+        t.onToolClick.AddListener(() => log.Add("click " + name));
+        return t;
+    }
+
     [Fact]
     public void C8_FixTool_snaps_each_part_on_its_own_slot()
     {
-        var slots = new[] { Target("slotA", 2, 0, New<Transform>(null, "A slots")), Target("slotB", -2, 0, New<Transform>(null, "B slots")) };
-        var parts = new[] { Tool<FixTool>(At(-1, -3)), Tool<FixTool>(At(1, -3)) };
-        for (int i = 0; i < 2; i++)
-        {
-            FixTool t = parts[i];
-            t.name = "AB".Substring(i, 1);
-            t.collidersContainer = slots[i].transform.parent;
-            t.fixPistion = New<Transform>(t.transform, "fix", t.transform.position + At(0.5f, 0));
-            t.OnToolFixed.AddListener(() => log.Add("fixed " + t.name));
-        }
+        FixTool a = Part("A", -1, 2), b = Part("B", 1, -2);
         Host.Frame();
-        DragBack(parts[0], At(-2, 0));
-        Assert.Equal(At(-1, -3), parts[0].transform.position);
-        DragBack(parts[0], At(2, 0));
-        DragBack(parts[1], At(-2, 0));
-        Assert.Equal(At(2, 0), parts[0].fixPistion.position);
-        Assert.Equal(At(-2, 0), parts[1].fixPistion.position);
-        Assert.True(parts[1].tool_done_img.gameObject.activeSelf);
+        DragBack(a, At(-2, 0));
+        Assert.Equal(At(-1, -3), a.transform.position);
+        DragBack(a, At(2, 0));
+        DragBack(b, At(-2, 0));
+        Assert.Equal(At(2, 0), a.fixPistion.position);
+        Assert.Equal(At(-2, 0), b.fixPistion.position);
+        Assert.True(b.tool_done_img.gameObject.activeSelf);
         Assert.Equal(new[] { "start", "end", "start", "fixed A", "done A", "finished", "start", "fixed B", "done B", "finished" }, log);
+    }
+
+    [Fact]
+    public void C8_a_fixed_part_tapped_does_not_jump_loose()
+    {
+        FixTool a = Part("A", -1, 2);
+        Host.Frame();
+        DragBack(a, At(2, 0));
+        Vector3 img = a.tool_default_Image.transform.localPosition;
+        Host.Click(a.gameObject);
+        Run(0.5f);
+        Assert.Equal(img, a.tool_default_Image.transform.localPosition);
+        Assert.False(a.drag.enabled);
+        DragBack(a, At(0, 0));
+        Assert.Equal(At(2, 0), a.fixPistion.position);
+        Assert.Equal(new[] { "start", "fixed A", "done A", "finished", "click A" }, log);
+        Assert.Equal("UI/button36", Host.Sounds[Host.Sounds.Count - 1]);
+    }
+
+    [Fact]
+    public void C7_CleanTool_dropped_before_the_plate_gives_the_item_back()
+    {
+        var t = Cleaner<CleanTool>(At(2, 0));
+        t.toPlateTriggerPos = New<Transform>(t.transform, "plateTrigger", At(0, -2));
+        Collider2D item = t.collidersContainer.GetComponentInChildren<Collider2D>();
+        Host.BeginDrag(t.gameObject);
+        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Assert.False(item.gameObject.activeSelf);
+        Host.EndDrag(t.gameObject);
+        Assert.True(item.gameObject.activeSelf && item.enabled);
+        Assert.False(t.plate.isShowing);
+        Run(1.5f);
+        Host.BeginDrag(t.gameObject);
+        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Run(1);
+        Host.DragTo(t.gameObject, At(-4.6f, -2), 1);
+        Run(1);
+        Assert.DoesNotContain("finished", log);
+        Host.DragTo(t.gameObject, At(-4.6f, -3), 1);
+        Run(1);
+        Assert.Contains("finished", log);
     }
 
     [Fact]
@@ -345,10 +405,29 @@ public class ToolsACleanFixRubTests : ToolsAKit
         Assert.False(sprites[0].enabled);
         Host.DragTo(t.gameObject, At(-2, 0), 1);
         Host.DragTo(t.gameObject, At(-2, 0.3f), 3);
+        Assert.False(t.tool_done_img.gameObject.activeSelf);
         Host.EndDrag(t.gameObject);
         Run(0.4f);
         Assert.Equal(At(0, -3), t.transform.position);
         Assert.True(t.tool_done_img.gameObject.activeSelf);
         Assert.Equal(new[] { "start", "rub a", "rub b", "rub a", "rubbed a", "rub b", "rubbed b", "done SpriteRubFadeTool", "finished", "end" }, log);
+    }
+
+    [Fact]
+    public void C9_RubTool_reports_success_on_each_rub_past_the_count_and_restarts_per_drag()
+    {
+        var t = Tool<RubTool>(At(0, -3), Target("a", 2, 0));
+        t.rubCount = 2;
+        t.resetOnStart = true;
+        t.OnRubEvent += (x, col) => log.Add("rub");
+        t.OnRubSuccessEvent += (x, col) => log.Add("rubbed");
+        Host.Frame();
+        Host.BeginDrag(t.gameObject);
+        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.DragTo(t.gameObject, At(2, 0.3f), 3);
+        Host.EndDrag(t.gameObject);
+        Run(0.4f);
+        DragBack(t, At(2, 0), 1);
+        Assert.Equal(new[] { "start", "rub", "rub", "rubbed", "rubbed", "end", "start", "rub", "end" }, log);
     }
 }
