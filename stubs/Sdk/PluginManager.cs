@@ -27,12 +27,21 @@ public class PluginManager
     public event Action<AdType> OnAdsRemoveHandler;
     public event Action<string, int, bool> OnAdsRewardHandler;
 
-    // The store opens and closes its dialog; nothing is bought.
+    // The store opens its dialog and closes it on a later frame; nothing is bought.
     public void PurchaseById(string iapId, SkuType type)
     {
         Debug.Log("PurchaseById " + iapId);
         OnStartIapEvent?.Invoke();
-        OnEndIapEvent?.Invoke();
+        new GameObject("[StoreDialog]").AddComponent<StoreDialog>();
+    }
+
+    class StoreDialog : MonoBehaviour
+    {
+        void Start()
+        {
+            Instance.OnEndIapEvent?.Invoke();
+            Destroy(gameObject);
+        }
     }
 
     // The store answers that nothing is owned.
