@@ -30,7 +30,6 @@ static class Program
         NewChild<Image>(loading.content.transform, "Bg");
         loading.isLaunchLoading = true;
         loading.nextScene = MySceneManager.MapScene;
-        loading.OnLoadEnd += l => l.Remove();
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
 
         if (!Run(() => SceneManager.GetActiveScene().name == MySceneManager.MapScene && Loading.current == null && !InputUtil.isOnUI, 20))

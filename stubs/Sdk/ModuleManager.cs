@@ -10,6 +10,6 @@ public class ModuleManager
     public void EnterModule(string eventName, bool isShowCBCP)
     {
         Modules.Add(eventName);
-        Debug.Log("Screen event: " + eventName);
+        Debug.Log("Screen event: " + eventName + (isShowCBCP ? " with cross-promo" : ""));
     }
 }

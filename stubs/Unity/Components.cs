@@ -337,9 +337,12 @@ namespace UnityEngine
         readonly string url;
         Texture2D tex;
 
+        readonly int frame = Host.YieldFrame;
+
         public WWW(string url) { this.url = url; }
 
-        public override bool keepWaiting => false;
+        // Like a real download, never done in the frame it starts.
+        public override bool keepWaiting => Host.frame <= frame;
         public bool isDone => true;
         public string error => null;
         public Texture2D texture => tex ?? (tex = new Texture2D(4, 4) { name = url });

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// 场景资源预加载，加载完成后回调
@@ -55,6 +56,11 @@ public class PreLoadResourcesManager : BasePageManager
     {
         base.PreLoadComplete();
         isAllready = true;
+        //场景准备好后移除启动加载界面
+        if (Loading.current != null && Loading.current.nextScene == SceneManager.GetActiveScene().name)
+        {
+            Loading.current.Remove();
+        }
         if (CallBack != null)
         {
             Action callBack = CallBack;
