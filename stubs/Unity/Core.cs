@@ -214,7 +214,7 @@ namespace UnityEngine
             var parts = name.TrimStart('/').Split('/', 2);
             foreach (var root in Host.objects.Where(g => g.transform.parent == null && g.m_name == parts[0] && Visible(g)))
             {
-                var t = root.transform.Find(parts[1]);
+                var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
                 if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
             }
             return null;

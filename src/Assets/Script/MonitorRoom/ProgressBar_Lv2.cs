@@ -41,6 +41,7 @@ public class ProgressBar_Lv2 : MonoBehaviour {
             m_curPregress--;
         }
         AudioManager.Instance.PlaySoundEffect("Lv2/mouseclick", 1f, 0);
+        mask.DOKill();
         mask.DOLocalMoveY(MaxHight * m_curPregress / m_count - 2.6f, 0.3f).SetEase(Ease.Linear).OnComplete(() => {
             if (m_curPregress == m_count && OnFinish != null) {
                 OnFinish();
