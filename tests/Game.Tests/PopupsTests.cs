@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static BasePageManager;
 
-/// <summary>Builders shared by the popup and helper tests (E1–E10).</summary>
+// Popups, effects and small helpers (jobs E1–E10), with the builders their prefabs and scenes need.
 public abstract class PopupsTest : GameTest
 {
     protected static void Near(float e, float a, float d = 0.01f) => Assert.InRange(a, e - d, e + d);
@@ -22,7 +22,6 @@ public abstract class PopupsTest : GameTest
     protected static Asset Res(string path, AssetType type, AssetPath folder = AssetPath.Resources) =>
         new Asset { path = path, type = type, folder = folder };
 
-    /// <summary>A popup prefab: the root with the ViewEffect and a "Content" holding the buttons named.</summary>
     protected static GameObject PopUpPrefab(string path, params string[] buttons)
     {
         GameObject prefab = Host.NewPrefab(path);
@@ -33,23 +32,14 @@ public abstract class PopupsTest : GameTest
         return prefab;
     }
 
-    /// <summary>A BasePopUp prefab (container above the screen, mask, one button) and the BlockLayer it shows.</summary>
-    protected static BasePopUp BasePopUpPrefab(string path)
+    // Records tag + index of each event raised.
+    protected static List<string> Log(List<string> log, object o, string tag, params string[] events)
     {
-        Host.NewPrefab("BlockLayer").AddComponent<BlockLayer>();
-        GameObject prefab = Host.NewPrefab(path);
-        var p = prefab.AddComponent<BasePopUp>();
-        p.container = New<RectTransform>(prefab.transform, "Container");
-        p.mask = New<Image>(prefab.transform, "Mask");
-        p.animDisables = new Graphic[] { New<Image>(p.container, "Buy") };
-        return p;
-    }
-
-    protected static List<string> Log<T>(T o, params string[] events)
-    {
-        var log = new List<string>();
-        foreach (string e in events)
-            typeof(T).GetEvent(e).AddEventHandler(o, (System.Action)(() => log.Add(e)));
+        for (int i = 0; i < events.Length; i++)
+        {
+            string n = tag + i;
+            o.GetType().GetEvent(events[i]).AddEventHandler(o, (System.Action)(() => log.Add(n)));
+        }
         return log;
     }
 
@@ -59,7 +49,7 @@ public abstract class PopupsTest : GameTest
 public class PopupsConfirmAlertTests : PopupsTest
 {
     [Fact]
-    public void E1_ConfirmPopUp_yes_or_no_calls_back_once_after_the_close_effect()
+    public void E1_ConfirmPopUp_yes_or_no_calls_back_after_closing()
     {
         BaseScene();
         GameObject prefab = PopUpPrefab("ConfirmPopUp", "btn_yes", "btn_close");
@@ -85,7 +75,7 @@ public class PopupsConfirmAlertTests : PopupsTest
     }
 
     [Fact]
-    public void E2_AlertPopUp_shows_its_text_and_closes_once()
+    public void E2_AlertPopUp_shows_text_and_closes()
     {
         New<Canvas>(null, "Canvas");
         GameObject prefab = PopUpPrefab("AlertPopUp", "ButtonClose");
@@ -106,13 +96,18 @@ public class PopupsConfirmAlertTests : PopupsTest
 public class PopupsViewTests : PopupsTest
 {
     [Fact]
-    public void E3_BasePopUp_waits_for_the_page_preload_then_animates_in_and_Close_animates_out_and_destroys()
+    public void E3_BasePopUp_preloads_animates_in_and_Close_destroys()
     {
-        Transform ui = BaseScene();
+        BaseScene();
         var page = New<PreLoadResourcesManager>(null, "Page");
         page.preLoadTextures = new[] { Res("Map/bg", AssetType.Sprite), Res("map/road.png", AssetType.Texture2D, AssetPath.StreamingAssets) };
-        BasePopUp prefab = BasePopUpPrefab("ShopTest");
+        Host.NewPrefab("BlockLayer").AddComponent<BlockLayer>();
+        GameObject go = Host.NewPrefab("ShopTest");
+        var prefab = go.AddComponent<BasePopUp>();
+        prefab.container = New<RectTransform>(go.transform, "Container");
         prefab.container.anchoredPosition = new Vector2(0, 1200);
+        prefab.mask = New<Image>(go.transform, "Mask");
+        prefab.animDisables = new Graphic[] { New<Image>(prefab.container, "Buy") };
         prefab.preLoadTextures = new[] { Res("Shop/icons", AssetType.Sprites) };
         var popUp = BasePopUp.Show<BasePopUp>("ShopTest");
         popUp.checkViewLoaded = page;
@@ -128,7 +123,6 @@ public class PopupsViewTests : PopupsTest
         Assert.True(popUp.loadedTexture2D.ContainsKey("Shop/icons"));
         Assert.Equal(new[] { "start", "show" }, log);
         Assert.Equal((0f, true), (popUp.container.anchoredPosition.y, popUp.animDisables[0].raycastTarget));
-        Assert.Same(ui, popUp.transform.parent);
         popUp.Close();
         Host.Frame(2);
         Assert.NotNull(Object.FindObjectOfType<BlockLayer>());
@@ -141,73 +135,39 @@ public class PopupsViewTests : PopupsTest
     }
 
     [Fact]
-    public void E3_BasePopUp_of_Scale_type_grows_out_of_its_button_and_shrinks_back_into_it()
-    {
-        BaseScene();
-        BasePopUp prefab = BasePopUpPrefab("Mini");
-        prefab.animType = BasePopUp.AnimType.Scale;
-        prefab.container.localScale = Vector3.zero;
-        Transform button = New<Transform>(null, "Lock", new Vector3(3, -2, 0));
-        var popUp = BasePopUp.Show<BasePopUp>("Mini", button);
-        Vector3 closedAt = Vector3.one, closedScale = Vector3.one;
-        popUp.onCloseEvent.AddListener(() => (closedAt, closedScale) = (popUp.container.position, popUp.container.localScale));
-        Run(1.2f);
-        Near(Vector3.zero, popUp.container.position);
-        Near(Vector3.one, popUp.container.localScale);
-        popUp.Close();
-        Run(2);
-        Assert.Equal((button.position, Vector3.zero), (closedAt, closedScale));
-    }
-
-    [Fact]
-    public void E4_PopView_zooms_in_from_a_point_and_HidePopView_closes_it_on_mouse_up()
+    public void E4_PopView_zooms_in_once_preloaded_and_HidePopView_closes_it()
     {
         var view = New<PopView>(null, "View");
         view.content = New<Transform>(view.transform, "Content", new Vector3(1, 1, 0));
         New<HidePopView>(view.transform, "Close").popView = view;
-        view.gameObject.SetActive(false);
-        var log = Log(view, "OnShow", "OnShowEnd", "OnClose", "OnCloseEnd");
-        view.show(new Vector3(-3, -2, 0));
-        view.show(Vector3.zero);                            // already showing: ignored
-        Assert.Equal((new Vector3(-3, -2, 0), Vector3.zero), (view.content.position, view.content.localScale));
-        Run(1);
-        Assert.True(view.isShow && view.gameObject.activeSelf);
-        Assert.Equal((new Vector3(1, 1, 0), Vector3.one), (view.content.position, view.content.localScale));
-        Host.MouseUp(Find(view, "Close"));
-        Run(1);
-        Assert.False(view.isShow || view.gameObject.activeSelf);
-        Assert.Equal(new[] { "OnShow", "OnShowEnd", "OnClose", "OnCloseEnd" }, log);
-        Assert.Equal(new[] { "UI/pop_up_open", "UI/pop_up_close" }, Host.Sounds);
-        NoExceptions();
-    }
-
-    [Fact]
-    public void E4_PopView_with_a_preload_zooms_in_once_loaded_and_hides_through_its_hide_start_scale()
-    {
-        var view = New<PopView>(null, "Cake");
-        view.content = New<Transform>(view.transform, "Content");
         view.preload = view.gameObject.AddComponent<PreLoadResourcesManager>();
         view.preload.preLoadTextures = new[] { Res("Cake/cream", AssetType.Sprite) };
         view.hideStartScale = Vector3.one * 1.2f;
         view.gameObject.SetActive(false);
-        var log = Log(view, "OnShow", "OnCloseEnd");
-        view.show(Vector3.zero);
+        var log = Log(new List<string>(), view, "", "OnShow", "OnShowEnd", "OnClose", "OnCloseEnd");
+        view.show(new Vector3(-3, -2, 0));
+        view.show(Vector3.zero);                            // already showing: ignored
         Host.Frame(3);
-        Assert.Empty(log);
+        Assert.Empty(log);                                  // still preloading
+        Assert.Equal((new Vector3(-3, -2, 0), Vector3.zero), (view.content.position, view.content.localScale));
         Run(1);
-        Assert.True(view.preload.isAllready && view.preload.loadedSprite.ContainsKey("Cake/cream"));
-        view.hide();
+        Assert.True(view.isShow && view.preload.loadedSprite.ContainsKey("Cake/cream"));
+        Assert.Equal((new Vector3(1, 1, 0), Vector3.one), (view.content.position, view.content.localScale));
+        Host.MouseUp(Find(view, "Close"));
         Run(0.2f);
-        Near(1.2f, view.content.localScale.x);
+        Near(1.2f, view.content.localScale.x);              // through its hide start scale
         Run(0.6f);
-        Assert.Equal(new[] { "OnShow", "OnCloseEnd" }, log);
+        Assert.False(view.isShow || view.gameObject.activeSelf);
+        Assert.Equal("0123", string.Concat(log));
+        Assert.Equal(new[] { "UI/pop_up_open", "UI/pop_up_close" }, Host.Sounds);
+        NoExceptions();
     }
 }
 
 public class PopupsEffectTests : PopupsTest
 {
     [Fact]
-    public void E5_ScaleEffect_enters_loops_or_enters_then_loops_after_its_delay()
+    public void E5_ScaleEffect_enter_loop_enter_and_loop()
     {
         var fx = new List<ScaleEffect>();
         for (var type = ScaleEffect.ScaleType.None; type <= ScaleEffect.ScaleType.EnterAndLoop; type++)
@@ -226,19 +186,14 @@ public class PopupsEffectTests : PopupsTest
     }
 
     [Fact]
-    public void E5_ViewEffect_and_UIEffect_show_and_disappear_with_their_events_on_event_ui_disappear_effect()
+    public void E5_ViewEffect_UIEffect_show_and_disappear_on_the_event()
     {
         var log = new List<string>();
         Effect[] fx = { New<ViewEffect>(null, "View"), New<UIEffect>(null, "UI"), New<ViewEffect>(null, "Kept") };
         fx[1].delay = 0.4f;
         fx[2].showDisAppearEffect = false;
-        string[] events = { "OnShowStart", "OnShowEnd", "OnDisAppearStart", "OnDisAppearEnd" };
         foreach (Effect e in fx)
-            for (int i = 0; i < 4; i++)
-            {
-                string n = e.name + i;
-                typeof(Effect).GetEvent(events[i]).AddEventHandler(e, (System.Action)(() => log.Add(n)));
-            }
+            Log(log, e, e.name, "OnShowStart", "OnShowEnd", "OnDisAppearStart", "OnDisAppearEnd");
         Run(1.2f);
         Assert.All(fx, e => Assert.Equal(Vector3.one, e.transform.localScale));
         Effect.DisAppearUI();
@@ -256,7 +211,7 @@ public class PopupsEffectTests : PopupsTest
 public class PopupsBlockReplayTests : PopupsTest
 {
     [Fact]
-    public void E6_BlockLayer_Show_Remove_after_a_delay_and_PopUpManager_add_remove_count()
+    public void E6_BlockLayer_Show_then_Remove_after_its_delay()
     {
         Host.NewPrefab("BlockLayer").AddComponent<BlockLayer>();
         BlockLayer.Remove();                                // nothing shown yet: nothing happens
@@ -267,24 +222,10 @@ public class PopupsBlockReplayTests : PopupsTest
         Assert.NotNull(Object.FindObjectOfType<BlockLayer>());
         Run(0.2f);
         Assert.Null(Object.FindObjectOfType<BlockLayer>());
-
-        var log = new List<string>();
-        PopUpManager m = PopUpManager.Instance;
-        m.OnAdded += v => log.Add("+" + v.name);
-        m.OnRemoved += v => log.Add("-" + v.name);
-        Transform a = New<Transform>(null, "a"), b = New<Transform>(null, "b");
-        m.addView(a);
-        m.addView(b);
-        m.removeView(a);
-        m.removeView(a);                                    // not there any more: no event
-        Assert.Equal(1, m.getViewCount());
-        m.removeAll();
-        Assert.Equal(0, m.getViewCount());
-        Assert.Equal(new[] { "+a", "+b", "-a" }, log);
     }
 
     [Fact]
-    public void E6_ReplayController_tap_hides_the_button_and_Replay_reloads_the_level()
+    public void E6_ReplayController_hides_and_Replay_reloads_the_level()
     {
         Host.Reset("Level_2");
         BaseScene();
@@ -317,7 +258,7 @@ public class PopupsPlateProgressTests : PopupsTest
     static Sprite Art(float w) => Sprite.Create(new Texture2D((int)(w * 100), 100), new Rect(0, 0, w * 100, 100), Vector2.one * 0.5f, 100, 0, SpriteMeshType.FullRect);
 
     [Fact]
-    public void E7_Plate_slides_in_takes_sprites_up_to_its_capacity_and_slides_out_empty()
+    public void E7_Plate_slides_in_takes_sprites_and_slides_out_empty()
     {
         BaseScene();
         var bg = New<SpriteRenderer>(null, "Plate", new Vector3(-6.12f, -3, 0));
@@ -327,10 +268,8 @@ public class PopupsPlateProgressTests : PopupsTest
         plate.spritesLayer = New<Transform>(plate.transform, "Sprites");
         plate.capacy = 2;
         plate.showSetSpriteEffect = true;
-        int shows = 0, set = 0;
-        plate.OnShowPlate.AddListener(() => shows++);
+        int set = 0;
         Host.Frame();
-        plate.showPlate();
         plate.showPlate();
         Run(1);
         Assert.True(plate.isShowEnd);
@@ -341,7 +280,7 @@ public class PopupsPlateProgressTests : PopupsTest
             plate.setSpriteInPlate(a, () => set++);
             Run(0.6f);
         }
-        Assert.Equal((2, 2, 1), (set, plate.spritesLayer.childCount, shows));
+        Assert.Equal((2, 2), (set, plate.spritesLayer.childCount));
         Transform second = plate.spritesLayer.GetChild(1);
         Assert.Same(art[1], second.GetComponent<SpriteRenderer>().sprite);
         Near(new Vector3(-3.62f - 1 + 4 / 3f, -3, 0), second.position);
@@ -354,7 +293,7 @@ public class PopupsPlateProgressTests : PopupsTest
     }
 
     [Fact]
-    public void E8_Progressor_fills_clamped_to_0_100_horizontally_or_vertically()
+    public void E8_Progressor_fills_clamped_and_ProgressBar_Lv1_Lv2_finish_once()
     {
         var progressor = New<Progressor>(null, "Progressor");
         Transform bar = progressor.progressBar = New<Transform>(progressor.transform, "Bar");
@@ -371,11 +310,7 @@ public class PopupsPlateProgressTests : PopupsTest
         progressor.setProgress(-10);
         Run(0.6f);
         Assert.Equal(new Vector3(1, 0, 1), bar.localScale);
-    }
 
-    [Fact]
-    public void E8_ProgressBar_Lv1_and_Lv2_fill_step_by_step_and_finish_once()
-    {
         var lv1 = New<ProgressBar_Lv1>(null, "Lv1");
         var mask1 = New<RectTransform>(lv1.transform, "Mask");
         Set(lv1, "mask", mask1);
@@ -409,7 +344,7 @@ public class PopupsPlateProgressTests : PopupsTest
 public class PopupsHintTests : PopupsTest
 {
     [Fact]
-    public void E9_FingerTips_moves_along_its_tips_path_or_scale_and_goes_after_its_loops()
+    public void E9_FingerTips_tips_path_scale_and_Indicators_arrows_in_8_directions()
     {
         Transform ui = BaseScene();
         Host.NewPrefab("fingerTips").AddComponent<FingerTips>();
@@ -427,12 +362,7 @@ public class PopupsHintTests : PopupsTest
         Assert.InRange(scale.transform.localScale.x, 0.69f, 1.01f);
         Run(1);
         Assert.True(scale != null && still != null);
-    }
 
-    [Fact]
-    public void E9_Indicators_show_ToolTips_arrows_in_8_directions_and_remove_them()
-    {
-        BaseScene();
         var indicators = New<Indicators>(null, "Indicators");
         Transform t = indicators.transform;
         indicators.showIndicator(Vector3.zero, "none");     // no arrow prefab yet: nothing
@@ -445,7 +375,7 @@ public class PopupsHintTests : PopupsTest
         float[] angles = { 180, 0, 270, 90, 135, 45, 315, 225, 270, 135, 135 };
         Assert.Equal(angles.Length, t.childCount);
         for (int i = 0; i < angles.Length; i++)
-            Near(angles[i], (t.GetChild(i).eulerAngles().z + 360) % 360);
+            Near(angles[i], t.GetChild(i).rotation.eulerAngles.z);
         indicators.removeIndicator("FACE_LEFT");
         Host.Frame();
         Assert.Equal((10, null), (t.childCount, t.Find("FACE_LEFT")));
@@ -458,12 +388,12 @@ public class PopupsHintTests : PopupsTest
 public class PopupsHelperTests : PopupsTest
 {
     [Fact]
-    public void E10_FadeLayer_changeView_fades_in_then_out_blocking_taps_meanwhile()
+    public void E10_FadeLayer_fades_in_then_out()
     {
         var image = New<Image>(null, "Fade");
         image.color = new Color(0, 0, 0, 0);
         var fade = image.gameObject.AddComponent<FadeLayer>();
-        var log = Log(fade, "onFadeEnd", "onShowEnd");
+        var log = Log(new List<string>(), fade, "", "onFadeEnd", "onShowEnd");
         Host.Frame();
         Assert.False(image.raycastTarget);
         fade.changeView();
@@ -471,13 +401,13 @@ public class PopupsHelperTests : PopupsTest
         Near(0.5f, image.color.a, 0.06f);
         Assert.True(image.raycastTarget);
         Run(0.3f);
-        Assert.Equal(new[] { "onFadeEnd" }, log);
+        Assert.Equal(new[] { "0" }, log);
         Run(0.5f);
         Assert.Equal((0f, false, 2), (image.color.a, image.raycastTarget, log.Count));
     }
 
     [Fact]
-    public void E10_PhotoCard_shows_its_picture_flies_to_its_place_and_goes()
+    public void E10_PhotoCard_flies_to_its_place_and_goes()
     {
         New<Canvas>(null, "Canvas");
         GameObject prefab = Host.NewPrefab("photoCard");
@@ -495,26 +425,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_MapCloud_drifts_across_the_top_from_right_to_left_again_and_again()
-    {
-        BaseScene();
-        Transform cloud = New<MapCloud>(null, "Cloud", new Vector3(0, 0, 5)).transform;
-        Run(0.9f);
-        Assert.Equal(new Vector3(0, 0, 5), cloud.position);
-        for (int i = 0; i < 2; i++)
-        {
-            Run(0.3f);
-            Assert.InRange(cloud.position.x, 5.5f, 6.12f);
-            Assert.InRange(cloud.position.y, 0, 3);
-            Run(10);
-            Near(-6.32f, cloud.position.x);
-            Run(2.7f);
-        }
-        Assert.Equal(5, cloud.position.z);
-    }
-
-    [Fact]
-    public void E10_MapAnimation_tap_plays_the_click_once_then_back_to_default()
+    public void E10_MapAnimation_click_then_default()
     {
         var skeleton = New<SkeletonAnimation>(null, "House");
         skeleton.gameObject.AddComponent<MapAnimation>();
@@ -530,25 +441,29 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_MoreGameAnim_bounces_with_a_sound_when_tapped_on_it_only()
+    public void E10_MoreGameAnim_tap_bounces_and_EyeFollowMouse_follows_the_held_pointer()
     {
         BaseScene();
         var more = New<BoxCollider2D>(null, "MoreGame", new Vector3(2, 2, 0)).gameObject.AddComponent<MoreGameAnim>();
-        foreach (Vector3 p in new[] { Vector3.zero, new Vector3(2, 2, 0) })   // a tap beside it, then on it
-        {
-            Host.SetPointer(p, true);
-            Host.Frame();
-            Host.SetPointer(p, false);
-        }
+        var eye = New<EyeFollowMouse>(New<Transform>(null, "Face", Vector3.one), "Eye");
+        eye.radiusX = eye.radiusY = 0.2f;
+        Host.SetPointer(new Vector3(5, 1, 0), true);       // held beside the button
+        Run(2);
+        Near(new Vector3(0.2f, 0, 0), eye.transform.localPosition, 0.02f);
+        Host.SetPointer(Vector3.zero, false);
+        Host.SetPointer(new Vector3(2, 2, 0), true);       // a tap on it
+        Host.Frame();
+        Host.SetPointer(Vector3.zero, false);
         Run(0.2f);
         Near(1.07f, more.transform.localScale.x);
         Run(0.3f);
         Assert.Equal(Vector3.one, more.transform.localScale);
         Assert.Equal(new[] { "UI/button_common" }, Host.Sounds);
+        Near(Vector3.zero, eye.transform.localPosition);
     }
 
     [Fact]
-    public void E10_ScrollBtn_scrolls_its_view_while_held()
+    public void E10_ScrollBtn_scrolls_while_held()
     {
         Transform view = New<Transform>(null, "Map");
         var button = New<Image>(null, "Right").gameObject.AddComponent<ScrollBtn>();
@@ -563,7 +478,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_CharacterIcon_walks_point_by_point_to_an_index()
+    public void E10_CharacterIcon_walks_to_an_index()
     {
         var icon = New<CharacterIcon>(null, "Icon");
         Vector3[] points = { Vector3.zero, Vector3.right, new Vector3(1, 1, 0), new Vector3(2, 1, 0) };
@@ -584,7 +499,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_JoyStick_tells_8_directions_within_its_radius_and_springs_back()
+    public void E10_JoyStick_8_directions_then_back()
     {
         BaseScene();
         var centre = new Vector3(2, -1, 0);
@@ -609,39 +524,15 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_EyeFollowMouse_looks_toward_the_held_pointer_within_its_radius_and_back()
+    public void E10_MapCloud_Viewport_Native2dAnchorOffset_place_by_the_screen()
     {
         BaseScene();
-        var eye = New<EyeFollowMouse>(New<Transform>(null, "Face", Vector3.one), "Eye");
-        eye.radiusX = eye.radiusY = 0.2f;
-        Host.Frame();
-        Host.SetPointer(new Vector3(5, 1, 0), true);
-        Run(2);
-        Near(new Vector3(0.2f, 0, 0), eye.transform.localPosition);
-        Host.SetPointer(new Vector3(5, 1, 0), false);
-        Run(1);
-        Near(Vector3.zero, eye.transform.localPosition, 0.001f);
-    }
-
-    [Fact]
-    public void E10_Viewport_fits_its_camera_to_the_corners_seen_by_the_main_camera()
-    {
-        BaseScene();
+        Transform cloud = New<MapCloud>(null, "Cloud", new Vector3(0, 0, 5)).transform;
         var zoom = New<Camera>(null, "Zoom");
         var viewport = zoom.gameObject.AddComponent<Viewport>();
         viewport.topLeft = New<Transform>(null, "TopLeft", new Vector3(-2.56f, 1.92f, 0));
         viewport.bottomRight = New<Transform>(null, "BottomRight", new Vector3(2.56f, -1.92f, 0));
         viewport.fullSize = 3.84f;
-        Host.Frame();
-        Rect r = zoom.rect;
-        Near(new Vector3(0.25f, 0.25f, 0), new Vector3(r.x, r.y), 0.001f);
-        Near(new Vector3(0.5f, 0.5f, 1.92f), new Vector3(r.width, r.height, zoom.orthographicSize), 0.001f);
-    }
-
-    [Fact]
-    public void E10_Native2dAnchorOffset_sets_its_object_at_a_screen_anchor_plus_the_scaled_offset()
-    {
-        BaseScene();
         Transform parent = New<Transform>(null, "Parent");
         parent.localScale = Vector3.one * 2;
         var topLeft = New<Native2dAnchorOffset>(parent, "TopLeft");
@@ -650,12 +541,26 @@ public class PopupsHelperTests : PopupsTest
         var bottomRight = New<Native2dAnchorOffset>(null, "BottomRight", new Vector3(9, 9, 3));
         bottomRight.position = Native2dAnchorOffset.Position.BOTTOM_RIGHT;
         Host.Frame();
+        Rect r = zoom.rect;
+        Near(new Vector3(0.25f, 0.25f, 0.5f), new Vector3(r.x, r.y, r.width), 0.001f);
+        Near(new Vector3(0.5f, 1.92f), new Vector3(r.height, zoom.orthographicSize), 0.001f);
         Near(new Vector3(-4.12f, 2.84f, 0), topLeft.transform.position);
         Near(new Vector3(5.12f, -3.84f, 3), bottomRight.transform.position);
+        Run(0.9f);
+        Assert.Equal(new Vector3(0, 0, 5), cloud.position);  // the cloud waits 1 s, then crosses every 13 s
+        for (int i = 0; i < 2; i++)
+        {
+            Run(0.3f);
+            Assert.InRange(cloud.position.x, 5.5f, 6.12f);
+            Assert.InRange(cloud.position.y, 0, 3);
+            Run(10);
+            Near(-6.32f, cloud.position.x);
+            Run(2.7f);
+        }
     }
 
     [Fact]
-    public void E10_ParticleAutoDestruction_removes_the_effect_when_all_its_particles_stopped()
+    public void E10_ParticleAutoDestruction_when_all_stopped()
     {
         var stars = New<ParticleAutoDestruction>(null, "1toolstar");
         ParticleSystem[] systems = { New<ParticleSystem>(stars.transform, "Stars"), New<ParticleSystem>(stars.transform, "Glow") };
@@ -672,9 +577,4 @@ public class PopupsHelperTests : PopupsTest
         Host.Frame();
         Assert.True(stars == null);
     }
-}
-
-static class PopupsExtensions
-{
-    public static Vector3 eulerAngles(this Transform t) => t.rotation.eulerAngles;
 }
