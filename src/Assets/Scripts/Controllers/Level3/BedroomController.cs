@@ -218,6 +218,7 @@ public class BedroomController : UIController
         {
             tool.gameObject.SetActive(true);
             tool.drag.BackPosition();
+            tool.drag.enabled = true;
         };
 
         view.OnCloseEnd += () =>
@@ -457,6 +458,7 @@ public class BedroomController : UIController
 
         EyeLashView view = popView.transform.GetComponent<EyeLashView>();
         view.EyeLashFinished += OnPermEyeLashSuccess;
+        view.EyeLashUnfinished += () => eyelashTool.drag.enabled = true;
 
         view.OnClose += () =>
         {
