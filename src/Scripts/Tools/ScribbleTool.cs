@@ -37,7 +37,7 @@ public class ScribbleTool : BaseTool
 	public override void ResetStatus ()
 	{
 		base.ResetStatus ();
-		StopCoroutine (FadeOutPaintCanvas ());
+		StopAllCoroutines ();
 		StartCoroutine (FadeOutPaintCanvas ());
 	}
 

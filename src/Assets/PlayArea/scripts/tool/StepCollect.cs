@@ -38,7 +38,7 @@ public class StepCollect : MonoBehaviour {
         else
         {
             if (m_stepIndex >= steps.Length)
-                return;
+                { m_stepIndex--; return; }
         }
 
         GameObject active_new = steps[m_stepIndex];
@@ -56,13 +56,13 @@ public class StepCollect : MonoBehaviour {
         {
             if (m_stepIndex < 0)
             {
-                m_stepIndex = 0;
+                m_stepIndex = steps.Length - 1;
             }
         }
         else
         {
             if (m_stepIndex < 0)
-                return;
+                { m_stepIndex++; return; }
         }
 
         GameObject active_new = steps[m_stepIndex];
