@@ -427,6 +427,7 @@ public class MonitorRoomController : UIController {
         view.OnSuccess += () => {
             showToolParticles(lampLight.transform.position);
             lampLight.DOFade(1f, 0.5f);
+            col.enabled = false;
             tool.finishTool();
         };
         view.OnClose += () => {
@@ -434,7 +435,6 @@ public class MonitorRoomController : UIController {
         view.OnCloseEnd += () => {
             tool.gameObject.SetActive(true);
             tool.drag.BackImmediate();
-            col.enabled = false;
             Destroy(view.gameObject);
         };
         view.show(col.bounds.center);

@@ -115,6 +115,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         dragTarget.DOMove(m_startPos, BackTime).OnComplete(() =>
         {
             m_isBacking = false;
+            enabled = true;
             if (OnTweenOverAction != null)
                 OnTweenOverAction(this);
         });
