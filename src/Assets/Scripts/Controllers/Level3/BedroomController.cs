@@ -218,7 +218,6 @@ public class BedroomController : UIController
         {
             tool.gameObject.SetActive(true);
             tool.drag.BackPosition();
-            tool.drag.enabled = true;
         };
 
         view.OnCloseEnd += () =>
@@ -458,7 +457,6 @@ public class BedroomController : UIController
 
         EyeLashView view = popView.transform.GetComponent<EyeLashView>();
         view.EyeLashFinished += OnPermEyeLashSuccess;
-        view.EyeLashUnfinished += () => eyelashTool.drag.enabled = true;
 
         view.OnClose += () =>
         {
