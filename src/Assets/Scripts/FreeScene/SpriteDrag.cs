@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
@@ -127,22 +126,10 @@ public class SpriteDrag : MonoBehaviour
             return;
 
         Transform t = triggerPos != null ? triggerPos : dragTarget;
-        RaycastHit2D[] hits = Physics2D.RaycastAll(t.position, Vector2.zero, 0, -1);
-        List<Collider2D> cols = new List<Collider2D>();
-        foreach (RaycastHit2D hit in hits)
-        {
-            if (hit.collider.gameObject != gameObject)
-                cols.Add(hit.collider);
-        }
-
-        if (cols.Count > 0)
-        {
-            if (!string.IsNullOrEmpty(onHoverMethodName))
-                gameObject.SendMessage(onHoverMethodName, cols.ToArray(), SendMessageOptions.DontRequireReceiver);
-        }
-        else if (!string.IsNullOrEmpty(onHoverOutMethodName))
-        {
+        Collider2D[] cols = Array.FindAll(Physics2D.OverlapPointAll(t.position, -1), col => col.gameObject != gameObject);
+        if (cols.Length > 0)
+            gameObject.SendMessage(onHoverMethodName, cols, SendMessageOptions.DontRequireReceiver);
+        else
             gameObject.SendMessage(onHoverOutMethodName, null, SendMessageOptions.DontRequireReceiver);
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -56,7 +55,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        if (!enabled || !canDrag || m_isDragging || m_isBacking)
+        if (!canDrag || m_isDragging || m_isBacking)
             return;
 
         m_isDragging = true;
@@ -73,7 +72,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (!enabled || !canDrag || !m_isDragging || m_isBacking)
+        if (!canDrag || !m_isDragging || m_isBacking)
             return;
 
         dragTargetWorldPos = PointerWorldPos(eventData) + m_offset;
@@ -144,22 +143,10 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
             return;
 
         Transform t = triggerPos != null ? triggerPos : dragTarget;
-        RaycastHit2D[] hits = Physics2D.RaycastAll(t.position, Vector2.zero, 0, -1);
-        List<Collider2D> cols = new List<Collider2D>();
-        foreach (RaycastHit2D hit in hits)
-        {
-            if (hit.collider.gameObject != gameObject)
-                cols.Add(hit.collider);
-        }
-
-        if (cols.Count > 0)
-        {
-            if (!string.IsNullOrEmpty(onHoverMethodName))
-                gameObject.SendMessage(onHoverMethodName, cols.ToArray(), SendMessageOptions.DontRequireReceiver);
-        }
-        else if (!string.IsNullOrEmpty(onHoverOutMethodName))
-        {
+        Collider2D[] cols = Array.FindAll(Physics2D.OverlapPointAll(t.position, -1), col => col.gameObject != gameObject);
+        if (cols.Length > 0)
+            gameObject.SendMessage(onHoverMethodName, cols, SendMessageOptions.DontRequireReceiver);
+        else
             gameObject.SendMessage(onHoverOutMethodName, null, SendMessageOptions.DontRequireReceiver);
-        }
     }
 }
