@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 一句剧情对话：哪一边说、文字、语音、名字、延迟与时长
+/// 一句剧情对话：哪一边说、文字、语音、延迟与时长
 /// </summary>
 public class StoryAnimationTalk
 {
@@ -14,18 +14,15 @@ public class StoryAnimationTalk
     public Side side;
     public string text;
     public string voicePath;
-    public AudioClip voice;
-    public Sprite nameSprite;
     public float delay;
     public float duration;
 
+    //voice调用处都是null，nameSprite不用
     public StoryAnimationTalk(Side side, string text, string voicePath, AudioClip voice, Sprite nameSprite, float delay, float duration)
     {
         this.side = side;
         this.text = text;
         this.voicePath = voicePath;
-        this.voice = voice;
-        this.nameSprite = nameSprite;
         this.delay = delay;
         this.duration = duration;
     }

@@ -32,7 +32,7 @@ public static class Messenger
     {
         foreach (Delegate d in GetListeners(eventName))
         {
-            if (d is Action && IsListening(eventName, d))
+            if (IsListening(eventName, d))
                 ((Action)d)();
         }
     }
@@ -41,12 +41,8 @@ public static class Messenger
     {
         foreach (Delegate d in GetListeners(eventName))
         {
-            if (!IsListening(eventName, d))
-                continue;
-            if (d is Action<T>)
+            if (IsListening(eventName, d))
                 ((Action<T>)d)(arg);
-            else if (d is Action)
-                ((Action)d)();
         }
     }
 
@@ -81,13 +77,10 @@ public static class Messenger
         return m_listeners.TryGetValue(eventName, out list) && list.Contains(handler);
     }
 
-    private static List<Delegate> GetListeners(string eventName)
+    //派发用的副本（回调里可增删监听）
+    private static Delegate[] GetListeners(string eventName)
     {
         List<Delegate> list;
-        if (m_listeners.TryGetValue(eventName, out list))
-        {
-            return new List<Delegate>(list);
-        }
-        return new List<Delegate>();
+        return m_listeners.TryGetValue(eventName, out list) ? list.ToArray() : new Delegate[0];
     }
 }

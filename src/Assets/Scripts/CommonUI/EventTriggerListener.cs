@@ -34,9 +34,6 @@ public class EventTriggerListener : MonoBehaviour, IPointerDownHandler, IDragHan
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        if (!enabled)
-            return;
-
         if (showEffect)
         {
             Sequence seq = DOTween.Sequence();
@@ -51,9 +48,6 @@ public class EventTriggerListener : MonoBehaviour, IPointerDownHandler, IDragHan
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (!enabled)
-            return;
-
         if (OnDragging != null)
             OnDragging(gameObject, eventData);
     }

@@ -75,14 +75,7 @@ public class UIController : BaseLoad
     //工具完成，全部完成后关卡完成
     protected virtual void onToolDone(BaseTool tool)
     {
-        bool inList = false;
-        foreach (BaseTool[] tools in toolsList)
-        {
-            if (Array.IndexOf(tools, tool) >= 0)
-            {
-                inList = true;
-            }
-        }
+        bool inList = toolsList.Exists(tools => Array.IndexOf(tools, tool) >= 0);
         if (!inList || isToolFinished(tool.toolName))
         {
             return;
@@ -163,7 +156,7 @@ public class UIController : BaseLoad
         foreach (StoryAnimationTalk talk in talks)
         {
             yield return new WaitForSeconds(talk.delay);
-            m_talkVoiceId = talk.voice != null ? AudioManager.Instance.PlayMusic(talk.voice) : AudioManager.Instance.PlayMusic(talk.voicePath);
+            m_talkVoiceId = AudioManager.Instance.PlayMusic(talk.voicePath);
             Text text = talk.side == StoryAnimationTalk.Side.Left ? leftTalkText : rightTalkText;
             if (text != null && talk.text != null)
             {
