@@ -10,10 +10,9 @@ public class StayTool : BaseTool
     [Space()]
     [Header("Stay Tool")]
     public Collider2D[] colliders;
-    public ToolTips toolTipsPrefab;
-    public bool IsShowToolTips = true;
-    public float stayInterval = 0.5f;   //每次停留的时间
-    public int stayTimes = 3;           //停留几次后目标完成
+
+    private const float StayInterval = 0.5f;    //每次停留的时间
+    private const int StayTimes = 3;            //停留几次后目标完成
 
     protected Collider2D currentCollider;
     protected bool isToolInPlace;
@@ -38,12 +37,12 @@ public class StayTool : BaseTool
         if (isToolInPlace)
         {
             m_stayTime += Time.deltaTime;
-            if (m_stayTime >= stayInterval)
+            if (m_stayTime >= StayInterval)
             {
                 m_stayTime = 0;
                 m_stayCount++;
                 oneTimeDone();
-                if (m_stayCount >= stayTimes)
+                if (m_stayCount >= StayTimes)
                 {
                     toolDone();
                 }
@@ -55,12 +54,7 @@ public class StayTool : BaseTool
     Collider2D getStayCollider()
     {
         Transform trigger = m_drag.triggerPos != null ? m_drag.triggerPos : m_drag.dragTarget;
-        foreach (RaycastHit2D hit in Physics2D.RaycastAll(trigger.position, Vector2.zero, 0, -1))
-        {
-            if (Array.IndexOf(colliders, hit.collider) >= 0)
-                return hit.collider;
-        }
-        return null;
+        return Array.Find(Physics2D.OverlapPointAll(trigger.position, -1), col => Array.IndexOf(colliders, col) >= 0);
     }
 
     protected virtual bool canToolInPlace()
@@ -94,9 +88,13 @@ public class StayTool : BaseTool
     protected override void OnDragToolBegin(UGUIDrag drag, PointerEventData eventData)
     {
         base.OnDragToolBegin(drag, eventData);
-        if (IsShowToolTips && IsToolEnable())
+        if (IsToolEnable())
         {
-            showIndicators();
+            foreach (Collider2D col in colliders)
+            {
+                if (col.enabled && col.gameObject.activeSelf)
+                    Indicators.Instance.showIndicator(col.bounds.center, col.gameObject.name);
+            }
         }
     }
 
@@ -111,28 +109,17 @@ public class StayTool : BaseTool
     }
 
     //去掉已销毁的碰撞体
-    public void updateContainer()
+    protected void updateContainer()
     {
         colliders = Array.FindAll(colliders, col => col != null);
     }
 
-    public void showIndicators()
-    {
-        foreach (Collider2D col in colliders)
-        {
-            if (col != null && col.enabled && col.gameObject.activeSelf)
-            {
-                Indicators.Instance.showIndicator(col.bounds.center, col.gameObject.name, ToolTips.Direction.FACE_DEFAULT, toolTipsPrefab);
-            }
-        }
-    }
-
-    public void removeIndicators()
+    protected void removeIndicators()
     {
         Indicators.Instance.removeIndicators();
     }
 
-    public void removeIndicator(string indicatorName)
+    protected void removeIndicator(string indicatorName)
     {
         Indicators.Instance.removeIndicator(indicatorName);
     }
