@@ -9,7 +9,7 @@ public class PaintCompleteChecker : MonoBehaviour
     private const float PixelsPerUnit = 100f;
     private const float DefaultPenSize = 32f;
 
-    private bool[] m_cells;
+    private bool[] m_cells = new bool[GridCount * GridCount];
     private int m_paintedCount = 0;
     private bool m_isDrawing = false;
     private Vector2 m_lastPoint;
@@ -23,13 +23,11 @@ public class PaintCompleteChecker : MonoBehaviour
     {
         if (cam == null)
             cam = Camera.main;
-        if (m_cells == null)
-            m_cells = new bool[GridCount * GridCount];
 
         Vector3 local = transform.InverseTransformPoint(cam.ScreenToWorldPoint(screenPos));
         Vector2 p = new Vector2(local.x, local.y);
-        Vector2 size = AreaSize();
         RenderTexturePainter painter = GetComponent<RenderTexturePainter>();
+        Vector2 size = AreaSize(painter);
         float radius = painter != null && painter.penTex != null ? painter.penTex.width * painter.brushScale : DefaultPenSize;
         radius = radius / PixelsPerUnit / 2f;
 
@@ -53,9 +51,8 @@ public class PaintCompleteChecker : MonoBehaviour
     }
 
     //检查区域的大小（本地坐标）
-    private Vector2 AreaSize()
+    private Vector2 AreaSize(RenderTexturePainter painter)
     {
-        RenderTexturePainter painter = GetComponent<RenderTexturePainter>();
         if (painter != null)
         {
             if (painter.isInited)

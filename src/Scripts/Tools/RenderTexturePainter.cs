@@ -2,20 +2,19 @@ using UnityEngine;
 using UnityEngine.Rendering;
 
 /// <summary>
-/// 画布：以transform为中心、宽高为 像素/100 的区域，笔刷在renderTexture的像素上画出源图（或笔的颜色），擦除时还原画布颜色
+/// 画布：以transform为中心、宽高为 像素/100 的区域，笔刷在renderTexture的像素上画出源图（没有源图时画笔的颜色），擦除时还原画布颜色
 /// </summary>
 public class RenderTexturePainter : MonoBehaviour
 {
     public enum PaintType
     {
-        Scribble,   //画出源图
-        Paint       //画出笔的颜色
+        Scribble
     }
 
     private const float PixelsPerUnit = 100f;
     private const float DefaultPenSize = 32f;
 
-    public PaintType paintType = PaintType.Scribble;
+    public PaintType paintType;
     public int canvasWidth = 512;
     public int canvasHeight = 512;
     public Color canvasColor = new Color(1f, 1f, 1f, 0f);
@@ -133,7 +132,7 @@ public class RenderTexturePainter : MonoBehaviour
     /// </summary>
     public void ClickDraw(Vector3 screenPos, Camera cam, Texture pen, float scale, Material mat, RenderTexture rt)
     {
-        if (!m_isInited || rt == null)
+        if (!m_isInited)
             return;
 
         Vector2 c = ScreenToCanvas(screenPos, cam);
@@ -201,7 +200,7 @@ public class RenderTexturePainter : MonoBehaviour
 
                 if (isErase)
                     renderTexture.pixels[y * w + x] = canvasColor;
-                else if (paintType == PaintType.Scribble && sourceTexture != null)
+                else if (sourceTexture != null)
                     renderTexture.pixels[y * w + x] = SourceColor(x, y);
                 else
                     renderTexture.pixels[y * w + x] = penColor;

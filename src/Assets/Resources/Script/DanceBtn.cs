@@ -16,8 +16,7 @@ public class DanceBtn : MonoBehaviour
     {
         foreach (Button btn in btns)
         {
-            Button b = btn;
-            b.onClick.AddListener(() => OnClickBtn(b));
+            btn.onClick.AddListener(() => OnClickBtn(btn));
         }
     }
 

@@ -50,7 +50,7 @@ public class AudioManager : MonoBehaviour
 
     public void PlaySoundEffect(string path, float volume = 1, float delay = 0)
     {
-        if (string.IsNullOrEmpty(path) || !GameData.Instance.AudioOn)
+        if (string.IsNullOrEmpty(path))
             return;
 
         PlaySoundEffect(Resources.Load<AudioClip>(path), volume, delay);

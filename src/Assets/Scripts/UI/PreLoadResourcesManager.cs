@@ -63,9 +63,7 @@ public class PreLoadResourcesManager : BasePageManager
         }
         if (CallBack != null)
         {
-            Action callBack = CallBack;
-            CallBack = null;
-            callBack();
+            CallBack();
         }
     }
 }
