@@ -55,10 +55,7 @@ public class UIController : BaseLoad
 
     public virtual void StartGame()
     {
-        if (toolsPlate != null)
-        {
-            toolsPlate.PopTools(0.5f);
-        }
+        toolsPlate.PopTools(0.5f);
         ShowUIButtonEffect();
     }
 
@@ -213,10 +210,6 @@ public class UIController : BaseLoad
 
     void showParticles(string path, Vector3 pos)
     {
-        GameObject prefab = Resources.Load<GameObject>(path);
-        if (prefab != null)
-        {
-            Instantiate(prefab, pos, Quaternion.identity);
-        }
+        Instantiate(Resources.Load<GameObject>(path), pos, Quaternion.identity);
     }
 }
