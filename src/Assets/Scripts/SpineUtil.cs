@@ -6,7 +6,7 @@ using Spine.Unity;
 /// </summary>
 public static class SpineUtil
 {
-    //把slot的附件换成atlas里region的图（附件名attachmentName）
+    //把slot的附件换成attachmentName（atlasAsset、regionName不用）
     public static void changeAttachment(Skeleton skeleton, string slotName, string attachmentName, AtlasAsset atlasAsset, string regionName)
     {
         skeleton.SetAttachment(slotName, attachmentName);
