@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 /// <summary>Builders for what the app flow's scenes and prefabs hold.</summary>
 public abstract class AppFlowTest : GameTest
@@ -31,29 +30,13 @@ public abstract class AppFlowTest : GameTest
         };
     }
 
-    protected static AtlasAsset Atlas() => new AtlasAsset { materials = new[] { new Material((Shader)null) } };
-
     protected static GameObject Img(Transform parent, string name) => New<Image>(parent, name).gameObject;
 
-    protected static PublicBtnListController Hud(Transform canvas)
-    {
-        var hud = New<PublicBtnListController>(canvas, "Hud");
-        hud.btnShop = Img(hud.transform, "Shop");
-        hud.btnHome = Img(hud.transform, "Home");
-        hud.btnCheck = Img(hud.transform, "Check");
-        hud.btnSkip = Img(hud.transform, "Skip");
-        return hud;
-    }
-
-    /// <summary>A level: the HUD, a tool plate with the named tools and the controller T.</summary>
+    /// <summary>A level: the controller T, its HUD and a tool plate with the named tools.</summary>
     protected static T Level<T>(out BaseTool[] tools, params string[] names) where T : UIController
     {
-        Transform canvas = BaseScene();
-        var hud = Hud(canvas);
-        var plate = New<ToolsPlate>(canvas, "Tools");
-        tools = names.Select(n => Tool<BaseTool>(plate.transform, n)).ToArray();
-        var ui = New<T>(null, "LevelUI");
-        (ui.toolsPlate, ui.uiCanvas, ui.publicBtnListController) = (plate, canvas, hud);
+        var ui = Controller<T>(BaseScene());
+        tools = names.Select(n => Tool<BaseTool>(ui.toolsPlate.transform, n)).ToArray();
         return ui;
     }
 
@@ -368,18 +351,13 @@ public class AppFlowLevelTests : AppFlowTest
     [Fact]
     public void A6_Level_book_opens_with_its_voice_and_closing_it_starts_the_level()
     {
-        var book = Host.NewPrefab("book").AddComponent<LevelBook>();
-        book.gameObject.AddComponent<ViewEffect>();
-        book.story1AtlasAsset = Atlas();
-        book.story2AtlasAsset = Atlas();
-        book.skeletonAnimation = New<SkeletonAnimation>(book.transform, "Spine");
-        New<BookCloseBtn>(book.transform, "Close").levelBook = book;
+        BookPrefab();
         var level = Level<AppFlowLevel>(out _);
         level.onStart = level.Book;
         bool shown = false;
         Run(0.1f);
-        Object.FindObjectOfType<LevelBook>().OnBookShow += () => shown = true;
-        var events = Object.FindObjectOfType<EventSystem>();
+        Find<LevelBook>().OnBookShow += () => shown = true;
+        var events = Find<EventSystem>();
         Run(0.3f);
         Assert.DoesNotContain("Lv2/lv2story", Host.Sounds);
         Run(1.5f);
@@ -390,7 +368,7 @@ public class AppFlowLevelTests : AppFlowTest
         Run(1.5f);
         Assert.Equal("init start", level.log);
         Assert.Equal(1, Count("UI/button"));
-        Assert.True(events.enabled && Object.FindObjectOfType<LevelBook>() == null);
+        Assert.True(events.enabled && Find<LevelBook>() == null);
     }
 
     [Theory]
@@ -400,20 +378,7 @@ public class AppFlowLevelTests : AppFlowTest
     {
         GameData.Instance.CurrentLevelId = levelId;
         Scenes();
-        var p = Host.NewPrefab("PresentView").AddComponent<PresentView>();
-        p.gameObject.AddComponent<ViewEffect>();
-        p.animator = p.gameObject.AddComponent<Animator>();
-        p.mask = New<Image>(p.transform, "Mask");
-        p.reward = New<Image>(p.transform, "Reward");
-        var boxes = new[] { "Box1", "Box2", "Box3" }.Select(n =>
-        {
-            var box = New<Image>(p.transform, n);
-            box.sprite = Resources.Load<Sprite>("PresentView/box");
-            box.gameObject.AddComponent<Button>().interactable = false;
-            return box;
-        }).ToArray();
-        (p.box1, p.box2, p.box3) = (boxes[0], boxes[1], boxes[2]);
-        p.datas = new[] { new PresentView.Data { id = "dress7", img = "dress7" } };
+        PresentViewPrefab("dress7");
         var level = Level<UIController>(out var tools, "Brush", "Comb");
         var stray = Tool<BaseTool>(null, "Stray");
         Run(0.1f);
@@ -421,11 +386,11 @@ public class AppFlowLevelTests : AppFlowTest
         tools[0].finishTool();
         stray.finishTool();   // not one of the level's tools
         Run(2);
-        Assert.Null(Object.FindObjectOfType<PresentView>());
+        Assert.Null(Find<PresentView>());
         Assert.Equal(1, Count("UI/shiny"));
         tools[1].finishTool();
         Run(1.5f);
-        var present = Object.FindObjectOfType<PresentView>();
+        var present = Find<PresentView>();
         Assert.Same(level.uiCanvas, present.transform.parent);
         Assert.Equal("Show", present.animator.played.Single());
         foreach (var box in new[] { present.box1, present.box2, present.box3 })

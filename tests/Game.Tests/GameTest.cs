@@ -1,7 +1,10 @@
 using System;
+using System.Linq;
 using System.Reflection;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -69,6 +72,101 @@ public abstract class GameTest
         SceneLoading loading = prefab.AddComponent<SceneLoading>();
         loading.group = prefab.AddComponent<CanvasGroup>();
         loading.loadingContent = New<Transform>(prefab.transform, "Content");
+    }
+
+    /// <summary>Serialized fields by name (private and inherited ones too), as a scene or prefab holds them: Set(o, "a b", 1, 2).</summary>
+    protected static void Set(object o, string fields, params object[] values)
+    {
+        string[] names = fields.Split();
+        for (int i = 0; i < names.Length; i++)
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+                {
+                    f.SetValue(o, values[i]);
+                    break;
+                }
+    }
+
+    protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    protected static Vector3 V(float x, float y) => new Vector3(x, y, 0);
+
+    protected static AtlasAsset Atlas() => new AtlasAsset { materials = new[] { new Material((Shader)null) } };
+
+    /// <summary>What every level scene holds (camera, canvases, preload, indicators) and the prefabs a level loads.</summary>
+    protected static Transform LevelScene(int level)
+    {
+        GameData.Instance.CurrentLevelId = level;
+        Transform ui = BaseScene();
+        New<PreLoadResourcesManager>(null, "PreLoad");
+        New<Indicators>(null, "Indicators");
+        SceneLoadingPrefab();
+        Host.NewPrefab("1toolstar");
+        Host.NewPrefab("18stepfinish");
+        Host.NewPrefab("fingerTips").AddComponent<FingerTips>();
+        BookPrefab();
+        PresentViewPrefab("gift");
+        return ui;
+    }
+
+    /// <summary>The "book" prefab a level opens with, closed by its BookCloseBtn.</summary>
+    protected static LevelBook BookPrefab()
+    {
+        LevelBook book = Host.NewPrefab("book").AddComponent<LevelBook>();
+        book.gameObject.AddComponent<ViewEffect>();
+        book.story1AtlasAsset = Atlas();
+        book.story2AtlasAsset = Atlas();
+        book.skeletonAnimation = New<SkeletonAnimation>(book.transform, "Spine");
+        New<BookCloseBtn>(book.transform, "Close").levelBook = book;
+        return book;
+    }
+
+    /// <summary>The "PresentView" prefab of a finished level: three boxes (buttons, off until its show animation ends), the gifts.</summary>
+    protected static PresentView PresentViewPrefab(params string[] gifts)
+    {
+        PresentView pv = Host.NewPrefab("PresentView").AddComponent<PresentView>();
+        pv.gameObject.AddComponent<ViewEffect>();
+        pv.animator = pv.gameObject.AddComponent<Animator>();
+        pv.mask = New<Image>(pv.transform, "mask");
+        pv.reward = New<Image>(pv.transform, "reward");
+        Image[] boxes = Enumerable.Range(1, 3).Select(i => New<Image>(pv.transform, "box" + i)).ToArray();
+        foreach (Image box in boxes)
+        {
+            box.sprite = Resources.Load<Sprite>(box.name);
+            box.gameObject.AddComponent<Button>().interactable = false;
+        }
+        (pv.box1, pv.box2, pv.box3) = (boxes[0], boxes[1], boxes[2]);
+        pv.datas = gifts.Select(id => new PresentView.Data { id = id, img = id }).ToArray();
+        return pv;
+    }
+
+    /// <summary>The in-level HUD: shop, home, check and skip buttons.</summary>
+    protected static PublicBtnListController Hud(Transform canvas)
+    {
+        var hud = New<PublicBtnListController>(canvas, "Hud");
+        hud.btnShop = New<Image>(hud.transform, "Shop").gameObject;
+        hud.btnHome = New<Image>(hud.transform, "Home").gameObject;
+        hud.btnCheck = New<Image>(hud.transform, "Check").gameObject;
+        hud.btnSkip = New<Image>(hud.transform, "Skip").gameObject;
+        return hud;
+    }
+
+    /// <summary>A level's controller T with its canvas, HUD and tool bar (on the left), made after them: it starts last.</summary>
+    protected static T Controller<T>(Transform ui) where T : UIController
+    {
+        PublicBtnListController hud = Hud(ui);
+        ToolsPlate plate = New<ToolsPlate>(ui, "Tools", V(-4, 0));
+        T c = New<T>(null, typeof(T).Name);
+        (c.uiCanvas, c.publicBtnListController, c.toolsPlate) = (ui, hud, plate);
+        return c;
+    }
+
+    /// <summary>The level's start: its preload, the book with its voice, closed by its button.</summary>
+    protected static void CloseBook()
+    {
+        Run(1.5f);
+        Host.MouseDown(Find<BookCloseBtn>().gameObject);
+        RunUntil(() => Find<LevelBook>() == null, 3);
     }
 
     protected static void Run(float seconds) => Host.Run(seconds);

@@ -10,46 +10,17 @@ using Xunit;
 // Level 1 and 2: builders of what a level scene and the prefabs it loads hold.
 public abstract class Level12Test : GameTest
 {
-    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     protected Transform ui;
     protected PublicBtnListController hud;
     protected ToolsPlate plate;
 
-    protected void LevelScene(int level)
+    protected void Level(int level)
     {
-        GameData.Instance.CurrentLevelId = level;
-        ui = BaseScene();
-        SceneLoadingPrefab();
-        New<PreLoadResourcesManager>(null, "PreLoad");
-        New<Indicators>(ui);
-        hud = New<PublicBtnListController>(ui, "HUD");
-        foreach (var b in "btnShop btnHome btnCheck btnSkip".Split())
-            Set(hud, b, Go(hud.transform, b));
+        ui = LevelScene(level);
+        hud = Hud(ui);
         plate = New<ToolsPlate>(ui, "Tools");
-        foreach (var p in "1toolstar 8star 18stepfinish Particle/FireballExplosion".Split())
-            Host.NewPrefab(p);
-        Host.NewPrefab("fingerTips").AddComponent<FingerTips>();
-        var book = Host.NewPrefab("book");
-        var lb = book.AddComponent<LevelBook>();
-        book.AddComponent<ViewEffect>();
-        lb.skeletonAnimation = book.AddComponent<SkeletonAnimation>();
-        AtlasAsset Atlas() => new AtlasAsset { materials = new[] { new Material((Shader)null) } };
-        lb.story1AtlasAsset = Atlas();
-        lb.story2AtlasAsset = Atlas();
-        New<BookCloseBtn>(book.transform, "Close").levelBook = lb;
-        var present = Host.NewPrefab("PresentView");
-        var pv = present.AddComponent<PresentView>();
-        present.AddComponent<ViewEffect>();
-        pv.animator = present.AddComponent<Animator>();
-        pv.mask = New<Image>(present.transform, "Mask");
-    }
-
-    // The book's close button starts the level.
-    protected static void CloseBook()
-    {
-        Run(1.5f);
-        Host.MouseDown(Find<BookCloseBtn>().gameObject);
-        RunUntil(() => Find<LevelBook>() == null, 3);
+        Host.NewPrefab("8star");
+        Host.NewPrefab("Particle/FireballExplosion");
     }
 
     // Taps skip once the voice has played and the button is up.
@@ -67,16 +38,7 @@ public abstract class Level12Test : GameTest
         Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
     }
 
-    protected static void Set(object o, string fields, params object[] values)
-    {
-        string[] f = fields.Split();
-        for (int i = 0; i < f.Length; i++)
-            o.GetType().GetField(f[i], Fields).SetValue(o, values[i]);
-    }
-
-    protected static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Fields).GetValue(o);
-    protected static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-    protected static Vector3 V(float x, float y) => new Vector3(x, y);
+    protected static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
     protected static GameObject Go(Transform parent, string name, Vector3 pos = default) => New<Transform>(parent, name, pos).gameObject;
     protected static BoxCollider2D Zone(Transform parent, string name, Vector3 pos) => New<BoxCollider2D>(parent, name, pos);
     protected static Sprite[] Sprites(int n) => Enumerable.Range(0, n).Select(i => Resources.Load<Sprite>("s" + i)).ToArray();
@@ -144,7 +106,7 @@ public class Level1FitnessTests : Level12Test
 
     void BuildFitness()
     {
-        LevelScene(1);
+        Level(1);
         fit = New<FitnessRoomController>(null, "Fitness");
         Transform locker = Go(null, "Locker").transform, pompon = Go(null, "Pompon").transform, story = Go(null, "Story").transform;
         var girl = Girl(locker);
@@ -281,7 +243,7 @@ public class Level2MonitorRoomTests : Level12Test
 
     void BuildMonitorRoom(int seconds)
     {
-        LevelScene(2);
+        Level(2);
         Transform scene = Go(null, "Scene").transform, t = plate.transform;
         vase = Go(scene, "vase", V(-3, 2.5f));
         shards = Go(scene, "Shards").transform;

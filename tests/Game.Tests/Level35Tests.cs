@@ -12,17 +12,6 @@ using Xunit;
 /// <summary>Builders for what the Level 3 and Level 5 scenes and their prefabs hold, and the player's moves.</summary>
 public abstract class Level35Test : GameTest
 {
-    /// <summary>Serialized fields by name (private ones too), as the scene or prefab holds them.</summary>
-    protected static void Set(object o, params object[] kv)
-    {
-        for (int i = 0; i < kv.Length; i += 2)
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField((string)kv[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(o, kv[i + 1]); break; }
-            }
-    }
-
     protected static T At<T>(Transform p, string name, float x, float y) where T : Component => New<T>(p, name, new Vector3(x, y, 0));
 
     protected static BoxCollider2D Zone(Transform p, string name, float x, float y) => At<BoxCollider2D>(p, name, x, y);
@@ -61,59 +50,6 @@ public abstract class Level35Test : GameTest
         Items(p.transform, "I");
     }
 
-    /// <summary>What every level scene holds, and the prefabs a level loads: book, present, particles, finger.</summary>
-    protected static Transform Scene(int level)
-    {
-        GameData.Instance.CurrentLevelId = level;
-        Transform ui = BaseScene();
-        New<Indicators>(null, "Indicators");
-        New<PreLoadResourcesManager>(null, "PreLoad");
-        SceneLoadingPrefab();
-        Host.NewPrefab("1toolstar");
-        Host.NewPrefab("18stepfinish");
-        Host.NewPrefab("fingerTips").AddComponent<FingerTips>();
-        LevelBook b = Host.NewPrefab("book").AddComponent<LevelBook>();
-        b.gameObject.AddComponent<ViewEffect>();
-        b.skeletonAnimation = New<SkeletonAnimation>(b.transform);
-        b.story1AtlasAsset = new AtlasAsset { materials = new[] { new Material((Shader)null) } };
-        b.story2AtlasAsset = new AtlasAsset { materials = new[] { new Material((Shader)null) } };
-        New<BookCloseBtn>(b.transform, "Close").levelBook = b;
-        PresentView pv = Host.NewPrefab("PresentView").AddComponent<PresentView>();
-        pv.gameObject.AddComponent<ViewEffect>();
-        pv.animator = pv.gameObject.AddComponent<Animator>();
-        pv.mask = New<Image>(pv.transform, "Mask");
-        pv.reward = New<Image>(pv.transform, "Reward");
-        Image[] boxes = Enumerable.Range(1, 3).Select(i => New<Image>(pv.transform, "Box" + i)).ToArray();
-        foreach (Image box in boxes)
-        {
-            box.sprite = Resources.Load<Sprite>("PresentView/box");
-            box.gameObject.AddComponent<Button>().interactable = false;
-        }
-        Set(pv, "box1", boxes[0], "box2", boxes[1], "box3", boxes[2], "datas", new[] { new PresentView.Data { id = "gift", img = "gift" } });
-        return ui;
-    }
-
-    protected static T Controller<T>(Transform ui) where T : UIController
-    {
-        T c = New<T>(null, typeof(T).Name);
-        c.uiCanvas = ui;
-        PublicBtnListController h = c.publicBtnListController = New<PublicBtnListController>(ui, "Hud");
-        h.btnShop = New<Image>(h.transform, "Shop").gameObject;
-        h.btnHome = New<Image>(h.transform, "Home").gameObject;
-        h.btnCheck = New<Image>(h.transform, "Check").gameObject;
-        h.btnSkip = New<Image>(h.transform, "Skip").gameObject;
-        c.toolsPlate = At<ToolsPlate>(ui, "Tools", -4, 0);
-        return c;
-    }
-
-    /// <summary>The level starts: preload, the book opens with its voice, the player closes it.</summary>
-    protected static void CloseBook()
-    {
-        Run(2);
-        Host.MouseDown(UnityEngine.Object.FindObjectOfType<BookCloseBtn>().gameObject);
-        Run(3);
-    }
-
     /// <summary>The player drags a tool to a point and rubs there with `steps` more drag events.</summary>
     protected static void Drag(Component tool, Component to, int steps = 1)
     {
@@ -143,9 +79,9 @@ public abstract class Level35Test : GameTest
     /// <summary>Waits for a view to open (and its show tween to end).</summary>
     protected static T Shown<T>() where T : UnityEngine.Object
     {
-        RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 90);
+        RunUntil(() => Find<T>() != null, 90);
         Run(1);
-        return UnityEngine.Object.FindObjectOfType<T>();
+        return Find<T>();
     }
 
     /// <summary>The level after its book, with the tools named finished (their own tests play them).</summary>
@@ -187,7 +123,7 @@ public class Level35BedroomTests : Level35Test
 
     protected override void Build()
     {
-        Transform ui = Scene(3);
+        Transform ui = LevelScene(3);
         c = Controller<BedroomController>(ui);
         Transform g = New<Transform>(null, "Girl");
         BedroomNPC girl = g.gameObject.AddComponent<BedroomNPC>();
@@ -202,10 +138,9 @@ public class Level35BedroomTests : Level35Test
         painter = At<RenderTexturePainter>(g, "HairPaint", 1, 2);
         RenderTexturePainter back = At<RenderTexturePainter>(g, "BackPaint", 1, 2);
         painter.canvasWidth = painter.canvasHeight = back.canvasWidth = back.canvasHeight = 100;
-        Set(girl, "girl", girlAni = New<Animator>(g), "hairs", hairs, "hairPainter", painter, "backHairPaiter", back,
-            "checker", checker = At<PaintCompleteChecker>(g, "Checker", 1, 2), "preEyeLash", New<SpriteRenderer>(g, "PreLash"),
-            "blusher", blusher = New<SpriteRenderer>(g, "Blusher"), "mouth", mouth = New<SpriteRenderer>(g, "MouthImg"),
-            "eyelash", eyelash = New<SpriteRenderer>(g, "Lash"), "mesh_eyelash", New<MeshRenderer>(g));
+        Set(girl, "girl hairs hairPainter backHairPaiter checker preEyeLash blusher mouth eyelash mesh_eyelash", girlAni = New<Animator>(g), hairs,
+            painter, back, checker = At<PaintCompleteChecker>(g, "Checker", 1, 2), New<SpriteRenderer>(g, "PreLash"),
+            blusher = New<SpriteRenderer>(g, "Blusher"), mouth = New<SpriteRenderer>(g, "MouthImg"), eyelash = New<SpriteRenderer>(g, "Lash"), New<MeshRenderer>(g));
 
         ToolsPlate first = At<ToolsPlate>(ui, "First", -4, 0);
         bar = At<SecondTools>(ui, "Second", -3, 0);
@@ -217,7 +152,7 @@ public class Level35BedroomTests : Level35Test
         c.lipglossTool = Tool<CollisionEnterTool>(p, "LipGloss", 0, mouthZone);
         c.eyelashTool = Tool<CollisionEnterTool>(p, "EyeLash", -1, eyeZone);
         c.blusherTool = Tool<CollisionEnterTool>(p, "Blusher", -2, cheekZone);
-        Set(c, "firstToolsPlate", first, "secondTools", bar, "girl", girl, "scissorAni", New<Animator>(ui, "ScissorAni"));
+        Set(c, "firstToolsPlate secondTools girl scissorAni", first, bar, girl, New<Animator>(ui, "ScissorAni"));
         Bar("LipGlossTools");
         Bar("BlusherTools");
         Bar("EyeLashTools");
@@ -227,7 +162,7 @@ public class Level35BedroomTests : Level35Test
         Image[] cut = { At<Image>(v.content, "Cut0", -1, 0), At<Image>(v.content, "Cut1", -1, 1) };
         RubTool s = Tool<RubTool>(v.content, "ViewScissor", -2, cut.Select(i => i.gameObject.AddComponent<BoxCollider2D>()).ToArray());
         s.rubCount = 2;
-        Set(v, "btnClose", New<Image>(v.content, "Close").gameObject, "scissorTool", s, "scissorAni", New<Animator>(v.content), "hairs", cut);
+        Set(v, "btnClose scissorTool scissorAni hairs", New<Image>(v.content, "Close").gameObject, s, New<Animator>(v.content), cut);
 
         EyeLashView e = Host.NewPrefab("PopView/EyeLashView").AddComponent<EyeLashView>();
         e.content = New<Transform>(e.transform, "Content");
@@ -333,7 +268,7 @@ public class Level35PartyTests : Level35Test
 
     protected override void Build()
     {
-        Transform ui = Scene(5);
+        Transform ui = LevelScene(5);
         c = Controller<PartyController>(ui);
         Transform game = New<Transform>(null, "GameLayer");
         ledZone = Zone(game, "LedWall", 0, 3);
@@ -348,9 +283,9 @@ public class Level35PartyTests : Level35Test
         UIEffect story = New<UIEffect>(ui, "Story");
         story.autoShow = false;
         story.gameObject.SetActive(false);
-        Set(c, "secondTools", bar, "gameLayer", game, "led", led = New<SpriteRenderer>(game), "decoration", banner = New<SpriteRenderer>(game),
-            "logo", logo = New<SpriteRenderer>(game), "beamZone", beams, "cakeContainer", cakes = New<Transform>(game, "Cakes"),
-            "storyController", story, "haley", New<SkeletonAnimation>(null), "evelyn", evelyn = New<SkeletonAnimation>(null), "jason", New<SkeletonAnimation>(null));
+        Set(c, "secondTools gameLayer led decoration logo beamZone cakeContainer storyController haley evelyn jason", bar, game,
+            led = New<SpriteRenderer>(game), banner = New<SpriteRenderer>(game), logo = New<SpriteRenderer>(game), beams,
+            cakes = New<Transform>(game, "Cakes"), story, New<SkeletonAnimation>(null), evelyn = New<SkeletonAnimation>(null), New<SkeletonAnimation>(null));
         Transform p = c.toolsPlate.transform;
         c.ledTool = Tool<CollisionEnterTool>(p, "LED", 2, ledZone);
         c.cakeTool = Tool<CollisionEnterTool>(p, "Cake", 1, cakeZone);
@@ -364,14 +299,14 @@ public class Level35PartyTests : Level35Test
         Transform vc = v.content = New<Transform>(v.transform, "Content");
         Transform cake = New<Transform>(vc, "Cake");
         Sprite[] toppings = { Resources.Load<Sprite>("t0"), Resources.Load<Sprite>("t1") };
-        Set(v, "scrollBar", New<ScrollRect>(vc), "iconsContent", New<RectTransform>(vc, "Icons"), "cakeRoot", cake,
-            "cake", New<SpriteRenderer>(cake, "Bottom"), "card", New<SpriteRenderer>(cake, "Card"), "arrFruits", toppings, "arrCream", toppings);
+        Set(v, "scrollBar iconsContent cakeRoot cake card arrFruits arrCream", New<ScrollRect>(vc), New<RectTransform>(vc, "Icons"), cake,
+            New<SpriteRenderer>(cake, "Bottom"), New<SpriteRenderer>(cake, "Card"), toppings, toppings);
         foreach (string n in new[] { "Color", "FirstFruit", "SecondFruit", "Cream", "Card" })
         {
             RectTransform icons = New<RectTransform>(v.transform, n + "s");
             Items(icons, n);
             string f = char.ToLower(n[0]) + n.Substring(1);
-            Set(v, "btn" + n + "Tool", New<Image>(vc, n + "Btn").gameObject, f + "Icons", icons, f + "Incons", icons);
+            Set(v, $"btn{n}Tool {f}Icons {f}Incons", New<Image>(vc, n + "Btn").gameObject, icons, icons);
             if (n != "Color" && n != "Card")
                 Set(v, f + "Container", New<SpriteRenderer>(cake, n + "On").transform);
         }
@@ -396,13 +331,12 @@ public class Level35PartyTests : Level35Test
         }
         Type gt = typeof(LogoView).GetNestedType("PiecesGroup", BindingFlags.NonPublic);
         object group = Activator.CreateInstance(gt, true);
-        Set(group, "tableRoot", slots.gameObject, "toolRoot", pieces.gameObject, "pieceShadowRoot", New<Image>(lc, "Shadow"),
-            "piecePoints", Enumerable.Range(0, 4).Select(i => At<RectTransform>(pieces, "Point" + i, -3, i - 1.5f)).ToList(),
-            "pieces", pieceList, "pieceShadows", slotList);
+        Set(group, "tableRoot toolRoot pieceShadowRoot piecePoints pieces pieceShadows", slots.gameObject, pieces.gameObject, New<Image>(lc, "Shadow"),
+            Enumerable.Range(0, 4).Select(i => At<RectTransform>(pieces, "Point" + i, -3, i - 1.5f)).ToList(), pieceList, slotList);
         IList groups = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(gt));
         groups.Add(group);
-        Set(l, "btnClose", New<Image>(lc, "Close").gameObject, "chooseContainer", New<Transform>(lc, "Choose"), "toolBox", box, "lstPieceGourps", groups);
-        Set(l, "chooseBtns", Items(lc.Find("Choose"), "Logo"));
+        Transform choose = New<Transform>(lc, "Choose");
+        Set(l, "btnClose chooseContainer toolBox lstPieceGourps chooseBtns", New<Image>(lc, "Close").gameObject, choose, box, groups, Items(choose, "Logo"));
     }
 
     [Fact]

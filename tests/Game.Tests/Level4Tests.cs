@@ -63,31 +63,13 @@ public class Level4Tests : GameTest
         return r;
     }
 
-    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
-
     static Collider2D Col(Component c) => c.GetComponent<Collider2D>();
 
     static object Path(Type t, Collider2D col) => Nest(t, "CutPath", "col", col, "points", new object[] { col.transform, New<Transform>(col.transform, "to", col.transform.position + Vector3.down) });
 
     void Build()
     {
-        canvas = BaseScene();
-        GameData.Instance.CurrentLevelId = 4;
-        New<PreLoadResourcesManager>(null, "Preload");
-        New<Indicators>(null, "Indicators");
-        Host.NewPrefab("1toolstar");
-        Host.NewPrefab("18stepfinish");
-        Host.NewPrefab("fingerTips").AddComponent<FingerTips>();
-        GameObject b = Host.NewPrefab("book");
-        LevelBook book = b.AddComponent<LevelBook>();
-        b.AddComponent<ViewEffect>();
-        book.skeletonAnimation = b.AddComponent<SkeletonAnimation>();
-        book.story1AtlasAsset = book.story2AtlasAsset = new AtlasAsset { materials = new[] { new Material((Shader)null) } };
-        New<BookCloseBtn>(b.transform, "close").levelBook = book;
-        PresentView pv = Host.NewPrefab("PresentView").AddComponent<PresentView>();
-        pv.gameObject.AddComponent<ViewEffect>();
-        pv.animator = pv.gameObject.AddComponent<Animator>();
-        pv.mask = New<Image>(pv.transform, "mask");
+        canvas = LevelScene(4);
         DataNoteView note = Host.NewPrefab("PopView/DataNoteView").AddComponent<DataNoteView>();
         note.content = New<Transform>(note.transform, "content");
         foreach (string d in "Bust Waist Hips Length".Split())
@@ -97,14 +79,9 @@ public class Level4Tests : GameTest
         for (int i = 0; i < 2; i++)
             New<CollisionClickTool>(bar, "cloth" + i).tool_default_Image = New<Image>(bar.Find("cloth" + i), "img");
 
-        c = New<StudioController>(null, "Studio");
+        c = Controller<StudioController>(canvas);
         Type t = c.GetType();
-        c.uiCanvas = canvas;
-        PublicBtnListController hud = c.publicBtnListController = New<PublicBtnListController>(canvas, "hud");
-        hud.btnShop = New<Image>(hud.transform, "shop").gameObject;
-        hud.btnHome = New<Image>(hud.transform, "home").gameObject;
-        hud.btnCheck = New<Image>(hud.transform, "check").gameObject;
-        ToolsPlate first = New<ToolsPlate>(canvas, "first"), plate = c.toolsPlate = New<ToolsPlate>(canvas, "plate");
+        ToolsPlate first = New<ToolsPlate>(canvas, "first"), plate = c.toolsPlate;
         CollisionEnterTool T(ToolsPlate p, string name, int y) => (CollisionEnterTool)Set(c, name, Tool<CollisionEnterTool>(p.transform, name, -4, y));
         tapeline = T(first, "tapelineTool", 3); table = T(plate, "oneTableTool", 2); fabric = T(plate, "fabricTool", 1);
         tape = T(plate, "tapeTool", 0); scissor = T(plate, "scissorTool", -1); needle = T(plate, "needleTool", -2); pinTool = T(plate, "pinTool", -3);
@@ -181,9 +158,7 @@ public class Level4Tests : GameTest
     void Open()
     {
         Build();
-        RunUntil(() => Find<BookCloseBtn>() != null);
-        Run(1);
-        Host.MouseDown(Find<BookCloseBtn>().gameObject);
+        CloseBook();
         RunUntil(() => Find<DataNoteView>() != null);
         Run(1);
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -13,9 +12,6 @@ public abstract class PopupsTest : GameTest
     protected static void Near(float e, float a, float d = 0.01f) => Assert.InRange(a, e - d, e + d);
 
     protected static void Near(Vector3 e, Vector3 a, float d = 0.01f) => Assert.InRange((a - e).magnitude, 0, d);
-
-    protected static void Set(object o, string field, object value) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
 
     protected static GameObject Find(Component c, string path) => c.transform.Find(path).gameObject;
 

@@ -48,8 +48,6 @@ public class ShopTests : GameTest
         return c;
     }
 
-    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
-
     static void Pay(string id)
     {
         P.RaisePurchaseSuccess(id);
@@ -360,20 +358,8 @@ public class ShopTests : GameTest
     {
         Transform ui = Scene();
         SceneLoadingPrefab();
-        GameObject prefab = Host.NewPrefab("PresentView");
-        Image Img(string n) => New<Image>(prefab.transform, n);
-        Image[] boxes = { Img("box1"), Img("box2"), Img("box3") };
-        foreach (Image b in boxes)
-        {
-            b.sprite = Resources.Load<Sprite>(b.name);
-            b.gameObject.AddComponent<Button>().interactable = false;
-        }
-        PresentView pv = prefab.AddComponent<PresentView>();
-        prefab.AddComponent<ViewEffect>();
-        (pv.animator, pv.mask, pv.bg, pv.reward) = (Img("anim").gameObject.AddComponent<Animator>(), Img("mask"), Img("bg"), Img("reward"));
-        (pv.box1, pv.box2, pv.box3) = (boxes[0], boxes[1], boxes[2]);
         string[] ids = { "gift_a", "gift_b", "gift_c" };
-        pv.datas = ids.Select(id => new PresentView.Data { id = id, img = id }).ToArray();
+        PresentViewPrefab(ids);
         GameObject level = new GameObject("Level_2");
         level.SetActive(false);
         UIController controller = level.AddComponent<UIController>();

@@ -44,8 +44,6 @@ public abstract class ToolsAKit : GameTest
         Run(0.4f);
     }
 
-    protected static Vector3 At(float x, float y) => new Vector3(x, y, 0);
-
     protected static int Tips => Indicators.Instance.transform.childCount;
 }
 
@@ -54,7 +52,7 @@ public class ToolsABaseToolTests : ToolsAKit
     [Fact]
     public void C1_BaseTool_taps_drags_back_and_finishes_once()
     {
-        BaseTool t = Tool<BaseTool>(At(-2, -2));
+        BaseTool t = Tool<BaseTool>(V(-2, -2));
         Sprite used = Resources.Load<Sprite>("Tools/used");
         t.tool_used_sprite = used;
         t.dragingToolSoundPath = "Tools/drag";
@@ -72,11 +70,11 @@ public class ToolsABaseToolTests : ToolsAKit
 
         Host.BeginDrag(t.gameObject);
         Assert.Same(used, t.tool_default_Image.sprite);
-        Host.DragTo(t.gameObject, At(1, 1));
-        Assert.Equal(At(1, 1), t.transform.position);
+        Host.DragTo(t.gameObject, V(1, 1));
+        Assert.Equal(V(1, 1), t.transform.position);
         Host.EndDrag(t.gameObject);
         Run(0.5f);
-        Assert.Equal(At(-2, -2), t.transform.position);
+        Assert.Equal(V(-2, -2), t.transform.position);
         Assert.Null(t.tool_default_Image.sprite);
         Assert.Equal(new[] { "click", "start", "end", "back" }, log);
         Assert.Equal(new[] { "UI/button36", "UI/button36", "Tools/drag", "UI/hd_fx_sys_popup" }, Host.Sounds);
@@ -86,20 +84,20 @@ public class ToolsABaseToolTests : ToolsAKit
         t.finishTool();
         Assert.Equal(new[] { "done BaseTool", "finished", "finished" }, log.GetRange(4, 3));
         Assert.True(t.tool_done_img.gameObject.activeSelf);
-        Assert.Equal(At(-2, -2) + Vector3.forward, GameObject.Find("1toolstar(Clone)").transform.position);
+        Assert.Equal(V(-2, -2) + Vector3.forward, GameObject.Find("1toolstar(Clone)").transform.position);
     }
 
     [Fact]
     public void C1_BaseTool_canUse_restrict_and_edge_flip()
     {
-        BaseTool t = Tool<BaseTool>(At(0, -2));
+        BaseTool t = Tool<BaseTool>(V(0, -2));
         t.canUseSprite = Resources.Load<Sprite>("Tools/mask");
         Host.Frame();
         t.canUse = false;
         Transform overlay = t.transform.Find("canUseImg");
         Assert.NotNull(overlay);
-        Host.Drag(t.gameObject, At(1, 1));
-        Assert.Equal(At(0, -2), t.transform.position);
+        Host.Drag(t.gameObject, V(1, 1));
+        Assert.Equal(V(0, -2), t.transform.position);
         Assert.Empty(log);
 
         t.canUse = true;
@@ -107,11 +105,11 @@ public class ToolsABaseToolTests : ToolsAKit
         Assert.True(overlay == null);
         t.restrict = t.canEdgeFlip = true;
         Host.BeginDrag(t.gameObject);
-        Host.DragTo(t.gameObject, At(-5, 6));
-        Assert.Equal(At(-3.84f, 5), t.transform.position);
+        Host.DragTo(t.gameObject, V(-5, 6));
+        Assert.Equal(V(-3.84f, 5), t.transform.position);
         Assert.Equal(-1, t.tool_default_Image.transform.localScale.x);
-        Host.DragTo(t.gameObject, At(5.1f, 0));
-        Assert.Equal(At(3.84f, 0), t.transform.position);
+        Host.DragTo(t.gameObject, V(5.1f, 0));
+        Assert.Equal(V(3.84f, 0), t.transform.position);
         Assert.Equal(1, t.tool_default_Image.transform.localScale.x);
         Host.EndDrag(t.gameObject);
         Assert.Equal(new[] { "start", "end" }, log);
@@ -131,16 +129,18 @@ public class ToolsAHoverTests : ToolsAKit
     public void C2_CollisionTriggerTool_reports_hover_and_shows_indicators_while_dragging()
     {
         Target("other", 0, 2);
-        var t = Tool<CollisionTriggerTool>(At(0, -2), Target("a", 2, 0), Target("b", -2, 2));
+        var t = Tool<CollisionTriggerTool>(V(0, -2), Target("a", 2, 0), Target("b", -2, 2));
+        t.GetComponent<UGUIDrag>().triggerPos.position = V(0, -1);   // hover is read 1 above the tool's centre
         Hover(t);
         Host.BeginDrag(t.gameObject);
         Host.Frame();
         Assert.Equal(2, Tips);
         Assert.Equal("a", Indicators.Instance.transform.GetChild(0).name);
-        Host.DragTo(t.gameObject, At(2, 0), 1);
-        Host.DragTo(t.gameObject, At(0, 2), 1);
-        Host.DragTo(t.gameObject, At(0, 0), 1);
-        Host.DragTo(t.gameObject, At(-2, 2), 1);
+        Host.DragTo(t.gameObject, V(2, 0), 1);   // the tool on a, its trigger point off it: no hover
+        Host.DragTo(t.gameObject, V(2, -1), 1);
+        Host.DragTo(t.gameObject, V(0, 1), 1);
+        Host.DragTo(t.gameObject, V(0, -1), 1);
+        Host.DragTo(t.gameObject, V(-2, 1), 1);
         Host.EndDrag(t.gameObject);
         Host.Frame();
         Assert.Equal(0, Tips);
@@ -148,26 +148,10 @@ public class ToolsAHoverTests : ToolsAKit
     }
 
     [Fact]
-    public void C2_hover_is_read_at_the_trigger_point()
-    {
-        var t = Tool<CollisionTriggerTool>(At(0, -2), Target("a", 2, 0));
-        t.GetComponent<UGUIDrag>().triggerPos.position = At(0, -1);
-        t.IsShowToolTips = false;
-        Hover(t);
-        Host.BeginDrag(t.gameObject);
-        Host.Frame();
-        Assert.Equal(0, Tips);
-        Host.DragTo(t.gameObject, At(2, 0), 1);
-        Host.DragTo(t.gameObject, At(2, -1), 1);
-        Host.EndDrag(t.gameObject);
-        Assert.Equal(new[] { "start", "hover a", "end" }, log);
-    }
-
-    [Fact]
     public void C3_CollisionClickTool_tap_squashes_then_pastes_its_index()
     {
         var pasted = new List<int>();
-        var tools = new[] { Tool<CollisionClickTool>(At(-1, -3)), Tool<CollisionClickTool>(At(1, -3)) };
+        var tools = new[] { Tool<CollisionClickTool>(V(-1, -3)), Tool<CollisionClickTool>(V(1, -3)) };
         tools[1].toolIndex = 1;
         foreach (var t in tools)
         {
@@ -191,17 +175,17 @@ public class ToolsAHoverTests : ToolsAKit
     [Fact]
     public void C4_CollisionEnterTool_reports_each_zone_entered()
     {
-        var t = Tool<CollisionEnterTool>(At(0, -2), Target("z1", 2, 0), Target("z2", -2, 0));
+        var t = Tool<CollisionEnterTool>(V(0, -2), Target("z1", 2, 0), Target("z2", -2, 0));
         t.OnEnterZone += (x, col) => log.Add("enter " + col.name);
         t.OnDragStart += x => log.Add("dragStart");
         t.OnDragEnd += x => log.Add("dragEnd");
         Host.Frame();
-        DragBack(t, At(0, 2), 1);
+        DragBack(t, V(0, 2), 1);
         Host.BeginDrag(t.gameObject);
-        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.DragTo(t.gameObject, V(2, 0), 1);
         Host.Frame();
         Assert.Equal(0, Tips);
-        Host.DragTo(t.gameObject, At(-2, 0), 1);
+        Host.DragTo(t.gameObject, V(-2, 0), 1);
         Host.EndDrag(t.gameObject);
         Assert.Equal(new[] { "start", "dragStart", "end", "dragEnd", "start", "dragStart", "enter z1", "enter z2", "end", "dragEnd" }, log);
     }
@@ -210,33 +194,33 @@ public class ToolsAHoverTests : ToolsAKit
     public void C5_CollisionReplaceTool_pastes_on_a_target_and_goes_back()
     {
         BoxCollider2D a = Target("a", 2, 0), b = Target("b", -2, 0);
-        var t1 = Tool<CollisionReplaceTool>(At(-1, -3), a, b);
-        var t2 = Tool<CollisionReplaceTool>(At(1, -3), a, b);
+        var t1 = Tool<CollisionReplaceTool>(V(-1, -3), a, b);
+        var t2 = Tool<CollisionReplaceTool>(V(1, -3), a, b);
         t2.toolIndex = 1;
         foreach (var t in new[] { t1, t2 })
             t.OnPastered += (x, col) => log.Add(x.toolIndex + " on " + col.name);
         Host.Frame();
-        DragBack(t1, At(2, 0));
+        DragBack(t1, V(2, 0));
         Assert.False(a.enabled);
-        DragBack(t2, At(2, 0));
-        DragBack(t2, At(-2, 0));
-        Assert.Equal(At(1, -3), t2.transform.position);
+        DragBack(t2, V(2, 0));
+        DragBack(t2, V(-2, 0));
+        Assert.Equal(V(1, -3), t2.transform.position);
         Assert.False(b.enabled || t1.drag.canDrag || t2.GetComponent<Image>().raycastTarget);
-        Host.Drag(t1.gameObject, At(-2, 0));
-        Assert.Equal(At(-1, -3), t1.transform.position);
+        Host.Drag(t1.gameObject, V(-2, 0));
+        Assert.Equal(V(-1, -3), t1.transform.position);
         Assert.Equal(new[] { "start", "0 on a", "end", "start", "end", "start", "1 on b", "end" }, log);
     }
 
     [Fact]
     public void C6_CollisionSpriteTool_hovers_with_a_SpriteDrag()
     {
-        var t = New<BoxCollider2D>(null, "spriteTool", At(0, -2)).gameObject.AddComponent<CollisionSpriteTool>();
+        var t = New<BoxCollider2D>(null, "spriteTool", V(0, -2)).gameObject.AddComponent<CollisionSpriteTool>();
         t.gameObject.AddComponent<SpriteDrag>();
         t.colliders = new Collider2D[] { Target("a", 2, 0), Target("b", -2, 0) };
         Target("other", 0, 2);
         Hover(t);
         Host.MouseDown(t.gameObject);
-        foreach (Vector3 p in new[] { At(2, 0), At(0, 2), At(0, 0), At(-2, 0) })
+        foreach (Vector3 p in new[] { V(2, 0), V(0, 2), V(0, 0), V(-2, 0) })
         {
             Host.SetPointer(p, true);
             Host.Frame();
@@ -244,7 +228,7 @@ public class ToolsAHoverTests : ToolsAKit
         }
         Host.MouseUp(t.gameObject);
         Run(0.4f);
-        Assert.Equal(At(0, -2), t.transform.position);
+        Assert.Equal(V(0, -2), t.transform.position);
         Assert.Equal(new[] { "hover a", "out", "hover b" }, log);
     }
 }
@@ -254,8 +238,8 @@ public class ToolsACleanFixRubTests : ToolsAKit
     /// <summary>A clean tool with its plate (hidden off the left edge) and the items to clean under one container.</summary>
     T Cleaner<T>(params Vector3[] items) where T : CleanTool
     {
-        var t = Tool<T>(At(0, -3));
-        t.plate = New<SpriteRenderer>(null, "plate", At(-6, -2)).gameObject.AddComponent<Plate>();
+        var t = Tool<T>(V(0, -3));
+        t.plate = New<SpriteRenderer>(null, "plate", V(-6, -2)).gameObject.AddComponent<Plate>();
         t.plate.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("plate");
         t.plate.gameObject.AddComponent<BoxCollider2D>();
         t.plate.emptySprite = New<SpriteRenderer>(t.plate.transform, "empty").transform;
@@ -270,25 +254,25 @@ public class ToolsACleanFixRubTests : ToolsAKit
     [Fact]
     public void C7_CleanTool_puts_each_item_on_the_plate_then_finishes()
     {
-        var t = Cleaner<CleanTool>(At(2, 0), At(2, 2));
+        var t = Cleaner<CleanTool>(V(2, 0), V(2, 2));
         t.cleanCount = 2;
         Transform item = t.collidersContainer.GetChild(0);
-        DragBack(t, At(-2, 1));
+        DragBack(t, V(-2, 1));
         Assert.Equal(new[] { "start", "end" }, log);
         Host.BeginDrag(t.gameObject);
-        Host.DragTo(t.gameObject, At(2, 0.1f), 1);
+        Host.DragTo(t.gameObject, V(2, 0.1f), 1);
         Assert.False(item.gameObject.activeSelf);
         Run(1);
         Assert.Equal(-4.6f, t.plate.transform.position.x, 3);
         Assert.Equal(1, Tips);
-        Host.DragTo(t.gameObject, At(-4.6f, -2), 1);
+        Host.DragTo(t.gameObject, V(-4.6f, -2), 1);
         Host.EndDrag(t.gameObject);
         Run(1);
-        Assert.Equal(At(0, -3), t.transform.position);
+        Assert.Equal(V(0, -3), t.transform.position);
         Host.BeginDrag(t.gameObject);
-        Host.DragTo(t.gameObject, At(2, 2), 1);
+        Host.DragTo(t.gameObject, V(2, 2), 1);
         Run(1);
-        Host.DragTo(t.gameObject, At(-4.6f, -2), 1);
+        Host.DragTo(t.gameObject, V(-4.6f, -2), 1);
         Run(1);
         Host.EndDrag(t.gameObject);
         Assert.Equal(new[] { "start", "end", "start", "end", "start", "done CleanTool", "finished", "end" }, log);
@@ -298,18 +282,18 @@ public class ToolsACleanFixRubTests : ToolsAKit
     [Fact]
     public void C7_RubCleanTool_rubs_the_item_small_before_taking_it()
     {
-        var t = Cleaner<RubCleanTool>(At(2, 0));
+        var t = Cleaner<RubCleanTool>(V(2, 0));
         t.hoverCount = 3;
         Transform item = t.collidersContainer.GetChild(0);
         Host.BeginDrag(t.gameObject);
-        Host.DragTo(t.gameObject, At(2, 0), 1);
-        Host.DragTo(t.gameObject, At(2, 0.2f), 2);
+        Host.DragTo(t.gameObject, V(2, 0), 1);
+        Host.DragTo(t.gameObject, V(2, 0.2f), 2);
         Assert.Equal(0.6f, item.localScale.x, 3);
         Assert.True(item.gameObject.activeSelf);
-        Host.DragTo(t.gameObject, At(2, 0.1f), 1);
+        Host.DragTo(t.gameObject, V(2, 0.1f), 1);
         Assert.False(item.gameObject.activeSelf);
         Run(1);
-        Host.DragTo(t.gameObject, At(-4.6f, -2), 1);
+        Host.DragTo(t.gameObject, V(-4.6f, -2), 1);
         Run(1);
         Host.EndDrag(t.gameObject);
         Assert.Equal(new[] { "start", "done RubCleanTool", "finished", "end" }, log);
@@ -318,10 +302,10 @@ public class ToolsACleanFixRubTests : ToolsAKit
     /// <summary>A part (FixTool) whose fix point is 0.5 right of its centre; its slot alone in its container.</summary>
     FixTool Part(string name, float x, float slotX)
     {
-        var t = Tool<FixTool>(At(x, -3));
+        var t = Tool<FixTool>(V(x, -3));
         t.name = name;
         t.collidersContainer = Target("slot" + name, slotX, 0, New<Transform>(null, name + " slots")).transform.parent;
-        t.fixPistion = New<Transform>(t.transform, "fix", At(x + 0.5f, -3));
+        t.fixPistion = New<Transform>(t.transform, "fix", V(x + 0.5f, -3));
         t.OnToolFixed.AddListener(() => log.Add("fixed " + name));
         t.onToolClick.AddListener(() => log.Add("click " + name));
         return t;
@@ -332,12 +316,12 @@ public class ToolsACleanFixRubTests : ToolsAKit
     {
         FixTool a = Part("A", -1, 2), b = Part("B", 1, -2);
         Host.Frame();
-        DragBack(a, At(-2, 0));
-        Assert.Equal(At(-1, -3), a.transform.position);
-        DragBack(a, At(2, 0));
-        DragBack(b, At(-2, 0));
-        Assert.Equal(At(2, 0), a.fixPistion.position);
-        Assert.Equal(At(-2, 0), b.fixPistion.position);
+        DragBack(a, V(-2, 0));
+        Assert.Equal(V(-1, -3), a.transform.position);
+        DragBack(a, V(2, 0));
+        DragBack(b, V(-2, 0));
+        Assert.Equal(V(2, 0), a.fixPistion.position);
+        Assert.Equal(V(-2, 0), b.fixPistion.position);
         Assert.True(b.tool_done_img.gameObject.activeSelf);
         Assert.Equal(new[] { "start", "end", "start", "fixed A", "done A", "finished", "start", "fixed B", "done B", "finished" }, log);
     }
@@ -347,14 +331,14 @@ public class ToolsACleanFixRubTests : ToolsAKit
     {
         FixTool a = Part("A", -1, 2);
         Host.Frame();
-        DragBack(a, At(2, 0));
+        DragBack(a, V(2, 0));
         Vector3 img = a.tool_default_Image.transform.localPosition;
         Host.Click(a.gameObject);
         Run(0.5f);
         Assert.Equal(img, a.tool_default_Image.transform.localPosition);
         Assert.False(a.drag.enabled);
-        DragBack(a, At(0, 0));
-        Assert.Equal(At(2, 0), a.fixPistion.position);
+        DragBack(a, V(0, 0));
+        Assert.Equal(V(2, 0), a.fixPistion.position);
         Assert.Equal(new[] { "start", "fixed A", "done A", "finished", "click A" }, log);
         Assert.Equal("UI/button36", Host.Sounds[Host.Sounds.Count - 1]);
     }
@@ -362,23 +346,23 @@ public class ToolsACleanFixRubTests : ToolsAKit
     [Fact]
     public void C7_CleanTool_dropped_before_the_plate_gives_the_item_back()
     {
-        var t = Cleaner<CleanTool>(At(2, 0));
-        t.toPlateTriggerPos = New<Transform>(t.transform, "plateTrigger", At(0, -2));
+        var t = Cleaner<CleanTool>(V(2, 0));
+        t.toPlateTriggerPos = New<Transform>(t.transform, "plateTrigger", V(0, -2));
         Collider2D item = t.collidersContainer.GetComponentInChildren<Collider2D>();
         Host.BeginDrag(t.gameObject);
-        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.DragTo(t.gameObject, V(2, 0), 1);
         Assert.False(item.gameObject.activeSelf);
         Host.EndDrag(t.gameObject);
         Assert.True(item.gameObject.activeSelf && item.enabled);
         Assert.False(t.plate.isShowing);
         Run(1.5f);
         Host.BeginDrag(t.gameObject);
-        Host.DragTo(t.gameObject, At(2, 0), 1);
+        Host.DragTo(t.gameObject, V(2, 0), 1);
         Run(1);
-        Host.DragTo(t.gameObject, At(-4.6f, -2), 1);
+        Host.DragTo(t.gameObject, V(-4.6f, -2), 1);
         Run(1);
         Assert.DoesNotContain("finished", log);
-        Host.DragTo(t.gameObject, At(-4.6f, -3), 1);
+        Host.DragTo(t.gameObject, V(-4.6f, -3), 1);
         Run(1);
         Assert.Contains("finished", log);
     }
@@ -388,7 +372,7 @@ public class ToolsACleanFixRubTests : ToolsAKit
     {
         var sprites = new[] { Target("a", 2, 0), Target("b", -2, 0) };
         Target("c", 0, 2).gameObject.AddComponent<SpriteRenderer>();
-        var t = Tool<SpriteRubFadeTool>(At(0, -3), sprites);
+        var t = Tool<SpriteRubFadeTool>(V(0, -3), sprites);
         t.rubCount = 2;
         t.spriteCount = 2;
         t.OnRubEvent += (x, col) => log.Add("rub " + col.name);
@@ -397,18 +381,18 @@ public class ToolsACleanFixRubTests : ToolsAKit
             c.gameObject.AddComponent<SpriteRenderer>();
         Host.Frame();
         Host.BeginDrag(t.gameObject);
-        foreach (Vector3 p in new[] { At(2, 0), At(0, 2), At(-2, 0) })
+        foreach (Vector3 p in new[] { V(2, 0), V(0, 2), V(-2, 0) })
             Host.DragTo(t.gameObject, p, 1);
         Assert.Equal(0.5f, sprites[1].GetComponent<SpriteRenderer>().color.a);
-        Host.DragTo(t.gameObject, At(2, 0), 1);
-        Host.DragTo(t.gameObject, At(2, 0.3f), 3);
+        Host.DragTo(t.gameObject, V(2, 0), 1);
+        Host.DragTo(t.gameObject, V(2, 0.3f), 3);
         Assert.False(sprites[0].enabled);
-        Host.DragTo(t.gameObject, At(-2, 0), 1);
-        Host.DragTo(t.gameObject, At(-2, 0.3f), 3);
+        Host.DragTo(t.gameObject, V(-2, 0), 1);
+        Host.DragTo(t.gameObject, V(-2, 0.3f), 3);
         Assert.False(t.tool_done_img.gameObject.activeSelf);
         Host.EndDrag(t.gameObject);
         Run(0.4f);
-        Assert.Equal(At(0, -3), t.transform.position);
+        Assert.Equal(V(0, -3), t.transform.position);
         Assert.True(t.tool_done_img.gameObject.activeSelf);
         Assert.Equal(new[] { "start", "rub a", "rub b", "rub a", "rubbed a", "rub b", "rubbed b", "done SpriteRubFadeTool", "finished", "end" }, log);
     }
@@ -416,18 +400,18 @@ public class ToolsACleanFixRubTests : ToolsAKit
     [Fact]
     public void C9_RubTool_reports_success_on_each_rub_past_the_count_and_restarts_per_drag()
     {
-        var t = Tool<RubTool>(At(0, -3), Target("a", 2, 0));
+        var t = Tool<RubTool>(V(0, -3), Target("a", 2, 0));
         t.rubCount = 2;
         t.resetOnStart = true;
         t.OnRubEvent += (x, col) => log.Add("rub");
         t.OnRubSuccessEvent += (x, col) => log.Add("rubbed");
         Host.Frame();
         Host.BeginDrag(t.gameObject);
-        Host.DragTo(t.gameObject, At(2, 0), 1);
-        Host.DragTo(t.gameObject, At(2, 0.3f), 3);
+        Host.DragTo(t.gameObject, V(2, 0), 1);
+        Host.DragTo(t.gameObject, V(2, 0.3f), 3);
         Host.EndDrag(t.gameObject);
         Run(0.4f);
-        DragBack(t, At(2, 0), 1);
+        DragBack(t, V(2, 0), 1);
         Assert.Equal(new[] { "start", "rub", "rub", "rubbed", "rubbed", "end", "start", "rub", "end" }, log);
     }
 }

@@ -81,7 +81,6 @@ public abstract class ToolsB : GameTest
 
     protected int Arrows => indicators.transform.childCount;
 
-    protected static Vector3 V(float x, float y) => new Vector3(x, y, 0);
     protected static void Begin(Component c) => Host.BeginDrag(c.gameObject);
     protected static void To(Component c, Vector3 p, int steps = 5) => Host.DragTo(c.gameObject, p, steps);
     protected static void End(Component c) => Host.EndDrag(c.gameObject);
