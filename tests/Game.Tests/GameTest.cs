@@ -110,7 +110,7 @@ public abstract class GameTest
     }
 
     /// <summary>The "book" prefab a level opens with, closed by its BookCloseBtn.</summary>
-    protected static LevelBook BookPrefab()
+    protected static void BookPrefab()
     {
         LevelBook book = Host.NewPrefab("book").AddComponent<LevelBook>();
         book.gameObject.AddComponent<ViewEffect>();
@@ -118,11 +118,10 @@ public abstract class GameTest
         book.story2AtlasAsset = Atlas();
         book.skeletonAnimation = New<SkeletonAnimation>(book.transform, "Spine");
         New<BookCloseBtn>(book.transform, "Close").levelBook = book;
-        return book;
     }
 
     /// <summary>The "PresentView" prefab of a finished level: three boxes (buttons, off until its show animation ends), the gifts.</summary>
-    protected static PresentView PresentViewPrefab(params string[] gifts)
+    protected static void PresentViewPrefab(params string[] gifts)
     {
         PresentView pv = Host.NewPrefab("PresentView").AddComponent<PresentView>();
         pv.gameObject.AddComponent<ViewEffect>();
@@ -137,7 +136,6 @@ public abstract class GameTest
         }
         (pv.box1, pv.box2, pv.box3) = (boxes[0], boxes[1], boxes[2]);
         pv.datas = gifts.Select(id => new PresentView.Data { id = id, img = id }).ToArray();
-        return pv;
     }
 
     /// <summary>The in-level HUD: shop, home, check and skip buttons.</summary>
@@ -159,6 +157,17 @@ public abstract class GameTest
         T c = New<T>(null, typeof(T).Name);
         (c.uiCanvas, c.publicBtnListController, c.toolsPlate) = (ui, hud, plate);
         return c;
+    }
+
+    /// <summary>A dragged tool as a level's prefab holds it: the tool, its image, a UGUIDrag (trigger point at its centre), the zones it aims at.</summary>
+    protected static T Tool<T>(Transform parent, string name, Vector3 pos, params Collider2D[] zones) where T : BaseTool
+    {
+        T t = New<T>(parent, name, pos);
+        t.tool_default_Image = New<Image>(t.transform, "Img");
+        t.gameObject.AddComponent<UGUIDrag>().triggerPos = New<Transform>(t.transform, "Trigger");
+        if (t is CollisionTriggerTool c)
+            c.colliders = zones;
+        return t;
     }
 
     /// <summary>The level's start: its preload, the book with its voice, closed by its button.</summary>

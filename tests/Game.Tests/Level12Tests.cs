@@ -43,18 +43,6 @@ public abstract class Level12Test : GameTest
     protected static BoxCollider2D Zone(Transform parent, string name, Vector3 pos) => New<BoxCollider2D>(parent, name, pos);
     protected static Sprite[] Sprites(int n) => Enumerable.Range(0, n).Select(i => Resources.Load<Sprite>("s" + i)).ToArray();
 
-    // A UGUI tool, with a UGUIDrag when dragged, hovering over cols.
-    protected static T Tool<T>(Transform parent, string name, Vector3 pos, bool drag, params Collider2D[] cols) where T : BaseTool
-    {
-        var t = New<T>(parent, name, pos);
-        t.tool_default_Image = New<Image>(t.transform, "Image");
-        if (t is CollisionTriggerTool c)
-            c.colliders = cols;
-        if (drag)
-            t.gameObject.AddComponent<UGUIDrag>().triggerPos = New<Transform>(t.transform, "Trigger");
-        return t;
-    }
-
     protected static SpriteCollisionTriggerTool SpriteTool(Transform parent, string name, Vector3 pos, Collider2D col)
     {
         var r = New<SpriteRenderer>(parent, name, pos);
@@ -120,7 +108,12 @@ public class Level1FitnessTests : Level12Test
         Set(dance, "btns", (object)Enumerable.Range(1, 3).Select(i => New<Button>(dance.transform, "action" + i)).ToArray());
         var jumper = New<JumpCharacter>(pompon, "Jumper");
         Set(jumper, "m_skeletonAnimation", Girl(jumper.transform));
-        BaseTool Click(string name) => Tool<CollisionClickTool>(plate.transform, name, default, false);
+        BaseTool Click(string name)   // tapped, not dragged: no UGUIDrag
+        {
+            var t = New<CollisionClickTool>(plate.transform, name);
+            t.tool_default_Image = New<Image>(t.transform, "Img");
+            return t;
+        }
         Set(fit, "toolsPlate uiCanvas publicBtnListController clothTool treadmillTool bicycleTool pomponTool lockerScene girl_lockerScene " +
             "girlController_lockerScene cloth clothReflection arrCloth arrSportIcon leftSportIcon middleSportIcon rightSportIcon shadow " +
             "secondTools progressBar tapBegin go321 pomponScene pomponSceneUI girl_pomponScene storyScene storyBGM girl_storyScene",
@@ -257,8 +250,8 @@ public class Level2MonitorRoomTests : Level12Test
             d.gameObject.AddComponent<SpriteRenderer>();
         cabinet = Zone(scene, "cabinet", V(-2.5f, 0.5f));
         player = Zone(scene, "player", V(3, -0.5f));
-        var brush = Tool<RubTool>(t, "brush", V(-4.5f, 3), true, dust);
-        var broom = Tool<BroomTool>(t, "broom", V(-4.5f, 0), true, broken);
+        var brush = Tool<RubTool>(t, "brush", V(-4.5f, 3), dust);
+        var broom = Tool<BroomTool>(t, "broom", V(-4.5f, 0), broken);
         brush.collidersContainer = dusts;
         broom.collidersContainer = shards;
         broom.sweepAniFrames = Sprites(2);
@@ -291,12 +284,12 @@ public class Level2MonitorRoomTests : Level12Test
         {
             var hole = Zone(wire.content, "Hole" + i, V(i - 2.5f, 1.5f));
             Go(hole.transform, "Glow");
-            lines[i] = Tool<CollisionEnterTool>(wire.content, "Line" + i, V(i - 2.5f, -1), true, hole);
+            lines[i] = Tool<CollisionEnterTool>(wire.content, "Line" + i, V(i - 2.5f, -1), hole);
             wires[i] = New<Image>(wire.content, "Wire" + i);
             if (i == 5)
                 continue;
             var slot = New<Image>(fix.content, "Slot" + i, V(i - 2, 1.5f));
-            var piece = Tool<FixPiece>(fix.content, "Piece" + i, slot.transform.position, true, slot.gameObject.AddComponent<BoxCollider2D>());
+            var piece = Tool<FixPiece>(fix.content, "Piece" + i, slot.transform.position, slot.gameObject.AddComponent<BoxCollider2D>());
             piece.fixTarget = piece.colliders[0];
             piece.collidersContainer = slot.transform;
             fix.pieceShadows.Add(slot);
@@ -306,9 +299,9 @@ public class Level2MonitorRoomTests : Level12Test
         Set(wire, "lines_use lines_connected", lines, wires);
 
         // Tools before the controller: its Start reads the flashlight's drag.
-        var glue = Tool<CollisionEnterTool>(t, "glue", V(-4.5f, 1.5f), true, chairBroken);
-        var bulb = Tool<CollisionEnterTool>(t, "bulb", V(-4.5f, -1.5f), true, lamp);
-        var flash = Tool<CollisionEnterTool>(t, "flashlight", V(-4.5f, -3), true, cabinet);
+        var glue = Tool<CollisionEnterTool>(t, "glue", V(-4.5f, 1.5f), chairBroken);
+        var bulb = Tool<CollisionEnterTool>(t, "bulb", V(-4.5f, -1.5f), lamp);
+        var flash = Tool<CollisionEnterTool>(t, "flashlight", V(-4.5f, -3), cabinet);
         var end = Go(scene, "EndStory");
         room = New<MonitorRoomController>(null, "MonitorRoom");
         Set(room, "toolsPlate uiCanvas publicBtnListController brushTool glueTool broomTool bulbTool flashlightTool CDTool shadow sceneTrans " +

@@ -16,18 +16,6 @@ public abstract class Level35Test : GameTest
 
     protected static BoxCollider2D Zone(Transform p, string name, float x, float y) => At<BoxCollider2D>(p, name, x, y);
 
-    /// <summary>A dragged tool (UGUIDrag, image) in column p at height y, aiming at zones.</summary>
-    protected static T Tool<T>(Transform p, string name, float y, params Collider2D[] zones) where T : BaseTool
-    {
-        UGUIDrag d = At<UGUIDrag>(p, name, p.position.x, y);
-        d.triggerPos = d.transform;
-        T t = d.gameObject.AddComponent<T>();
-        t.tool_default_Image = New<Image>(t.transform, "Img");
-        if (t is CollisionTriggerTool c)
-            c.colliders = zones;
-        return t;
-    }
-
     /// <summary>Tap tools named prefix0.. under p (second bars, view icons).</summary>
     protected static List<CollisionClickTool> Items(Transform p, string prefix, int n = 2)
     {
@@ -144,14 +132,14 @@ public class Level35BedroomTests : Level35Test
 
         ToolsPlate first = At<ToolsPlate>(ui, "First", -4, 0);
         bar = At<SecondTools>(ui, "Second", -3, 0);
-        c.scissorTool = Tool<CollisionEnterTool>(first.transform, "Scissor", 0, tipZone);
+        c.scissorTool = Tool<CollisionEnterTool>(first.transform, "Scissor", V(-4, 0), tipZone);
         Transform p = c.toolsPlate.transform;
-        c.combTool = Tool<HairRubTool>(p, "Comb", 2, hairZone);
+        c.combTool = Tool<HairRubTool>(p, "Comb", V(-4, 2), hairZone);
         c.combTool.rubCount = 40;
-        c.hairColorTool = Tool<BaseTool>(p, "Dye", 1);
-        c.lipglossTool = Tool<CollisionEnterTool>(p, "LipGloss", 0, mouthZone);
-        c.eyelashTool = Tool<CollisionEnterTool>(p, "EyeLash", -1, eyeZone);
-        c.blusherTool = Tool<CollisionEnterTool>(p, "Blusher", -2, cheekZone);
+        c.hairColorTool = Tool<BaseTool>(p, "Dye", V(-4, 1));
+        c.lipglossTool = Tool<CollisionEnterTool>(p, "LipGloss", V(-4, 0), mouthZone);
+        c.eyelashTool = Tool<CollisionEnterTool>(p, "EyeLash", V(-4, -1), eyeZone);
+        c.blusherTool = Tool<CollisionEnterTool>(p, "Blusher", V(-4, -2), cheekZone);
         Set(c, "firstToolsPlate secondTools girl scissorAni", first, bar, girl, New<Animator>(ui, "ScissorAni"));
         Bar("LipGlossTools");
         Bar("BlusherTools");
@@ -160,7 +148,7 @@ public class Level35BedroomTests : Level35Test
         HairCutView v = Host.NewPrefab("PopView/HairCutView").AddComponent<HairCutView>();
         v.content = New<Transform>(v.transform, "Content");
         Image[] cut = { At<Image>(v.content, "Cut0", -1, 0), At<Image>(v.content, "Cut1", -1, 1) };
-        RubTool s = Tool<RubTool>(v.content, "ViewScissor", -2, cut.Select(i => i.gameObject.AddComponent<BoxCollider2D>()).ToArray());
+        RubTool s = Tool<RubTool>(v.content, "ViewScissor", V(0, -2), cut.Select(i => i.gameObject.AddComponent<BoxCollider2D>()).ToArray());
         s.rubCount = 2;
         Set(v, "btnClose scissorTool scissorAni hairs", New<Image>(v.content, "Close").gameObject, s, New<Animator>(v.content), cut);
 
@@ -174,7 +162,7 @@ public class Level35BedroomTests : Level35Test
             original = New<Image>(e.lashCanvas), success = New<Image>(e.lashCanvas),
             col = At<BoxCollider2D>(e.lashCanvas, "Line" + i, i - 0.5f, 1)
         }).ToList();
-        e.tool = Tool<PermEyelashesTool>(e.toolContainer, "Perm", -2, lines.Select(l => l.col).ToArray());
+        e.tool = Tool<PermEyelashesTool>(e.toolContainer, "Perm", V(0, -2), lines.Select(l => l.col).ToArray());
         e.tool.rubCount = 2;
         e.tool.LashSprites = lines;
     }
@@ -287,11 +275,11 @@ public class Level35PartyTests : Level35Test
             led = New<SpriteRenderer>(game), banner = New<SpriteRenderer>(game), logo = New<SpriteRenderer>(game), beams,
             cakes = New<Transform>(game, "Cakes"), story, New<SkeletonAnimation>(null), evelyn = New<SkeletonAnimation>(null), New<SkeletonAnimation>(null));
         Transform p = c.toolsPlate.transform;
-        c.ledTool = Tool<CollisionEnterTool>(p, "LED", 2, ledZone);
-        c.cakeTool = Tool<CollisionEnterTool>(p, "Cake", 1, cakeZone);
-        c.decorationTool = Tool<CollisionEnterTool>(p, "Banner", 0, bannerZone);
-        c.logoTool = Tool<CollisionEnterTool>(p, "Logo", -1, logoZone);
-        c.beamTool = Tool<CollisionEnterTool>(p, "Beam", -2, beamZone);
+        c.ledTool = Tool<CollisionEnterTool>(p, "LED", V(-4, 2), ledZone);
+        c.cakeTool = Tool<CollisionEnterTool>(p, "Cake", V(-4, 1), cakeZone);
+        c.decorationTool = Tool<CollisionEnterTool>(p, "Banner", V(-4, 0), bannerZone);
+        c.logoTool = Tool<CollisionEnterTool>(p, "Logo", V(-4, -1), logoZone);
+        c.beamTool = Tool<CollisionEnterTool>(p, "Beam", V(-4, -2), beamZone);
         foreach (string n in new[] { "LEDTools", "DecorationTools", "BeamTools" })
             Bar(n);
 
@@ -323,7 +311,7 @@ public class Level35PartyTests : Level35Test
         {
             BoxCollider2D slot = Zone(slots, "Slot" + i, i % 2 - 0.5f, i / 2 - 0.5f);
             slotList.Add((RectTransform)slot.transform);
-            FixPiece piece = Tool<FixPiece>(pieces, "Piece" + i, i - 1.5f);
+            FixPiece piece = Tool<FixPiece>(pieces, "Piece" + i, V(0, i - 1.5f));
             piece.fixTarget = slot;
             piece.collidersContainer = slots;
             piece.UpdateColsStartDrag = true;

@@ -44,15 +44,6 @@ public class Level4Tests : GameTest
         return o;
     }
 
-    static T Tool<T>(Transform parent, string name, float x, float y) where T : CollisionEnterTool
-    {
-        T t = New<T>(parent, name, new Vector3(x, y, 0));
-        t.tool_default_Image = New<Image>(t.transform, "img");
-        t.colliders = new Collider2D[0];
-        t.gameObject.AddComponent<UGUIDrag>().triggerPos = t.transform;
-        return t;
-    }
-
     static SpriteRenderer Spot(Transform parent, string name, float x, float y, bool on = true, float size = 0.4f)
     {
         SpriteRenderer r = New<SpriteRenderer>(parent, name, new Vector3(x, y, 0));
@@ -82,14 +73,14 @@ public class Level4Tests : GameTest
         c = Controller<StudioController>(canvas);
         Type t = c.GetType();
         ToolsPlate first = New<ToolsPlate>(canvas, "first"), plate = c.toolsPlate;
-        CollisionEnterTool T(ToolsPlate p, string name, int y) => (CollisionEnterTool)Set(c, name, Tool<CollisionEnterTool>(p.transform, name, -4, y));
+        CollisionEnterTool T(ToolsPlate p, string name, int y) => (CollisionEnterTool)Set(c, name, Tool<CollisionEnterTool>(p.transform, name, V(-4, y)));
         tapeline = T(first, "tapelineTool", 3); table = T(plate, "oneTableTool", 2); fabric = T(plate, "fabricTool", 1);
         tape = T(plate, "tapeTool", 0); scissor = T(plate, "scissorTool", -1); needle = T(plate, "needleTool", -2); pinTool = T(plate, "pinTool", -3);
         Transform pinRoot = New<Transform>(pinTool.transform, "pins");
         c.pinRoot = pinRoot.gameObject;
         for (int i = 0; i < 2; i++)
         {
-            Pin p = pins[i] = Tool<Pin>(pinRoot, "pin" + i, -4, -3);
+            Pin p = pins[i] = Tool<Pin>(pinRoot, "pin" + i, V(-4, -3));
             p.toolIndex = i;
             p.GetComponent<UGUIDrag>().enabled = false;
             p.collidersContainer = New<Transform>(null, "pinZones" + i);
