@@ -10,46 +10,17 @@ using Xunit;
 // Level 1 and 2: builders of what a level scene and the prefabs it loads hold.
 public abstract class Level12Test : GameTest
 {
-    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     protected Transform ui;
     protected PublicBtnListController hud;
     protected ToolsPlate plate;
 
-    protected void LevelScene(int level)
+    protected void Level(int level)
     {
-        GameData.Instance.CurrentLevelId = level;
-        ui = BaseScene();
-        SceneLoadingPrefab();
-        New<PreLoadResourcesManager>(null, "PreLoad");
-        New<Indicators>(ui);
-        hud = New<PublicBtnListController>(ui, "HUD");
-        foreach (var b in "btnShop btnHome btnCheck btnSkip".Split())
-            Set(hud, b, Go(hud.transform, b));
+        ui = LevelScene(level);
+        hud = Hud(ui);
         plate = New<ToolsPlate>(ui, "Tools");
-        foreach (var p in "1toolstar 8star 18stepfinish Particle/FireballExplosion".Split())
-            Host.NewPrefab(p);
-        Host.NewPrefab("fingerTips").AddComponent<FingerTips>();
-        var book = Host.NewPrefab("book");
-        var lb = book.AddComponent<LevelBook>();
-        book.AddComponent<ViewEffect>();
-        lb.skeletonAnimation = book.AddComponent<SkeletonAnimation>();
-        AtlasAsset Atlas() => new AtlasAsset { materials = new[] { new Material((Shader)null) } };
-        lb.story1AtlasAsset = Atlas();
-        lb.story2AtlasAsset = Atlas();
-        New<BookCloseBtn>(book.transform, "Close").levelBook = lb;
-        var present = Host.NewPrefab("PresentView");
-        var pv = present.AddComponent<PresentView>();
-        present.AddComponent<ViewEffect>();
-        pv.animator = present.AddComponent<Animator>();
-        pv.mask = New<Image>(present.transform, "Mask");
-    }
-
-    // The book's close button starts the level.
-    protected static void CloseBook()
-    {
-        Run(1.5f);
-        Host.MouseDown(Find<BookCloseBtn>().gameObject);
-        RunUntil(() => Find<LevelBook>() == null, 3);
+        Host.NewPrefab("8star");
+        Host.NewPrefab("Particle/FireballExplosion");
     }
 
     // Taps skip once the voice has played and the button is up.
@@ -67,31 +38,10 @@ public abstract class Level12Test : GameTest
         Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
     }
 
-    protected static void Set(object o, string fields, params object[] values)
-    {
-        string[] f = fields.Split();
-        for (int i = 0; i < f.Length; i++)
-            o.GetType().GetField(f[i], Fields).SetValue(o, values[i]);
-    }
-
-    protected static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Fields).GetValue(o);
-    protected static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-    protected static Vector3 V(float x, float y) => new Vector3(x, y);
+    protected static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
     protected static GameObject Go(Transform parent, string name, Vector3 pos = default) => New<Transform>(parent, name, pos).gameObject;
     protected static BoxCollider2D Zone(Transform parent, string name, Vector3 pos) => New<BoxCollider2D>(parent, name, pos);
     protected static Sprite[] Sprites(int n) => Enumerable.Range(0, n).Select(i => Resources.Load<Sprite>("s" + i)).ToArray();
-
-    // A UGUI tool, with a UGUIDrag when dragged, hovering over cols.
-    protected static T Tool<T>(Transform parent, string name, Vector3 pos, bool drag, params Collider2D[] cols) where T : BaseTool
-    {
-        var t = New<T>(parent, name, pos);
-        t.tool_default_Image = New<Image>(t.transform, "Image");
-        if (t is CollisionTriggerTool c)
-            c.colliders = cols;
-        if (drag)
-            t.gameObject.AddComponent<UGUIDrag>().triggerPos = New<Transform>(t.transform, "Trigger");
-        return t;
-    }
 
     protected static SpriteCollisionTriggerTool SpriteTool(Transform parent, string name, Vector3 pos, Collider2D col)
     {
@@ -144,7 +94,7 @@ public class Level1FitnessTests : Level12Test
 
     void BuildFitness()
     {
-        LevelScene(1);
+        Level(1);
         fit = New<FitnessRoomController>(null, "Fitness");
         Transform locker = Go(null, "Locker").transform, pompon = Go(null, "Pompon").transform, story = Go(null, "Story").transform;
         var girl = Girl(locker);
@@ -158,7 +108,12 @@ public class Level1FitnessTests : Level12Test
         Set(dance, "btns", (object)Enumerable.Range(1, 3).Select(i => New<Button>(dance.transform, "action" + i)).ToArray());
         var jumper = New<JumpCharacter>(pompon, "Jumper");
         Set(jumper, "m_skeletonAnimation", Girl(jumper.transform));
-        BaseTool Click(string name) => Tool<CollisionClickTool>(plate.transform, name, default, false);
+        BaseTool Click(string name)   // tapped, not dragged: no UGUIDrag
+        {
+            var t = New<CollisionClickTool>(plate.transform, name);
+            t.tool_default_Image = New<Image>(t.transform, "Img");
+            return t;
+        }
         Set(fit, "toolsPlate uiCanvas publicBtnListController clothTool treadmillTool bicycleTool pomponTool lockerScene girl_lockerScene " +
             "girlController_lockerScene cloth clothReflection arrCloth arrSportIcon leftSportIcon middleSportIcon rightSportIcon shadow " +
             "secondTools progressBar tapBegin go321 pomponScene pomponSceneUI girl_pomponScene storyScene storyBGM girl_storyScene",
@@ -281,7 +236,7 @@ public class Level2MonitorRoomTests : Level12Test
 
     void BuildMonitorRoom(int seconds)
     {
-        LevelScene(2);
+        Level(2);
         Transform scene = Go(null, "Scene").transform, t = plate.transform;
         vase = Go(scene, "vase", V(-3, 2.5f));
         shards = Go(scene, "Shards").transform;
@@ -295,8 +250,8 @@ public class Level2MonitorRoomTests : Level12Test
             d.gameObject.AddComponent<SpriteRenderer>();
         cabinet = Zone(scene, "cabinet", V(-2.5f, 0.5f));
         player = Zone(scene, "player", V(3, -0.5f));
-        var brush = Tool<RubTool>(t, "brush", V(-4.5f, 3), true, dust);
-        var broom = Tool<BroomTool>(t, "broom", V(-4.5f, 0), true, broken);
+        var brush = Tool<RubTool>(t, "brush", V(-4.5f, 3), dust);
+        var broom = Tool<BroomTool>(t, "broom", V(-4.5f, 0), broken);
         brush.collidersContainer = dusts;
         broom.collidersContainer = shards;
         broom.sweepAniFrames = Sprites(2);
@@ -329,12 +284,12 @@ public class Level2MonitorRoomTests : Level12Test
         {
             var hole = Zone(wire.content, "Hole" + i, V(i - 2.5f, 1.5f));
             Go(hole.transform, "Glow");
-            lines[i] = Tool<CollisionEnterTool>(wire.content, "Line" + i, V(i - 2.5f, -1), true, hole);
+            lines[i] = Tool<CollisionEnterTool>(wire.content, "Line" + i, V(i - 2.5f, -1), hole);
             wires[i] = New<Image>(wire.content, "Wire" + i);
             if (i == 5)
                 continue;
             var slot = New<Image>(fix.content, "Slot" + i, V(i - 2, 1.5f));
-            var piece = Tool<FixPiece>(fix.content, "Piece" + i, slot.transform.position, true, slot.gameObject.AddComponent<BoxCollider2D>());
+            var piece = Tool<FixPiece>(fix.content, "Piece" + i, slot.transform.position, slot.gameObject.AddComponent<BoxCollider2D>());
             piece.fixTarget = piece.colliders[0];
             piece.collidersContainer = slot.transform;
             fix.pieceShadows.Add(slot);
@@ -344,9 +299,9 @@ public class Level2MonitorRoomTests : Level12Test
         Set(wire, "lines_use lines_connected", lines, wires);
 
         // Tools before the controller: its Start reads the flashlight's drag.
-        var glue = Tool<CollisionEnterTool>(t, "glue", V(-4.5f, 1.5f), true, chairBroken);
-        var bulb = Tool<CollisionEnterTool>(t, "bulb", V(-4.5f, -1.5f), true, lamp);
-        var flash = Tool<CollisionEnterTool>(t, "flashlight", V(-4.5f, -3), true, cabinet);
+        var glue = Tool<CollisionEnterTool>(t, "glue", V(-4.5f, 1.5f), chairBroken);
+        var bulb = Tool<CollisionEnterTool>(t, "bulb", V(-4.5f, -1.5f), lamp);
+        var flash = Tool<CollisionEnterTool>(t, "flashlight", V(-4.5f, -3), cabinet);
         var end = Go(scene, "EndStory");
         room = New<MonitorRoomController>(null, "MonitorRoom");
         Set(room, "toolsPlate uiCanvas publicBtnListController brushTool glueTool broomTool bulbTool flashlightTool CDTool shadow sceneTrans " +
