@@ -74,7 +74,5 @@ public class InternalSDK
 
 public class AnalyticsPlugin
 {
-    public readonly Dictionary<string, string> UserProperties = new Dictionary<string, string>();
-
-    public void SetUserProperty(string name, string value) { UserProperties[name] = value; Debug.Log($"User property {name} = {value}"); }
+    public void SetUserProperty(string name, string value) => Debug.Log($"User property {name} = {value}");
 }

@@ -28,7 +28,7 @@ namespace Spine
     public class AnimationState
     {
         // Every animation's placeholder length, in seconds of game time.
-        public const float Duration = 1f;
+        const float Duration = 1f;
 
         readonly Dictionary<int, TrackEntry> tracks = new Dictionary<int, TrackEntry>();
         public readonly List<string> Played = new List<string>();   // names given to SetAnimation, in order
@@ -69,8 +69,7 @@ namespace Spine
 
     public class Skeleton
     {
-        public readonly Dictionary<string, string> Attachments = new Dictionary<string, string>();   // slot → attachment
-        public void SetAttachment(string slotName, string attachmentName) => Attachments[slotName] = attachmentName;
+        public void SetAttachment(string slotName, string attachmentName) { }
         public void SetToSetupPose() { }
     }
 }

@@ -88,7 +88,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public enum SpriteMeshType { FullRect, Tight }
+    public enum SpriteMeshType { FullRect }
 
     public class Sprite : Object
     {
@@ -109,9 +109,9 @@ namespace UnityEngine
         }
     }
 
-    public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
+    public enum TextureFormat { RGBA32 }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Bilinear }
 
     public class Texture : Object
     {
@@ -140,8 +140,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
         }
-
-        public Color[] GetPixels() => (Color[])pixels.Clone();
 
         public void SetPixels(Color[] colors) => System.Array.Copy(colors, pixels, System.Math.Min(colors.Length, pixels.Length));
 
@@ -174,30 +172,22 @@ namespace UnityEngine
         }
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
-        public Shader shader;
         public Color color = Color.white;
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
-        public Material(Material source)
+        public Texture mainTexture
         {
-            shader = source.shader; color = source.color;
-            foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
+            get => textures.TryGetValue("_MainTex", out var t) ? t : null;
+            set => SetTexture("_MainTex", value);
         }
 
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-
         public void SetTexture(string name, Texture value) => textures[name] = value;
-
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
     public class Animator : Behaviour
@@ -211,15 +201,12 @@ namespace UnityEngine
         public void SetTrigger(string name) => played.Add(name);
     }
 
+    // Every clip is a placeholder of 1 s (Resources.Load makes them).
     public class AudioClip : Object
     {
-        public float length { get; }
+        public float length => 1f;
 
-        internal AudioClip(string name, float length)
-        {
-            this.name = name;
-            this.length = length;
-        }
+        internal AudioClip() { }
     }
 
     public class AudioSource : Behaviour
@@ -243,23 +230,20 @@ namespace UnityEngine
 
         public void Stop() => playing = false;
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => Record(clip);
+        public void PlayOneShot(AudioClip clip, float volumeScale) => Record(clip);
 
         static void Record(AudioClip clip)
         {
-            if (clip == null) return;
-            Host.Sounds.Add(clip.name);
-            if (Host.Echo) System.Console.WriteLine("[sound] " + clip.name);
+            if (clip != null) Host.Sounds.Add(clip.name);
         }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
+        public bool isStopped { get; private set; } = true;
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() => isStopped = false;
+        public void Stop() => isStopped = true;
     }
 
     public class Collider2D : Behaviour
@@ -296,7 +280,7 @@ namespace UnityEngine
             return System.Math.Max(rx, ry);
         }
 
-        public override Bounds bounds => new Bounds(transform.TransformPoint(offset), new Vector3(2 * WorldRadius(), 2 * WorldRadius(), 0));
+        public override Bounds bounds => new Bounds(transform.TransformPoint(offset), Vector2.one * (2 * WorldRadius()));
 
         public override bool OverlapPoint(Vector2 point)
         {
@@ -308,8 +292,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -317,17 +299,13 @@ namespace UnityEngine
     public static class Physics2D
     {
         // Only the point query the game makes (zero direction/distance): every enabled collider on an active object
-        // in the layer mask whose world shape holds the origin, nearest the camera (smallest z) first.
+        // whose world shape holds the origin, nearest the camera (smallest z) first, when the mask holds the Default
+        // layer (0), the layer of every object here.
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
-            return OverlapPointAll(origin, layerMask).Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
-        }
-
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = -5)
-        {
             return Host.Active<Collider2D>()
-                .Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.OverlapPoint(point))
-                .OrderBy(c => c.transform.position.z).ToArray();
+                .Where(c => c.enabled && (layerMask & 1) != 0 && c.OverlapPoint(origin))
+                .OrderBy(c => c.transform.position.z).Select(c => new RaycastHit2D { collider = c }).ToArray();
         }
     }
 
@@ -354,5 +332,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum BlendMode { Zero = 0, One = 1, SrcAlpha = 5, OneMinusSrcAlpha = 10 }
+    public enum BlendMode { Zero, One }
 }

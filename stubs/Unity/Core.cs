@@ -51,11 +51,9 @@ namespace UnityEngine
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject.transform;
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
+        public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            m_gameObject.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -102,7 +100,7 @@ namespace UnityEngine
         public static void print(object message) => Debug.Log(message);
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum SendMessageOptions { DontRequireReceiver }
 
     public sealed class GameObject : Object
     {
@@ -110,9 +108,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true, assetRoot, keep, dying;
         public Transform transform { get; }
-        public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             m_name = name;
@@ -173,10 +169,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-            (includeInactive || activeInHierarchy ? Walk(includeInactive) : Enumerable.Empty<GameObject>())
-            .SelectMany(g => g.components.OfType<T>()).ToArray();
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() =>
+            (activeInHierarchy ? Walk(false) : Enumerable.Empty<GameObject>()).SelectMany(g => g.components.OfType<T>()).ToArray();
 
         public T GetComponentInParent<T>()
         {
@@ -197,14 +192,11 @@ namespace UnityEngine
                     foreach (var g in child.gameObject.Walk(includeInactive)) yield return g;
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!activeInHierarchy) return;
-            bool found = false;
             foreach (var c in components.ToArray())
-                if (c is MonoBehaviour mb && !mb.destroyed && Host.Send(mb, methodName, value)) found = true;
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+                if (c is MonoBehaviour mb && !mb.destroyed) Host.Send(mb, methodName, value);
         }
 
         public static GameObject Find(string name)
@@ -326,6 +318,5 @@ namespace UnityEngine
             get => anchoredPosition + size * 0.5f;
             set { var min = offsetMin; size = value - min; anchoredPosition = (min + value) * 0.5f; }
         }
-        public Rect rect => new Rect(-size.x / 2, -size.y / 2, size.x, size.y);
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public static readonly List<string> Sounds = new List<string>();
         public static readonly List<string> Logs = new List<string>();
-        public static bool Echo;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
@@ -50,8 +49,6 @@ namespace UnityEngine
             assets[path] = go;
             return go;
         }
-
-        public static void RegisterAsset(string path, Object asset) => assets[path] = asset;
 
         internal static List<T> Active<T>() where T : Component =>
             components.OfType<T>().Where(c => !c.destroyed && c.gameObject.live).ToList();
@@ -306,7 +303,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var g = new GameObject(src.m_name) { active = src.active, layer = src.layer };
+            var g = new GameObject(src.m_name) { active = src.active };
             RectTransform s = (RectTransform)src.transform, t = (RectTransform)g.transform;
             t.lp = s.lp; t.lr = s.lr; t.ls = s.ls; t.size = s.size;
             map[src] = g;

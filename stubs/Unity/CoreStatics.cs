@@ -21,7 +21,7 @@ namespace UnityEngine
         public static int height => 768;
     }
 
-    public enum RuntimePlatform { OSXEditor, WindowsEditor, Android, IPhonePlayer }
+    public enum RuntimePlatform { OSXEditor, WindowsEditor, Android }
 
     public static class Application
     {
@@ -30,16 +30,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Write(message, "");
-        public static void LogWarning(object message) => Write(message, "WARNING: ");
-        public static void LogError(object message) => Write(message, "ERROR: ");
-
-        static void Write(object message, string level)
-        {
-            string text = message?.ToString() ?? "Null";
-            Host.Logs.Add(text);
-            if (Host.Echo) Console.WriteLine(level + text);
-        }
+        public static void Log(object message) => Host.Logs.Add(message?.ToString() ?? "Null");
+        public static void LogError(object message) => Log(message);
     }
 
     public static class PlayerPrefs
@@ -48,10 +40,8 @@ namespace UnityEngine
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static void SetInt(string key, int value) => prefs[key] = value;
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => prefs[key] = value;
-        public static bool HasKey(string key) => prefs.ContainsKey(key);
         public static void DeleteAll() => prefs.Clear();
         public static void Save() { }
     }
@@ -71,8 +61,7 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             var found = Host.assets.Where(a => a.Key == path || a.Key.StartsWith(path.TrimEnd('/') + "/"))
-                .Select(a => a.Value is GameObject g && typeof(Component).IsAssignableFrom(typeof(T)) ? g.GetComponent<T>() : a.Value as T)
-                .Where(a => a != null).ToArray();
+                .Select(a => a.Value as T).Where(a => a != null).ToArray();
             if (found.Length > 0) return found;
             var blank = (T)Placeholder(path, typeof(T));
             return blank == null ? new T[0] : new[] { blank };
@@ -90,15 +79,15 @@ namespace UnityEngine
         // A blank stand-in for art and sound, named after its path, one per path and type.
         static Object Placeholder(string path, Type type)
         {
-            string key = type.Name + ":" + path, name = path;
+            string key = type.Name + ":" + path;
             if (Host.placeholders.TryGetValue(key, out var cached)) return cached;
             Object blank =
                 type == typeof(Sprite) ? Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100f, 0, SpriteMeshType.FullRect) :
                 type == typeof(Texture2D) || type == typeof(Texture) ? new Texture2D(4, 4) :
-                type == typeof(AudioClip) ? new AudioClip(name, 1f) :
+                type == typeof(AudioClip) ? new AudioClip() :
                 type == typeof(Material) ? new Material((Shader)null) : null;
             if (blank == null) return null;
-            blank.name = name;
+            blank.name = path;
             return Host.placeholders[key] = blank;
         }
     }
@@ -108,25 +97,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class SpaceAttribute : Attribute
-    {
-        public readonly float height;
-        public SpaceAttribute() { height = 8; }
-        public SpaceAttribute(float height) { this.height = height; }
-    }
+    public class SpaceAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public class RangeAttribute : Attribute
-    {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
+    public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; } }
@@ -139,7 +119,7 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
@@ -161,7 +141,5 @@ namespace UnityEngine.SceneManagement
             }));
             return op;
         }
-
-        public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName);
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public class UnityEvent
@@ -13,7 +12,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.RemoveAll(c => c.Equals(call));
-        public void RemoveAllListeners() => calls.Clear();
 
         public void Invoke()
         {

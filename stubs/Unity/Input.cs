@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static bool held, down, up;
+        static bool held, down;
         internal static GameObject dragObject;      // receives the drag events of the drag in progress
         internal static PointerEventData dragEvent;
 
@@ -15,26 +15,24 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static bool GetMouseButtonUp(int button) => button == 0 && up;
 
         internal static void SetPointer(Vector2 screen, bool isHeld)
         {
             mousePosition = screen;
             if (isHeld && !held) down = true;
-            if (!isHeld && held) up = true;
             held = isHeld;
         }
 
         internal static void ResetState()
         {
             mousePosition = Vector3.zero;
-            held = down = up = false;
+            held = down = false;
             dragObject = null;
             dragEvent = null;
         }
 
-        // Button-down/up last only for the frame in which they happened.
-        internal static void EndFrame() => down = up = false;
+        // Button-down lasts only for the frame in which it happened.
+        internal static void EndFrame() => down = false;
     }
 
     public static partial class Host
@@ -108,16 +106,13 @@ namespace UnityEngine
             Input.dragEvent = null;
         }
 
-        public static void MouseDown(GameObject go)
-        {
-            Input.SetPointer(WorldToScreen(go.transform.position), true);
-            go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
-        }
+        public static void MouseDown(GameObject go) => Mouse(go, true, "OnMouseDown");
+        public static void MouseUp(GameObject go) => Mouse(go, false, "OnMouseUp");
 
-        public static void MouseUp(GameObject go)
+        static void Mouse(GameObject go, bool held, string message)
         {
-            Input.SetPointer(WorldToScreen(go.transform.position), false);
-            go.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+            SetPointer(go.transform.position, held);
+            go.SendMessage(message, null, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -34,11 +34,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-
-        public override void SetNativeSize()
-        {
-            if (texture != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
-        }
     }
 
     public class Selectable : UIBehaviour
