@@ -15,23 +15,20 @@ namespace DG.Tweening
         }
 
         internal static Tweener To(UnityEngine.Object target, float duration, Func<float> get, Action<float> set, float end)
-        {
-            float start = 0;
-            return new Tweener(target, duration, () => start = get(), p => set(start + (end - start) * p));
-        }
+            => To(target, duration, () => new Vector3(get(), 0), v => set(v.x), new Vector3(end, 0));
 
-        static Vector3 With(Vector3 v, int axis, float value) { if (axis == 0) v.x = value; else if (axis == 1) v.y = value; else v.z = value; return v; }
+        static Vector3 With(Vector3 v, int axis, float value) { if (axis == 0) v.x = value; else v.y = value; return v; }
 
         public static Tweener DOMove(this Transform t, Vector3 end, float duration, bool snapping = false)
             => To(t, duration, () => t.position, v => t.position = v, end);
 
-        public static Tweener DOMoveX(this Transform t, float end, float duration, bool snapping = false)
+        public static Tweener DOMoveX(this Transform t, float end, float duration)
             => To(t, duration, () => t.position.x, x => t.position = With(t.position, 0, x), end);
 
-        public static Tweener DOLocalMove(this Transform t, Vector3 end, float duration, bool snapping = false)
+        public static Tweener DOLocalMove(this Transform t, Vector3 end, float duration)
             => To(t, duration, () => t.localPosition, v => t.localPosition = v, end);
 
-        public static Tweener DOLocalMoveX(this Transform t, float end, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveX(this Transform t, float end, float duration)
             => To(t, duration, () => t.localPosition.x, x => t.localPosition = With(t.localPosition, 0, x), end);
 
         public static Tweener DOLocalMoveY(this Transform t, float end, float duration, bool snapping = false)
@@ -55,24 +52,18 @@ namespace DG.Tweening
             return new Tweener(t, duration, () =>
             {
                 start = t.localEulerAngles;
-                if (mode == RotateMode.Fast)
-                    for (int i = 0; i < 3; i++)
-                    {
-                        float a = i == 0 ? start.x : i == 1 ? start.y : start.z, b = i == 0 ? end.x : i == 1 ? end.y : end.z;
-                        float d = ((b - a) % 360 + 540) % 360 - 180;
-                        to = With(to, i, a + d);
-                    }
+                if (mode == RotateMode.Fast) to = start + new Vector3(Turn(start.x, end.x), Turn(start.y, end.y), Turn(start.z, end.z));
             }, p => t.localRotation = Quaternion.Euler(start + (to - start) * p));
         }
 
-        // Linear paths: straight segments from the position at startup through the points, at constant speed.
-        public static Tweener DOPath(this Transform t, Vector3[] path, float duration, PathType pathType = PathType.Linear,
-            PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
-            => Path(t, duration, path, () => t.position, v => t.position = v);
+        static float Turn(float from, float to) => ((to - from) % 360 + 540) % 360 - 180;
 
-        public static Tweener DOLocalPath(this Transform t, Vector3[] path, float duration, PathType pathType = PathType.Linear,
-            PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
-            => Path(t, duration, path, () => t.localPosition, v => t.localPosition = v);
+        // Linear paths: straight segments from the position at startup through the points, at constant speed.
+        public static Tweener DOPath(this Transform t, Vector3[] path, float duration, PathType pathType, PathMode pathMode,
+            int resolution, Color? gizmoColor) => Path(t, duration, path, () => t.position, v => t.position = v);
+
+        public static Tweener DOLocalPath(this Transform t, Vector3[] path, float duration, PathType pathType, PathMode pathMode,
+            int resolution) => Path(t, duration, path, () => t.localPosition, v => t.localPosition = v);
 
         static Tweener Path(Transform t, float duration, Vector3[] path, Func<Vector3> get, Action<Vector3> set)
         {
@@ -141,10 +132,10 @@ namespace DG.Tweening
         public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false)
             => To(t, duration, () => t.anchoredPosition, v => t.anchoredPosition = v, end);
 
-        public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration, bool snapping = false)
+        public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration)
             => To(t, duration, () => t.anchoredPosition.x, x => t.anchoredPosition = new Vector2(x, t.anchoredPosition.y), end);
 
-        public static Tweener DOAnchorPosY(this RectTransform t, float end, float duration, bool snapping = false)
+        public static Tweener DOAnchorPosY(this RectTransform t, float end, float duration)
             => To(t, duration, () => t.anchoredPosition.y, y => t.anchoredPosition = new Vector2(t.anchoredPosition.x, y), end);
     }
 }

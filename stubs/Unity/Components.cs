@@ -115,10 +115,12 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
+        public int width { get; }
+        public int height { get; }
         public TextureWrapMode wrapMode;
         public FilterMode filterMode = FilterMode.Bilinear;
+
+        internal Texture(int width, int height) { this.width = width; this.height = height; }
     }
 
     // Pixels are held in a real grid, row by row from the bottom-left corner (Unity's GetPixels order).
@@ -126,11 +128,7 @@ namespace UnityEngine
     {
         Color[] pixels;
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width; this.height = height;
-            pixels = new Color[width * height];
-        }
+        public Texture2D(int width, int height) : base(width, height) { pixels = new Color[width * height]; }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
@@ -165,11 +163,7 @@ namespace UnityEngine
         // Stand-in only: the render target as a pixel grid (row by row from the bottom-left) that painters draw into.
         public Color[] pixels;
 
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.width = width; this.height = height;
-            pixels = new Color[width * height];
-        }
+        public RenderTexture(int width, int height, int depth) : base(width, height) { pixels = new Color[width * height]; }
     }
 
     public class Shader : Object { }

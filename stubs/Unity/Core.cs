@@ -39,8 +39,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null, Quaternion.identity);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Host.Clone(original, position, rotation);
 
-        public static T FindObjectOfType<T>() where T : Object =>
-            Host.components.Where(c => !c.destroyed && c.gameObject.live).OfType<T>().FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => Host.Active<Component>().OfType<T>().FirstOrDefault();
     }
 
     public class ScriptableObject : Object { }
@@ -305,18 +304,17 @@ namespace UnityEngine
     // Every GameObject's transform is a RectTransform; pivot is the centre, anchors meet at one point.
     public sealed class RectTransform : Transform
     {
-        internal Vector2 size = new Vector2(100, 100);
         public Vector2 anchoredPosition { get => lp; set { lp.x = value.x; lp.y = value.y; } }
-        public Vector2 sizeDelta { get => size; set => size = value; }
+        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 offsetMin
         {
-            get => anchoredPosition - size * 0.5f;
-            set { var max = offsetMax; size = max - value; anchoredPosition = (value + max) * 0.5f; }
+            get => anchoredPosition - sizeDelta * 0.5f;
+            set { var max = offsetMax; sizeDelta = max - value; anchoredPosition = (value + max) * 0.5f; }
         }
         public Vector2 offsetMax
         {
-            get => anchoredPosition + size * 0.5f;
-            set { var min = offsetMin; size = value - min; anchoredPosition = (min + value) * 0.5f; }
+            get => anchoredPosition + sizeDelta * 0.5f;
+            set { var min = offsetMin; sizeDelta = value - min; anchoredPosition = (min + value) * 0.5f; }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -116,23 +117,28 @@ namespace UnityEngine
         static void Broadcast(string message)
         {
             foreach (var c in components.ToArray())
-                if (c is MonoBehaviour mb && mb.started && mb.m_enabled && !mb.destroyed && Find(mb.GetType(), message, 0) != null && mb.gameObject.live)
+                if (c is MonoBehaviour mb && mb.started && mb.m_enabled && !mb.destroyed && Find(mb.GetType(), message) != null && mb.gameObject.live)
                     Call(mb, message);
         }
 
         // ---- messages ----
 
-        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        // The method of that name on the most derived type (private too), with at most `maxArgs` parameters.
-        static MethodInfo Find(Type type, string name, int maxArgs)
+        // The methods declared on a MonoBehaviour's type and its bases below MonoBehaviour (private too), most derived first.
+        static IEnumerable<MethodInfo> Methods(Type type)
         {
-            if (methods.TryGetValue((type, name, maxArgs), out var m)) return m;
-            for (var t = type; m == null && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(x => x.Name == name && x.GetParameters().Length <= maxArgs && !x.IsGenericMethodDefinition)
-                    .OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
-            return methods[(type, name, maxArgs)] = m;
+            for (var t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    yield return m;
+        }
+
+        // The method of that name without parameters, on the most derived type that has one.
+        static MethodInfo Find(Type type, string name)
+        {
+            if (!methods.TryGetValue((type, name), out var m))
+                methods[(type, name)] = m = Methods(type).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 0 && !x.IsGenericMethodDefinition);
+            return m;
         }
 
         static object Invoke(MethodInfo m, object target, object[] args)
@@ -149,21 +155,17 @@ namespace UnityEngine
 
         internal static object Call(MonoBehaviour mb, string name)
         {
-            var m = Find(mb.GetType(), name, 0);
+            var m = Find(mb.GetType(), name);
             return m == null ? null : Invoke(m, mb, null);
         }
 
-        // SendMessage / Invoke: a method with one parameter taking the value, else one with none.
-        internal static bool Send(MonoBehaviour mb, string name, object value)
+        // SendMessage: a method with one parameter taking the value, else one with none.
+        internal static void Send(MonoBehaviour mb, string name, object value)
         {
-            MethodInfo m = null;
-            for (var t = mb.GetType(); m == null && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 1 && (value == null ? !x.GetParameters()[0].ParameterType.IsValueType : x.GetParameters()[0].ParameterType.IsInstanceOfType(value)));
-            if (m == null) m = Find(mb.GetType(), name, 0);
-            if (m == null) return false;
-            Invoke(m, mb, m.GetParameters().Length == 1 ? new[] { value } : null);
-            return true;
+            var m = Methods(mb.GetType()).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 1 &&
+                (value == null ? !x.GetParameters()[0].ParameterType.IsValueType : x.GetParameters()[0].ParameterType.IsInstanceOfType(value)));
+            if (m != null) Invoke(m, mb, new[] { value });
+            else Call(mb, name);
         }
 
         // Brings every MonoBehaviour under `go` in line with its object's state: Awake, OnEnable, OnDisable, coroutines.
@@ -305,7 +307,7 @@ namespace UnityEngine
         {
             var g = new GameObject(src.m_name) { active = src.active };
             RectTransform s = (RectTransform)src.transform, t = (RectTransform)g.transform;
-            t.lp = s.lp; t.lr = s.lr; t.ls = s.ls; t.size = s.size;
+            t.lp = s.lp; t.lr = s.lr; t.ls = s.ls; t.sizeDelta = s.sizeDelta;
             map[src] = g;
             map[s] = t;
             foreach (var c in src.components)
@@ -340,8 +342,7 @@ namespace UnityEngine
         {
             copy = v;
             if (typeof(Delegate).IsAssignableFrom(type)) return false;
-            for (var t = type; t != null; t = t.BaseType)
-                if (t.FullName == "UnityEngine.Events.UnityEvent") { copy = Activator.CreateInstance(type); return true; }
+            if (typeof(UnityEvent).IsAssignableFrom(type)) { copy = Activator.CreateInstance(type); return true; }
             if (v == null) return true;
             var rt = v.GetType();
             if (v is Object o) { if (map.TryGetValue(o, out var m)) copy = m; return true; }
