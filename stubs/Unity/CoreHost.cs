@@ -54,10 +54,7 @@ namespace UnityEngine
         internal static List<T> Active<T>() where T : Component =>
             components.OfType<T>().Where(c => !c.destroyed && c.gameObject.live).ToList();
 
-        public static void Run(float seconds)
-        {
-            for (int i = (int)Math.Round(seconds * 60); i > 0; i--) Frame();
-        }
+        public static void Run(float seconds) => Frame((int)Math.Round(seconds * 60));
 
         public static bool RunUntil(Func<bool> done, float maxSeconds = 30)
         {

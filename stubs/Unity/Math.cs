@@ -154,8 +154,8 @@ namespace UnityEngine
     public struct LayerMask
     {
         public int value;
-        static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public static int NameToLayer(string name) => name == "" ? -1 : Array.IndexOf(builtIn, name);
+        // No layer is named here (the game asks only for "Everything", which is no layer either).
+        public static int NameToLayer(string name) => -1;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
