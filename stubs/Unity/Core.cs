@@ -24,6 +24,7 @@ namespace UnityEngine
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
+        internal Object ShallowCopy() => (Object)MemberwiseClone();
 
         public static void Destroy(Object obj) { if (!IsNull(obj)) Host.pendingDestroy.Add(obj); }
         public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);

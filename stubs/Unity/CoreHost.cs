@@ -285,7 +285,7 @@ namespace UnityEngine
             var src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null)
             {
-                var copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
+                var copy = original.ShallowCopy();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -329,7 +329,7 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) && t.Assembly != typeof(Host).Assembly) continue;
                     if (CopyValue(f.GetValue(from), f.FieldType, map, out var value)) f.SetValue(to, value);
                 }
