@@ -297,9 +297,14 @@ namespace UnityEngine
         // layer (0), the layer of every object here.
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
+            return OverlapPointAll(origin, layerMask).Select(c => new RaycastHit2D { collider = c }).ToArray();
+        }
+
+        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask)
+        {
             return Host.Active<Collider2D>()
-                .Where(c => c.enabled && (layerMask & 1) != 0 && c.OverlapPoint(origin))
-                .OrderBy(c => c.transform.position.z).Select(c => new RaycastHit2D { collider = c }).ToArray();
+                .Where(c => c.enabled && (layerMask & 1) != 0 && c.OverlapPoint(point))
+                .OrderBy(c => c.transform.position.z).ToArray();
         }
     }
 
