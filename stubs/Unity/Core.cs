@@ -27,8 +27,13 @@ namespace UnityEngine
         internal Object ShallowCopy() => (Object)MemberwiseClone();
 
         public static void Destroy(Object obj) { if (!IsNull(obj)) Host.pendingDestroy.Add(obj); }
-        public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Host.DestroyNow(obj);
+        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        {
+            // an asset (Resources object, registered prefab, placeholder) stays unless allowed, as in the engine
+            if (!allowDestroyingAssets && Host.IsAsset(obj)) Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+            else Host.DestroyNow(obj);
+        }
 
         public static void DontDestroyOnLoad(Object target)
         {

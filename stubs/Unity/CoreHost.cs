@@ -232,6 +232,10 @@ namespace UnityEngine
 
         // ---- Destroy ----
 
+        internal static bool IsAsset(Object obj) =>
+            placeholders.Values.Any(a => ReferenceEquals(a, obj) || ReferenceEquals((a as Sprite)?.texture, obj))
+            || (obj as GameObject ?? (obj as Component)?.gameObject)?.isAsset == true;
+
         internal static void DestroyNow(Object obj)
         {
             if (ReferenceEquals(obj, null) || obj.destroyed) return;

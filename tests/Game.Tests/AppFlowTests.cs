@@ -96,12 +96,13 @@ public class AppFlowStartTests : AppFlowTest
         loading.OnLoading += l => seen += Scene + " ";
         loading.OnLoadEnd += l => seen += "end " + Scene + " ";
         loading.OnRemoved += l => seen += "removed";
-        bool oldListener = false;
-        Messenger.AddListener("event_unlock_full", () => oldListener = true);
+        var kept = new GameObject("Kept");   // outlives the scene change, its listener does not
+        UnityEngine.Object.DontDestroyOnLoad(kept);
+        Messenger.AddListener<bool>("event_old", kept.SetActive);
         RunUntil(() => !loading);
-        Messenger.DispatchEvent("event_unlock_full");
+        Messenger.DispatchEvent("event_old", false);
         Assert.Equal("start LoadingPage end MapPage removed", seen);
-        Assert.False(oldListener || InputUtil.isOnUI || Loading.current || Find("Level/CanvasUI/___block"));
+        Assert.False(!kept.activeSelf || InputUtil.isOnUI || Loading.current || Find("Level/CanvasUI/___block"));
     }
 
     [Fact]
@@ -172,7 +173,9 @@ public class AppFlowStartTests : AppFlowTest
         ResetStatic(typeof(GameData), "m_instance");   // the game starts again
         data = GameData.Instance;
         Assert.Equal((3, false, true, false, 7, 1), (data.MaxAvailableId, data.isLevelComplete(1), data.isLevelComplete(2), data.AudioOn, data.MaxScore, data.LevelCompleteTimes));
+        Messenger.Cleanup();   // a scene change: GameData lives on and still hears the unlock
         Messenger.DispatchEvent("event_unlock_levels");
+        Assert.Equal(5, data.MaxAvailableId);
         ResetStatic(typeof(GameData), "m_instance");
         data = GameData.Instance;
         Assert.Equal(5, data.MaxAvailableId);

@@ -19,7 +19,7 @@ public abstract class GameTest
     {
         Host.Reset();
         PlayerPrefs.DeleteAll();
-        Messenger.Cleanup();
+        ((System.Collections.IDictionary)typeof(Messenger).GetField("m_listeners", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         ResetStatic(typeof(GameData), "m_instance");
         ResetStatic(typeof(PopUpManager), "m_instance");
         InputUtil.isOnUI = false;

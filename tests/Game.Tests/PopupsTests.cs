@@ -127,6 +127,9 @@ public class PopupsViewTests : PopupsTest
         Assert.Null(Object.FindObjectOfType<BlockLayer>());
         Assert.Equal(new[] { "start", "show", "close" }, log);
         Assert.Equal(new[] { "UI/pop_up_open", "UI/pop_up_close" }, Host.Sounds);
+        popUp = BasePopUp.Show<BasePopUp>("ShopTest");   // again: the art it loads is still whole
+        Run(1.5f);
+        Assert.True(popUp.loadedTexture2D["Shop/icons"] != null);
         NoExceptions();
     }
 
@@ -511,6 +514,8 @@ public class PopupsHelperTests : PopupsTest
             seen.Add(said[^1]);
             Near(1, (stick.transform.position - centre).magnitude);
         }
+        Host.DragTo(stick.gameObject, centre + new Vector3(-2, 0), 1);   // exactly left: Atan2 answers 180
+        Assert.Equal(3, said[^1]);
         Host.EndDrag(stick.gameObject);
         Assert.Equal(new[] { 4, 7, 1, 5, 3, 6, 2, 8 }, seen);   // right, right-up, up ... right-down
         Assert.Equal(0, said[^1]);

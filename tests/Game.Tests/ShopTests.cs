@@ -320,6 +320,11 @@ public class ShopTests : GameTest
         Pay(AppConfigs.Iapid_Full);
         Assert.Equal(3, removed);
         Assert.Null(SceneLockedController.Instance);
+        SceneLockedController.Show("Level_5", null, () => removed++);
+        Run(0.1f);
+        Messenger.DispatchEvent("event_unlock_levels");   // e.g. a restore answer while the lock still comes in
+        Run(1);
+        Assert.Equal(4, removed);
     }
 
     [Fact]

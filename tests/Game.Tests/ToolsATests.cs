@@ -239,6 +239,8 @@ public class ToolsACleanFixRubTests : ToolsAKit
     T Cleaner<T>(params Vector3[] items) where T : CleanTool
     {
         var t = Tool<T>(V(0, -3));
+        t.tool_default_Image.sprite = Resources.Load<Sprite>("tongs");
+        t.tool_used_sprite = Resources.Load<Sprite>("tongs used");
         t.plate = New<SpriteRenderer>(null, "plate", V(-6, -2)).gameObject.AddComponent<Plate>();
         t.plate.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("plate");
         t.plate.gameObject.AddComponent<BoxCollider2D>();
@@ -274,7 +276,10 @@ public class ToolsACleanFixRubTests : ToolsAKit
         Run(1);
         Host.DragTo(t.gameObject, V(-4.6f, -2), 1);
         Run(1);
+        Host.DragTo(t.gameObject, V(0, 0), 1);   // finished while held: the finger moves on, the tool stays home
         Host.EndDrag(t.gameObject);
+        Assert.Equal(V(0, -3), t.transform.position);
+        Assert.True(t.tool_done_img.gameObject.activeSelf && t.tool_default_Image.sprite.name == "tongs");
         Assert.Equal(new[] { "start", "end", "start", "end", "start", "done CleanTool", "finished", "end" }, log);
         Assert.Contains("Tools/place", Host.Sounds);
     }

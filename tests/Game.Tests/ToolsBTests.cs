@@ -411,6 +411,7 @@ public class ToolsBSpriteTests : ToolsB
         rinse.foamTool = foam;
         RenderTexturePainter canvas = Canvas(V(0, -2));
         canvas.isAutoInit = true;
+        canvas.brushScale = 2;   // the default pen, scaled: two strokes cover the paper
         PaintCompleteChecker checker = canvas.gameObject.AddComponent<PaintCompleteChecker>();
         var pen = Sprite<SpriteScribbleTool>(V(-3, -2));
         pen.painters = new[] { canvas };
@@ -445,8 +446,8 @@ public class ToolsBSpriteTests : ToolsB
 
         Move(pen, V(-1, -1), V(1, -1)); // beside the canvas
         Assert.Equal(0, checker.Progress);
-        Move(pen, new[] { -0.375f, -0.125f, 0.125f, 0.375f }.SelectMany((y, i) => new[] { -0.45f, 0.45f }.Select(x => V(i % 2 == 0 ? x : -x, y - 2))).ToArray());
-        Assert.True(checker.Progress >= 0.9f);
+        Move(pen, new[] { -0.25f, 0.25f }.SelectMany((y, i) => new[] { -0.45f, 0.45f }.Select(x => V(i % 2 == 0 ? x : -x, y - 2))).ToArray());
+        Assert.Equal(1, checker.Progress);
         Assert.Equal("painted", log.Last());
         Assert.Equal(1, Px(canvas, 50, 50).a);
     }

@@ -165,7 +165,7 @@ public class JoyStick : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
 		{
 			direction = STJoystickEnum.D_LEFT_UP;
 		}
-		else if((iAngle > 157.5 && iAngle < 180) || (iAngle < -157.5 && iAngle > -180)) //左方
+		else if((iAngle > 157.5 && iAngle <= 180) || (iAngle < -157.5 && iAngle >= -180)) //左方
 		{
 			direction = STJoystickEnum.D_LEFT;
 		}

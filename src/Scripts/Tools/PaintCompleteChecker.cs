@@ -28,7 +28,7 @@ public class PaintCompleteChecker : MonoBehaviour
         Vector2 p = new Vector2(local.x, local.y);
         RenderTexturePainter painter = GetComponent<RenderTexturePainter>();
         Vector2 size = AreaSize(painter);
-        float radius = painter != null && painter.penTex != null ? painter.penTex.width * painter.brushScale : DefaultPenSize;
+        float radius = painter == null ? DefaultPenSize : (painter.penTex != null ? painter.penTex.width : DefaultPenSize) * painter.brushScale;
         radius = radius / PixelsPerUnit / 2f;
 
         if (m_isDrawing)

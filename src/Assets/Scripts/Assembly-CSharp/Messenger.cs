@@ -46,9 +46,10 @@ public static class Messenger
         }
     }
 
+    //换场景时只去掉场景对象的监听，跨场景存活的（如 GameData）保留
     public static void Cleanup()
     {
-        m_listeners.Clear();
+        foreach (List<Delegate> list in m_listeners.Values) list.RemoveAll(d => d.Target is UnityEngine.Object);
     }
 
     private static void Add(string eventName, Delegate handler)

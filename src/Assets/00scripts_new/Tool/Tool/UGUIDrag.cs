@@ -29,6 +29,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     private bool m_isDragging = false;
     private bool m_isBacking = false;
     private bool m_backed = false;
+    private bool m_tweenOverDue = false;
     private Vector3 m_startPos;
     private Vector3 m_startScale;
     private Vector3 m_offset;
@@ -72,7 +73,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (!canDrag || !m_isDragging || m_isBacking)
+        if (!canDrag || !m_isDragging || m_isBacking || m_backed)
             return;
 
         dragTargetWorldPos = PointerWorldPos(eventData) + m_offset;
@@ -99,12 +100,20 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
         if (!m_backed)
             BackPosition();
+        else if (m_tweenOverDue)
+        {
+            //拖动中被直接放回：拖动结束时补发缓动结束
+            m_tweenOverDue = false;
+            if (OnTweenOverAction != null)
+                OnTweenOverAction(this);
+        }
     }
 
     public void BackPosition()
     {
         m_backed = true;
         m_isBacking = true;
+        m_tweenOverDue = false;
         dragTarget.DOKill();
 
         if (OnTweenStartAction != null)
@@ -124,6 +133,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     {
         m_backed = true;
         m_isBacking = false;
+        m_tweenOverDue = m_isDragging;
         dragTarget.DOKill();
         dragTarget.position = m_startPos;
         dragTarget.localScale = m_startScale;
