@@ -69,7 +69,7 @@ public class CharacterIcon : MonoBehaviour {
         if (nextIndex != m_currentIndex)
         {
             Vector3 w2n = m_keyPoints[nextIndex] - this.transform.position;
-            float dis = w2n.x * w2n.x + w2n.y * w2n.y;
+            float dis = Mathf.Sqrt(w2n.x * w2n.x + w2n.y * w2n.y);
             float ct = dis * 0.2f;
             transform.DOMove(m_keyPoints[nextIndex],ct).SetEase(Ease.Linear).OnComplete(()=>
             {

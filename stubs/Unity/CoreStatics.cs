@@ -76,6 +76,9 @@ namespace UnityEngine
 
         public static void UnloadUnusedAssets() { }
 
+        // The engine frees the asset and reloads it when it is used again; here it simply stays.
+        public static void UnloadAsset(Object assetToUnload) { }
+
         // A blank stand-in for art and sound, named after its path, one per path and type.
         static Object Placeholder(string path, Type type)
         {

@@ -439,6 +439,14 @@ public class AppFlowLevelTests : AppFlowTest
         Host.Click(view.btnClose);
         Run(1);
         Assert.Null(CheckListView.instance);
+        var early = Hud(level.uiCanvas);                    // filled before its Start: keeps its items
+        early.InitCheckList(new System.Collections.Generic.List<BaseTool[]> { tools });
+        Run(0.1f);
+        Host.Click(early.btnCheck);
+        Run(1.5f);
+        Assert.Equal(1, CheckListView.instance.checkItems[1].item.color.a);
+        Host.Click(CheckListView.instance.btnClose);
+        Run(1);
 
         int skips = 0;
         hud.OnSkip += () => skips++;

@@ -433,6 +433,7 @@ public class Level2MonitorRoomTests : Level12Test
         Assert.Equal("0", clock.text);
         int serves = Host.Sounds.Count(s => s == "Lv2/football");
         Press<SoccerTryAgainView>("btnConfirm");
+        Host.Click(Find<SoccerTryAgainView>().transform.Find("btnCancel").gameObject);   // while it closes: ignored
         RunUntil(() => clock.text == "2", 4);
         Press<SoccerTryAgainView>("btnCancel");
         Assert.True(Host.Sounds.Count(s => s == "Lv2/football") > serves);

@@ -231,9 +231,11 @@ public class Level35BedroomTests : Level35Test
         EyeLashView e = Shown<EyeLashView>();
         Drag(e.tool, e.tool.LashSprites[0].col, 3);
         Assert.False(e.tool.toolFinished);
+        int unfinished = 0;
+        e.EyeLashUnfinished += () => unfinished++;
         Drag(e.tool, e.tool.LashSprites[1].col, 3);
-        Run(3);
-        Assert.True(e == null);
+        Tap(e, "Close", 3);                                 // in the wait after the last line: it ends finished
+        Assert.True(e == null && unfinished == 0);
         Pick(bar, 1);
         Assert.EndsWith("eyelash_1.png", Tex(eyelash));
 

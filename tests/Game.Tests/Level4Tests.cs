@@ -187,6 +187,14 @@ public class Level4Tests : GameTest
         Assert.True(c.publicBtnListController.btnCheck.activeSelf);
         Assert.DoesNotContain(Host.Logs, l => l.StartsWith("toolDone"));   // not one of the bar's tools
         Assert.Null(GameObject.Find("npc"));   // the client steps out for the table
+        note = UnityEngine.Object.Instantiate(Resources.Load<DataNoteView>("PopView/DataNoteView"));
+        int shown = 0;
+        note.OnShowDataEnd += () => shown++;
+        Host.Frame();
+        note.ShowData(DataNoteView.Data.Bust);   // twice within its delay: counted once
+        note.ShowData(DataNoteView.Data.Bust);
+        Run(2);
+        Assert.Equal(1, shown);
     }
 
     [Fact]

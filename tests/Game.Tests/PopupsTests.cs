@@ -124,6 +124,7 @@ public class PopupsViewTests : PopupsTest
         Assert.NotNull(Object.FindObjectOfType<BlockLayer>());
         Run(2);
         Assert.True(popUp == null);
+        Assert.DoesNotContain("Destroying assets is not permitted to avoid data loss.", Host.Logs);   // Resources art is unloaded
         Assert.Null(Object.FindObjectOfType<BlockLayer>());
         Assert.Equal(new[] { "start", "show", "close" }, log);
         Assert.Equal(new[] { "UI/pop_up_open", "UI/pop_up_close" }, Host.Sounds);
@@ -159,6 +160,11 @@ public class PopupsViewTests : PopupsTest
         Assert.False(view.isShow || view.gameObject.activeSelf);
         Assert.Equal("0123", string.Concat(log));
         Assert.Equal(new[] { "UI/pop_up_open", "UI/pop_up_close" }, Host.Sounds);
+        var bare = New<PopView>(null, "Bare");               // no content: the view itself zooms
+        bare.gameObject.SetActive(false);
+        bare.show(Vector3.zero);
+        Run(0.6f);
+        Assert.True(bare.isShow && bare.transform.localScale == Vector3.one);
         NoExceptions();
     }
 }
@@ -220,6 +226,10 @@ public class PopupsBlockReplayTests : PopupsTest
         Run(0.4f);
         Assert.NotNull(Object.FindObjectOfType<BlockLayer>());
         Run(0.2f);
+        Assert.Null(Object.FindObjectOfType<BlockLayer>());
+        BlockLayer.Show();
+        BlockLayer.Remove();                                // in the frame it shows: removed all the same
+        Host.Frame();
         Assert.Null(Object.FindObjectOfType<BlockLayer>());
     }
 

@@ -308,6 +308,9 @@ public class ShopTests : GameTest
         Run(1);
         Assert.Equal(1, removed);
         Assert.True(l3 == null);
+        int unlocks = Host.Sounds.Count(s => s == "UI/KeyUnlock");
+        Messenger.DispatchEvent("event_unlock_level");   // the removed lock listens no more
+        Assert.Equal(unlocks, Host.Sounds.Count(s => s == "UI/KeyUnlock"));
         Assert.False(U.Islocked(Time_.UnLockInTime, "Level_3", ShopType.Levels));
         Assert.True(U.Islocked(Time_.UnLockInTime, "Level_4", ShopType.Levels));
 

@@ -94,8 +94,9 @@ public class ToolsABaseToolTests : ToolsAKit
         t.canUseSprite = Resources.Load<Sprite>("Tools/mask");
         Host.Frame();
         t.canUse = false;
+        t.canUse = false;   // once more: still the one overlay
         Transform overlay = t.transform.Find("canUseImg");
-        Assert.NotNull(overlay);
+        Assert.Single(t.GetComponentsInChildren<Image>(), i => i.name == "canUseImg");
         Host.Drag(t.gameObject, V(1, 1));
         Assert.Equal(V(0, -2), t.transform.position);
         Assert.Empty(log);
@@ -153,6 +154,7 @@ public class ToolsAHoverTests : ToolsAKit
         var pasted = new List<int>();
         var tools = new[] { Tool<CollisionClickTool>(V(-1, -3)), Tool<CollisionClickTool>(V(1, -3)) };
         tools[1].toolIndex = 1;
+        tools[1].tool_default_Image.transform.localScale = new Vector3(1, 2, 1);
         foreach (var t in tools)
         {
             Object.DestroyImmediate(t.GetComponent<UGUIDrag>());
@@ -165,7 +167,7 @@ public class ToolsAHoverTests : ToolsAKit
         Host.Click(tools[1].gameObject);
         Assert.Empty(pasted);
         Run(0.3f);
-        Assert.Equal(1, tools[1].tool_default_Image.transform.localScale.x, 3);
+        Assert.Equal(new Vector3(1, 2, 1), tools[1].tool_default_Image.transform.localScale);
         Host.Click(tools[0].gameObject);
         Run(0.4f);
         Assert.Equal(new[] { 1, 0 }, pasted);

@@ -197,6 +197,9 @@ public class ToolsBFoamTests : ToolsB
         Assert.Equal(1, rinsed);
         Run(0.5f);
         Assert.Equal(0, foam.foamAddContainer.childCount);
+        for (int i = 0; i < 19; i++)                    // foamed again after the rinse: complete again
+            foam.AddFoam(V(-2 + i * 0.25f, 0.05f));
+        Assert.Equal(2, added);
     }
 
     [Fact]

@@ -31,6 +31,7 @@ public class SceneLockedController : MonoBehaviour {
     {
         Messenger.RemoveListener("event_unlock_levels", Remove);
         Messenger.RemoveListener("event_unlock_full", Remove);
+        Messenger.RemoveListener("event_unlock_level", Remove);
     }
 
     public static void Show(string sceneId, System.Action OnQuit, System.Action Removed)

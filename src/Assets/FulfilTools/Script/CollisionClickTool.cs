@@ -31,10 +31,10 @@ public class CollisionClickTool : BaseTool
             });
 
             Sequence sequenceY = DOTween.Sequence();
-            sequenceY.Append(tool_default_Image.transform.DOScaleY(scale.x * 1.25f, 0.1f));
-            sequenceY.Append(tool_default_Image.transform.DOScaleY(scale.x * 0.7f, 0.1f));
-            sequenceY.Append(tool_default_Image.transform.DOScaleY(scale.x * 1.1f, 0.1f));
-            sequenceY.Append(tool_default_Image.transform.DOScaleY(scale.x * 1f, 0.05f));
+            sequenceY.Append(tool_default_Image.transform.DOScaleY(scale.y * 1.25f, 0.1f));
+            sequenceY.Append(tool_default_Image.transform.DOScaleY(scale.y * 0.7f, 0.1f));
+            sequenceY.Append(tool_default_Image.transform.DOScaleY(scale.y * 1.1f, 0.1f));
+            sequenceY.Append(tool_default_Image.transform.DOScaleY(scale.y * 1f, 0.05f));
             sequenceY.Play();
         }
         else

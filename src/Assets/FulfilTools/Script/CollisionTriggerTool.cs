@@ -141,7 +141,7 @@ public class CollisionTriggerTool : BaseTool
         ArrayList tempCols = new ArrayList();
         foreach (Collider2D col in colliders)
         {
-            if (col.gameObject != collider.gameObject)
+            if (col == null || col.gameObject != collider.gameObject)
             {
                 tempCols.Add(col);
             }

@@ -121,6 +121,7 @@ public class FoamTool : BaseTool
     public void RemoveFoam(Vector3 worldPos, float radius)
     {
         Vector2 localPos = foamAddContainer.InverseTransformPoint(worldPos);
+        int foamCountBefore = foamsDictionary.Count;
         for (int i = 0; i < foamZonePoints.Count; i++)
         {
             Vector2 foamZonePoint = foamZonePoints[i];
@@ -134,7 +135,7 @@ public class FoamTool : BaseTool
                 }
             }
         }
-        if (foamsDictionary.Count <= removeFoamCompleteNum)
+        if (foamsDictionary.Count <= removeFoamCompleteNum && foamCountBefore > removeFoamCompleteNum)
         {
             if (onRemoveComplete != null)
             {
@@ -153,6 +154,7 @@ public class FoamTool : BaseTool
     public void ClearFoamData()
     {
         foamsDictionary.Clear();
+        m_isAddComplete = false;
     }
 
     private void PlayRubSound(AudioClip soundClip,string soundPath)

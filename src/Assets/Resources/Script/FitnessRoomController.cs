@@ -239,8 +239,9 @@ public class FitnessRoomController : UIController
 
     private IEnumerator DelayStopMusic(AudioClip clip)
     {
+        string clipGuid = guid;
         yield return new WaitForSeconds(clip.length);
-        if (!string.IsNullOrEmpty(guid))
+        if (!string.IsNullOrEmpty(guid) && guid == clipGuid)
         {
             AudioManager.Instance.StopMusicByGUID(guid);
             guid = null;

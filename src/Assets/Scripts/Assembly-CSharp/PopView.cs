@@ -47,6 +47,8 @@ public class PopView : BaseLoad
             return;
         m_isShow = true;
         Vector3 worldPos = startPos;
+        if (content == null)
+            content = transform; 
 
         worldPos.z = content.position.z;
         Vector3 endPosition = content.position;
@@ -70,8 +72,6 @@ public class PopView : BaseLoad
 
     private void onShow(Vector3 startPos, Vector3 endPosition)
     {
-        if (content == null)
-            content = transform; 
         if (OnShow != null)
         {
 			OnShow();

@@ -22,6 +22,7 @@ public class Progressor : MonoBehaviour {
 
     public void reset()
     {
+        progressBar.transform.DOKill(false);
         if (progressorType == ProgressorType.Horizontal)
         {
             progressBar.transform.localScale = new Vector3(0, 1, 1);

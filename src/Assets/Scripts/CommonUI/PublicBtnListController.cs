@@ -35,7 +35,8 @@ public class PublicBtnListController : MonoBehaviour
                 clickCheckList();
             };
         }
-        dicChecklist = new Dictionary<string, CheckListView.CheckItemData>();
+        if (dicChecklist == null)
+            dicChecklist = new Dictionary<string, CheckListView.CheckItemData>();
         if (btnSkip != null)
         {
             EventTriggerListener.Get(btnSkip).OnDown += delegate (GameObject go, UnityEngine.EventSystems.PointerEventData eventData)

@@ -15,6 +15,8 @@ public class ReplayController : MonoBehaviour {
 
     public event System.Action OnClickReplay;
 
+    Sequence m_loopSeq;
+
     public void replay()
     {
         if (gameObject.activeSelf)
@@ -31,13 +33,15 @@ public class ReplayController : MonoBehaviour {
     public void showReplayBtn()
     {
         gameObject.SetActive(true);
+        transform.DOKill();
+        m_loopSeq.Kill();
 
         var pos = transform.position;
         pos.y = Native2dScreenUtil.GetScreenBottomCenter().y;
         transform.position = pos;
         transform.DOLocalMoveY(0, 0.5f).OnComplete(delegate
         {
-            var seq = DOTween.Sequence();
+            var seq = m_loopSeq = DOTween.Sequence();
             var a1 = transform.DOScale(Vector3.one * 1.1f, 0.3f);
             var a2 = transform.DOScale(Vector3.one, 0.3f);
             seq.Append(a1);

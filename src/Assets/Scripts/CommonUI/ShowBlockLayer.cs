@@ -7,7 +7,7 @@ public class BlockLayer : MonoBehaviour
 {
 	private static BlockLayer m_instance;
 
-	void Start()
+	void Awake()
 	{
 		m_instance = this;
 	}

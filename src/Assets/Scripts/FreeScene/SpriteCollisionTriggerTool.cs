@@ -15,6 +15,7 @@ public class SpriteCollisionTriggerTool : MonoBehaviour
 
     protected SpriteDrag m_drag;
     protected bool m_isSendedHover;
+    bool m_isDragging;
 
 
     private Collider2D m_hoverCollider2D;
@@ -137,6 +138,7 @@ public class SpriteCollisionTriggerTool : MonoBehaviour
 
     protected virtual void OnBeginDragAction(SpriteDrag drag)
     {
+        m_isDragging = true;
         if (dragingParticle) dragingParticle.Play();
         if (draggingTips) showIndicators();
         if (!string.IsNullOrEmpty(beginDragSoundPath))
@@ -163,6 +165,7 @@ public class SpriteCollisionTriggerTool : MonoBehaviour
 
     protected virtual void OnEndDragAction(SpriteDrag drag)
     {
+        m_isDragging = false;
         if (dragingParticle) dragingParticle.Stop();
         if (draggingTips) removeIndicators();
         if (!string.IsNullOrEmpty(hoverSoundPath))
@@ -192,7 +195,8 @@ public class SpriteCollisionTriggerTool : MonoBehaviour
     void OnDisable()
     {
         m_isSendedHover = false;
-        OnEndDragAction(null);
+        if (m_isDragging)
+            OnEndDragAction(null);
     }
 
     protected Collider2D[] filterColliders(Collider2D[] hoverObjs)

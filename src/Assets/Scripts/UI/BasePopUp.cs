@@ -16,6 +16,7 @@ public class BasePopUp : MonoBehaviour {
     public BasePageManager.Asset[] preLoadTextures;
     public Dictionary<string, Sprite> loadedSprite = new Dictionary<string, Sprite>();
     public Dictionary<string, Texture2D> loadedTexture2D = new Dictionary<string, Texture2D>();
+    List<UnityEngine.Object> m_resourcesAssets = new List<UnityEngine.Object>();
     private int m_loadIndex;
     private int m_loadTotal;
 
@@ -89,6 +90,7 @@ public class BasePopUp : MonoBehaviour {
                         if (rr.isDone)
                         {
                             loadedSprite[asset.path] = rr.asset as Sprite;
+                            m_resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -100,6 +102,7 @@ public class BasePopUp : MonoBehaviour {
                         if (rr.isDone)
                         {
                             loadedTexture2D[asset.path] = rr.asset as Texture2D;
+                            m_resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -112,7 +115,12 @@ public class BasePopUp : MonoBehaviour {
                             loadedSprite[asset.path + "/" + sprites[i].name] = sprites[i];
                         }
 
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        m_resourcesAssets.AddRange(sprites);
+                        if (sprites.Length > 0)
+                        {
+                            loadedTexture2D[asset.path] = sprites[0].texture;
+                            m_resourcesAssets.Add(sprites[0].texture);
+                        }
                     }
                     break;
             }
@@ -419,9 +427,15 @@ public class BasePopUp : MonoBehaviour {
 
     protected virtual void OnDestroy()
     {
-        foreach (var i in loadedSprite.Values)
+        //Resources 里的资源不能 DestroyImmediate，卸载即可
+        foreach (var i in m_resourcesAssets)
         {
             if (i != null)
+                Resources.UnloadAsset(i);
+        }
+        foreach (var i in loadedSprite.Values)
+        {
+            if (i != null && !m_resourcesAssets.Contains(i))
             {
                 if (i.textureRect.width == i.texture.width && i.textureRect.height == i.texture.height)
                 {
@@ -431,7 +445,7 @@ public class BasePopUp : MonoBehaviour {
         }
         foreach (var i in loadedTexture2D.Values)
         {
-            if (i != null)
+            if (i != null && !m_resourcesAssets.Contains(i))
                 DestroyImmediate(i);
         }
         loadedSprite.Clear();

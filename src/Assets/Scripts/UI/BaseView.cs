@@ -9,6 +9,7 @@ public class BaseView : MonoBehaviour
     public BasePageManager.Asset[] preLoadTextures;
     public Dictionary<string, Sprite> loadedSprite = new Dictionary<string, Sprite>();
     public Dictionary<string, Texture2D> loadedTexture2D = new Dictionary<string, Texture2D>();
+    List<UnityEngine.Object> m_resourcesAssets = new List<UnityEngine.Object>();
     private int m_loadIndex;
     private int m_loadTotal;
 
@@ -52,6 +53,7 @@ public class BaseView : MonoBehaviour
                         if (rr.isDone)
                         {
                             loadedSprite[asset.path] = rr.asset as Sprite;
+                            m_resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -63,6 +65,7 @@ public class BaseView : MonoBehaviour
                         if (rr.isDone)
                         {
                             loadedTexture2D[asset.path] = rr.asset as Texture2D;
+                            m_resourcesAssets.Add(rr.asset);
                         }
                     }
                     break;
@@ -75,7 +78,12 @@ public class BaseView : MonoBehaviour
                             loadedSprite[asset.path + "/" + sprites[i].name] = sprites[i];
                         }
 
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        m_resourcesAssets.AddRange(sprites);
+                        if (sprites.Length > 0)
+                        {
+                            loadedTexture2D[asset.path] = sprites[0].texture;
+                            m_resourcesAssets.Add(sprites[0].texture);
+                        }
                     }
                     break;
             }
@@ -166,9 +174,15 @@ public class BaseView : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
-        foreach (var i in loadedSprite.Values)
+        //Resources 里的资源不能 DestroyImmediate，卸载即可
+        foreach (var i in m_resourcesAssets)
         {
             if (i != null)
+                Resources.UnloadAsset(i);
+        }
+        foreach (var i in loadedSprite.Values)
+        {
+            if (i != null && !m_resourcesAssets.Contains(i))
             {
                 if (i.textureRect.width == i.texture.width && i.textureRect.height == i.texture.height)
                 {
@@ -178,7 +192,7 @@ public class BaseView : MonoBehaviour
         }
         foreach (var i in loadedTexture2D.Values)
         {
-            if (i != null)
+            if (i != null && !m_resourcesAssets.Contains(i))
                 DestroyImmediate(i);
         }
         loadedSprite.Clear();

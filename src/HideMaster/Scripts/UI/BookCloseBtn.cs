@@ -33,10 +33,10 @@ public class BookCloseBtn : MonoBehaviour {
         });
 
         Sequence mySequence2 = DOTween.Sequence();
-        mySequence2.Append(transform.DOScaleY(m_originalScale.x * 1.25f, 0.1f));
-        mySequence2.Append(transform.DOScaleY(m_originalScale.x * 0.7f, 0.1f));
-        mySequence2.Append(transform.DOScaleY(m_originalScale.x * 1.1f, 0.1f));
-        mySequence2.Append(transform.DOScaleY(m_originalScale.x * 1.0f, 0.05f));
+        mySequence2.Append(transform.DOScaleY(m_originalScale.y * 1.25f, 0.1f));
+        mySequence2.Append(transform.DOScaleY(m_originalScale.y * 0.7f, 0.1f));
+        mySequence2.Append(transform.DOScaleY(m_originalScale.y * 1.1f, 0.1f));
+        mySequence2.Append(transform.DOScaleY(m_originalScale.y * 1.0f, 0.05f));
         mySequence2.Play();
     } 
 }

@@ -530,11 +530,11 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
 
         float tar = m_cacheDefaultPos.y;
 
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(tar + jumpHeight, .1f, false));
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(tar, .1f, false));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(tar + jumpHeight, .1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(tar, .1f));
 
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(tar + jumpHeight / 2, .1f, false));
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(tar, .1f, false));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(tar + jumpHeight / 2, .1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(tar, .1f));
 
 
         seq.OnComplete(delegate ()
@@ -551,11 +551,11 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
 
             tar = tool_bottom_img.rectTransform.anchoredPosition.y;
 
-            seq1.Append(tool_bottom_img.rectTransform.DOLocalMoveY(tar - jumpHeight, .1f, false));
-            seq1.Append(tool_bottom_img.rectTransform.DOLocalMoveY(tar, .1f, false));
+            seq1.Append(tool_bottom_img.rectTransform.DOAnchorPosY(tar - jumpHeight, .1f));
+            seq1.Append(tool_bottom_img.rectTransform.DOAnchorPosY(tar, .1f));
 
-            seq1.Append(tool_bottom_img.rectTransform.DOLocalMoveY(tar - jumpHeight / 2, .1f, false));
-            seq1.Append(tool_bottom_img.rectTransform.DOLocalMoveY(tar, .1f, false));
+            seq1.Append(tool_bottom_img.rectTransform.DOAnchorPosY(tar - jumpHeight / 2, .1f));
+            seq1.Append(tool_bottom_img.rectTransform.DOAnchorPosY(tar, .1f));
 
             seq1.Play();
         }
@@ -810,7 +810,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
     {
         if (!canUse)
         {
-            if (canUseSprite != null)
+            if (canUseSprite != null && m_canUseImg == null)
             {
                 var img = new GameObject("canUseImg");
                 m_canUseImg = img.AddComponent<Image>();

@@ -107,7 +107,7 @@ public class FixView : PopView
     }
     public void ClosePopup()
     {
-        DOTween.KillAll();
+        foreach (FixPiece piece in pieces) piece.transform.DOKill();
         StopAllCoroutines();
         hide();
     }

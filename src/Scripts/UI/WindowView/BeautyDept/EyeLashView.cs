@@ -41,6 +41,8 @@ public class EyeLashView : PopView
 
     Transform m_eyeShowDiamonds = null;
 
+    bool m_closing;
+
     protected override void Start()
     {
         base.Start();
@@ -92,6 +94,8 @@ public class EyeLashView : PopView
     /// <returns></returns>
     IEnumerator Finish()
     {
+        if (m_closing) yield break;
+        m_closing = true;
         OnCloseEnd += () =>
         {
             if (EyeLashFinished != null)
@@ -120,6 +124,8 @@ public class EyeLashView : PopView
     /// </summary>
     void Close()
     {
+        if (m_closing) return;
+        m_closing = true;
         if (m_finger != null)
         {
             Destroy(m_finger.gameObject);

@@ -55,9 +55,9 @@ public class SoccerTryAgainView : SoundView
 
     private void OnClick(bool result)
     {
-        m_result = result;
         if (enabled)
         {
+            m_result = result;
             Close();
         }
     }

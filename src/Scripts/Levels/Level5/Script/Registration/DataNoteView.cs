@@ -23,6 +23,7 @@ public class DataNoteView : PopView
     public event Action OnSuccess;
 
 	int finishedNum;
+    List<Image> m_showingData = new List<Image>();
 
     protected override void Start()
     {
@@ -55,7 +56,8 @@ public class DataNoteView : PopView
 
         if (target != null)
         {
-            if (target.color.a == 0) {
+            if (target.color.a == 0 && !m_showingData.Contains(target)) {
+                m_showingData.Add(target);
                 StartCoroutine (DelayCallBack (target));
             }
         }
