@@ -82,7 +82,7 @@ public class AppFlowStartTests : AppFlowTest
     }
 
     [Fact]
-    public void A1_Launch_loading_goes_through_LoadingPage_to_the_next_scene_then_leaves()
+    public void Launch_loading_goes_through_LoadingPage_to_the_next_scene_then_leaves()
     {
         Scenes();
         BaseScene();
@@ -106,7 +106,7 @@ public class AppFlowStartTests : AppFlowTest
     }
 
     [Fact]
-    public void A2_Scene_change_shows_loading_stops_sounds_waits_for_the_preload_and_sends_the_screen_event()
+    public void Scene_change_shows_loading_stops_sounds_waits_for_the_preload_and_sends_the_screen_event()
     {
         Scenes();
         NextPageTool next = null;
@@ -151,7 +151,7 @@ public class AppFlowStartTests : AppFlowTest
     [InlineData("MapPage", "comb1.0_map", 2)]
     [InlineData("Level_4", "comb1.0_core_design_dress", 0)]
     [InlineData("Nowhere", null, 0)]
-    public void A2_Screen_event_by_scene_with_cross_promo_only_when_nothing_is_bought(string scene, string log, int bought)
+    public void Screen_event_by_scene_with_cross_promo_only_when_nothing_is_bought(string scene, string log, int bought)
     {
         UnlockManager.instance.isFullUnlocked = bought == 1;
         GameData.Instance.CurrentLevelId = bought == 2 ? 0 : 1;
@@ -160,7 +160,7 @@ public class AppFlowStartTests : AppFlowTest
     }
 
     [Fact]
-    public void A3_Progress_is_saved_and_read_again_when_the_game_starts()
+    public void Progress_is_saved_and_read_again_when_the_game_starts()
     {
         var data = GameData.Instance;
         data.completeLevel(2, 1);
@@ -210,7 +210,7 @@ public class AppFlowPageTests : AppFlowTest
     [InlineData("LevelBtns/Level2", "Level_2")]
     [InlineData("Hud/Home", "HomePage")]
     [InlineData("StoryBtn", "StoryPage")]
-    public void A4_Map_opens_unlocked_levels_home_and_story(string tap, string scene)
+    public void Map_opens_unlocked_levels_home_and_story(string tap, string scene)
     {
         GameData.Instance.setMaxAvailableId(2);
         var levels = Map();
@@ -240,7 +240,7 @@ public class AppFlowPageTests : AppFlowTest
     [InlineData(2, 2, 0, 3)]   // first level finished: the next one opens
     [InlineData(3, 3, 2, 4)]   // every third completion: rate us first
     [InlineData(3, 1, 0, 3)]   // an old level again: nothing more opens
-    public void A4_Back_from_a_finished_level_completes_it_and_unlocks_the_next(int max, int done, int before, int newMax)
+    public void Back_from_a_finished_level_completes_it_and_unlocks_the_next(int max, int done, int before, int newMax)
     {
         var data = GameData.Instance;
         data.setMaxAvailableId(max);
@@ -267,7 +267,7 @@ public class AppFlowPageTests : AppFlowTest
     }
 
     [Fact]
-    public void A5_Story_types_the_intro_turns_the_pages_then_goes_to_the_map()
+    public void Story_types_the_intro_turns_the_pages_then_goes_to_the_map()
     {
         Scenes();
         Transform canvas = BaseScene();
@@ -300,7 +300,7 @@ public class AppFlowPageTests : AppFlowTest
     }
 
     [Fact]
-    public void A7_Ending_types_the_messages_with_voices_then_THE_END_then_the_map()
+    public void Ending_types_the_messages_with_voices_then_THE_END_then_the_map()
     {
         Scenes();
         Transform canvas = BaseScene();
@@ -352,7 +352,7 @@ public class AppFlowLevel : UIController
 public class AppFlowLevelTests : AppFlowTest
 {
     [Fact]
-    public void A6_Level_book_opens_with_its_voice_and_closing_it_starts_the_level()
+    public void Level_book_opens_with_its_voice_and_closing_it_starts_the_level()
     {
         BookPrefab();
         var level = Level<AppFlowLevel>(out _);
@@ -377,7 +377,7 @@ public class AppFlowLevelTests : AppFlowTest
     [Theory]
     [InlineData(2, "MapPage", 2)]
     [InlineData(5, "NextApp", 0)]
-    public void A8_All_tools_done_gives_a_reward_box_then_goes_on(int levelId, string next, int toComplete)
+    public void All_tools_done_gives_a_reward_box_then_goes_on(int levelId, string next, int toComplete)
     {
         GameData.Instance.CurrentLevelId = levelId;
         Scenes();
@@ -410,7 +410,7 @@ public class AppFlowLevelTests : AppFlowTest
     }
 
     [Fact]
-    public void A9_HUD_opens_the_shop_and_the_checklist_skips_once_and_goes_home()
+    public void HUD_opens_the_shop_and_the_checklist_skips_once_and_goes_home()
     {
         Scenes();
         Host.NewPrefab("ShopPopUp");
@@ -462,7 +462,7 @@ public class AppFlowLevelTests : AppFlowTest
     }
 
     [Fact]
-    public void A10_Story_talk_plays_each_line_then_calls_back_and_skip_ends_it_once()
+    public void Story_talk_plays_each_line_then_calls_back_and_skip_ends_it_once()
     {
         var level = Level<AppFlowLevel>(out _);
         level.leftTalkText = New<Text>(level.uiCanvas, "Left");
@@ -494,7 +494,7 @@ public class AppFlowLevelTests : AppFlowTest
     }
 
     [Fact]
-    public void A11_Sound_plays_effects_music_and_background_and_nothing_while_off()
+    public void Sound_plays_effects_music_and_background_and_nothing_while_off()
     {
         var audio = AudioManager.Instance;
         var clip = Resources.Load<AudioClip>("Snd/clip");

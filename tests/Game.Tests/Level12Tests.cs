@@ -161,7 +161,7 @@ public class Level1FitnessTests : Level12Test
     }
 
     [Fact]
-    public void B1_Fitness_plays_from_book_through_locker_sports_and_dance_to_level_done()
+    public void Fitness_plays_from_book_through_locker_sports_and_dance_to_level_done()
     {
         BuildFitness();
         CloseBook();
@@ -357,7 +357,7 @@ public class Level2MonitorRoomTests : Level12Test
     }
 
     [Fact]
-    public void B2_MonitorRoom_plays_from_book_through_talk_soccer_and_repairs_to_level_done()
+    public void MonitorRoom_plays_from_book_through_talk_soccer_and_repairs_to_level_done()
     {
         BuildMonitorRoom(90);
         CloseBook();
@@ -423,7 +423,7 @@ public class Level2MonitorRoomTests : Level12Test
     }
 
     [Fact]
-    public void B2_Soccer_time_out_offers_try_again_which_restarts_or_cancels_to_the_map()
+    public void Soccer_time_out_offers_try_again_which_restarts_or_cancels_to_the_map()
     {
         BuildMonitorRoom(3);
         CloseBook();

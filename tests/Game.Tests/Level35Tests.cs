@@ -168,7 +168,7 @@ public class Level35BedroomTests : Level35Test
     }
 
     [Fact]
-    public void B3_Bedroom_haircut_view_cuts_tip_after_tip_and_opens_again_after_a_close()
+    public void Bedroom_haircut_view_cuts_tip_after_tip_and_opens_again_after_a_close()
     {
         Start();
         Assert.Contains("Lv3/lv3story", Host.Sounds);
@@ -188,7 +188,7 @@ public class Level35BedroomTests : Level35Test
     }
 
     [Fact]
-    public void B3_Bedroom_comb_changes_the_hair_every_20_rubs_then_the_dye_colours_it()
+    public void Bedroom_comb_changes_the_hair_every_20_rubs_then_the_dye_colours_it()
     {
         Start("Scissor");
         Drag(c.hairColorTool, hairZone, 20);     // the dye before the comb: not usable yet
@@ -212,7 +212,7 @@ public class Level35BedroomTests : Level35Test
     }
 
     [Fact]
-    public void B3_Bedroom_lip_gloss_blusher_and_eyelashes_make_6_of_6_and_the_level_done()
+    public void Bedroom_lip_gloss_blusher_and_eyelashes_make_6_of_6_and_the_level_done()
     {
         Start("Scissor", "Comb", "Dye");
         Drag(c.lipglossTool, mouthZone);
@@ -330,7 +330,7 @@ public class Level35PartyTests : Level35Test
     }
 
     [Fact]
-    public void B5_Party_cake_view_decorates_the_cake_and_puts_a_copy_on_the_table()
+    public void Party_cake_view_decorates_the_cake_and_puts_a_copy_on_the_table()
     {
         Start();
         Assert.Contains("Lv5/lv5story", Host.Sounds);
@@ -354,7 +354,7 @@ public class Level35PartyTests : Level35Test
     }
 
     [Fact]
-    public void B5_Party_logo_choice_and_4_piece_jigsaw_put_the_logo_up()
+    public void Party_logo_choice_and_4_piece_jigsaw_put_the_logo_up()
     {
         Start();
         Drag(c.logoTool, logoZone);
@@ -372,7 +372,7 @@ public class Level35PartyTests : Level35Test
     }
 
     [Fact]
-    public void B5_Party_led_banner_and_beams_bars_then_the_talk_lead_to_NextApp()
+    public void Party_led_banner_and_beams_bars_then_the_talk_lead_to_NextApp()
     {
         Start("Cake", "Logo");
         Drag(c.ledTool, ledZone);

@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>B4 Level 4 Studio: the scene StudioController runs in, from its book to level done.</summary>
+/// <summary>Level 4 Studio: the scene StudioController runs in, from its book to level done.</summary>
 public class Level4Tests : GameTest
 {
     StudioController c;
@@ -165,7 +165,7 @@ public class Level4Tests : GameTest
     }
 
     [Fact]
-    public void B4_measure_tapeline_from_each_point_to_its_end_fills_the_client_note()
+    public void Measure_tapeline_from_each_point_to_its_end_fills_the_client_note()
     {
         Open();
         DataNoteView note = Find<DataNoteView>();
@@ -198,7 +198,7 @@ public class Level4Tests : GameTest
     }
 
     [Fact]
-    public void B4_table_cloth_fabric_pins_and_tape_each_finish_their_tool()
+    public void Table_cloth_fabric_pins_and_tape_each_finish_their_tool()
     {
         Open();
         tapeline.finishTool();
@@ -239,7 +239,7 @@ public class Level4Tests : GameTest
     }
 
     [Fact]
-    public void B4_cut_four_paths_fold_three_seams_then_sew_finish_the_dress()
+    public void Cut_four_paths_fold_three_seams_then_sew_finish_the_dress()
     {
         Open();
         foreach (BaseTool tool in new[] { tapeline, table, fabric, tape })
@@ -271,7 +271,7 @@ public class Level4Tests : GameTest
     }
 
     [Fact]
-    public void B4_Level4_Studio_plays_from_its_book_to_the_dressed_client_and_level_done()
+    public void Level4_Studio_plays_from_its_book_to_the_dressed_client_and_level_done()
     {
         Build();
         Run(1.5f);

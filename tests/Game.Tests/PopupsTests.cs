@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static BasePageManager;
 
-// Popups, effects and small helpers (jobs E1–E10), with the builders their prefabs and scenes need.
+// Popups, effects and small helpers, with the builders their prefabs and scenes need.
 public abstract class PopupsTest : GameTest
 {
     protected static void Near(float e, float a, float d = 0.01f) => Assert.InRange(a, e - d, e + d);
@@ -45,7 +45,7 @@ public abstract class PopupsTest : GameTest
 public class PopupsConfirmAlertTests : PopupsTest
 {
     [Fact]
-    public void E1_ConfirmPopUp_yes_or_no_calls_back_after_closing()
+    public void ConfirmPopUp_yes_or_no_calls_back_after_closing()
     {
         BaseScene();
         GameObject prefab = PopUpPrefab("ConfirmPopUp", "btn_yes", "btn_close");
@@ -71,7 +71,7 @@ public class PopupsConfirmAlertTests : PopupsTest
     }
 
     [Fact]
-    public void E2_AlertPopUp_shows_text_and_closes()
+    public void AlertPopUp_shows_text_and_closes()
     {
         New<Canvas>(null, "Canvas");
         GameObject prefab = PopUpPrefab("AlertPopUp", "ButtonClose");
@@ -92,7 +92,7 @@ public class PopupsConfirmAlertTests : PopupsTest
 public class PopupsViewTests : PopupsTest
 {
     [Fact]
-    public void E3_BasePopUp_preloads_animates_in_and_Close_destroys()
+    public void BasePopUp_preloads_animates_in_and_Close_destroys()
     {
         BaseScene();
         var page = New<PreLoadResourcesManager>(null, "Page");
@@ -135,7 +135,7 @@ public class PopupsViewTests : PopupsTest
     }
 
     [Fact]
-    public void E4_PopView_zooms_in_once_preloaded_and_HidePopView_closes_it()
+    public void PopView_zooms_in_once_preloaded_and_HidePopView_closes_it()
     {
         var view = New<PopView>(null, "View");
         view.content = New<Transform>(view.transform, "Content", new Vector3(1, 1, 0));
@@ -172,7 +172,7 @@ public class PopupsViewTests : PopupsTest
 public class PopupsEffectTests : PopupsTest
 {
     [Fact]
-    public void E5_ScaleEffect_enter_loop_enter_and_loop()
+    public void ScaleEffect_enter_loop_enter_and_loop()
     {
         var fx = new List<ScaleEffect>();
         for (var type = ScaleEffect.ScaleType.None; type <= ScaleEffect.ScaleType.EnterAndLoop; type++)
@@ -191,7 +191,7 @@ public class PopupsEffectTests : PopupsTest
     }
 
     [Fact]
-    public void E5_ViewEffect_UIEffect_show_and_disappear_on_the_event()
+    public void ViewEffect_UIEffect_show_and_disappear_on_the_event()
     {
         var log = new List<string>();
         Effect[] fx = { New<ViewEffect>(null, "View"), New<UIEffect>(null, "UI"), New<ViewEffect>(null, "Kept") };
@@ -216,7 +216,7 @@ public class PopupsEffectTests : PopupsTest
 public class PopupsBlockReplayTests : PopupsTest
 {
     [Fact]
-    public void E6_BlockLayer_Show_then_Remove_after_its_delay()
+    public void BlockLayer_Show_then_Remove_after_its_delay()
     {
         Host.NewPrefab("BlockLayer").AddComponent<BlockLayer>();
         BlockLayer.Remove();                                // nothing shown yet: nothing happens
@@ -234,7 +234,7 @@ public class PopupsBlockReplayTests : PopupsTest
     }
 
     [Fact]
-    public void E6_ReplayController_hides_and_Replay_reloads_the_level()
+    public void ReplayController_hides_and_Replay_reloads_the_level()
     {
         Host.Reset("Level_2");
         BaseScene();
@@ -267,7 +267,7 @@ public class PopupsPlateProgressTests : PopupsTest
     static Sprite Art(float w) => Sprite.Create(new Texture2D((int)(w * 100), 100), new Rect(0, 0, w * 100, 100), Vector2.one * 0.5f, 100, 0, SpriteMeshType.FullRect);
 
     [Fact]
-    public void E7_Plate_slides_in_takes_sprites_and_slides_out_empty()
+    public void Plate_slides_in_takes_sprites_and_slides_out_empty()
     {
         BaseScene();
         var bg = New<SpriteRenderer>(null, "Plate", new Vector3(-6.12f, -3, 0));
@@ -302,7 +302,7 @@ public class PopupsPlateProgressTests : PopupsTest
     }
 
     [Fact]
-    public void E8_Progressor_fills_clamped_and_ProgressBar_Lv1_Lv2_finish_once()
+    public void Progressor_fills_clamped_and_ProgressBar_Lv1_Lv2_finish_once()
     {
         var progressor = New<Progressor>(null, "Progressor");
         Transform bar = progressor.progressBar = New<Transform>(progressor.transform, "Bar");
@@ -353,7 +353,7 @@ public class PopupsPlateProgressTests : PopupsTest
 public class PopupsHintTests : PopupsTest
 {
     [Fact]
-    public void E9_FingerTips_tips_path_scale_and_Indicators_arrows_in_8_directions()
+    public void FingerTips_tips_path_scale_and_Indicators_arrows_in_8_directions()
     {
         Transform ui = BaseScene();
         Host.NewPrefab("fingerTips").AddComponent<FingerTips>();
@@ -397,7 +397,7 @@ public class PopupsHintTests : PopupsTest
 public class PopupsHelperTests : PopupsTest
 {
     [Fact]
-    public void E10_FadeLayer_fades_in_then_out()
+    public void FadeLayer_fades_in_then_out()
     {
         var image = New<Image>(null, "Fade");
         image.color = new Color(0, 0, 0, 0);
@@ -416,7 +416,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_PhotoCard_flies_to_its_place_and_goes()
+    public void PhotoCard_flies_to_its_place_and_goes()
     {
         New<Canvas>(null, "Canvas");
         GameObject prefab = Host.NewPrefab("photoCard");
@@ -434,7 +434,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_MapAnimation_click_then_default()
+    public void MapAnimation_click_then_default()
     {
         var skeleton = New<SkeletonAnimation>(null, "House");
         skeleton.gameObject.AddComponent<MapAnimation>();
@@ -450,7 +450,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_MoreGameAnim_tap_bounces_and_EyeFollowMouse_follows_the_held_pointer()
+    public void MoreGameAnim_tap_bounces_and_EyeFollowMouse_follows_the_held_pointer()
     {
         BaseScene();
         var more = New<BoxCollider2D>(null, "MoreGame", new Vector3(2, 2, 0)).gameObject.AddComponent<MoreGameAnim>();
@@ -472,7 +472,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_ScrollBtn_scrolls_while_held()
+    public void ScrollBtn_scrolls_while_held()
     {
         Transform view = New<Transform>(null, "Map");
         var button = New<Image>(null, "Right").gameObject.AddComponent<ScrollBtn>();
@@ -487,7 +487,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_CharacterIcon_walks_to_an_index()
+    public void CharacterIcon_walks_to_an_index()
     {
         var icon = New<CharacterIcon>(null, "Icon");
         Vector3[] points = { Vector3.zero, Vector3.right, new Vector3(1, 1, 0), new Vector3(2, 1, 0) };
@@ -508,7 +508,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_JoyStick_8_directions_then_back()
+    public void JoyStick_8_directions_then_back()
     {
         BaseScene();
         var centre = new Vector3(2, -1, 0);
@@ -535,7 +535,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_MapCloud_Viewport_Native2dAnchorOffset_place_by_the_screen()
+    public void MapCloud_Viewport_Native2dAnchorOffset_place_by_the_screen()
     {
         BaseScene();
         Transform cloud = New<MapCloud>(null, "Cloud", new Vector3(0, 0, 5)).transform;
@@ -571,7 +571,7 @@ public class PopupsHelperTests : PopupsTest
     }
 
     [Fact]
-    public void E10_ParticleAutoDestruction_when_all_stopped()
+    public void ParticleAutoDestruction_when_all_stopped()
     {
         var stars = New<ParticleAutoDestruction>(null, "1toolstar");
         ParticleSystem[] systems = { New<ParticleSystem>(stars.transform, "Stars"), New<ParticleSystem>(stars.transform, "Glow") };

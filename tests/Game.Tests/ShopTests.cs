@@ -62,7 +62,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D1_Main_shop_unlocks_only_what_the_store_paid_for()
+    public void Main_shop_unlocks_only_what_the_store_paid_for()
     {
         Scene();
         ShopController shop = OpenShop();
@@ -92,7 +92,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D2_Restore_needs_the_network_then_unlocks_each_owned_id()
+    public void Restore_needs_the_network_then_unlocks_each_owned_id()
     {
         Scene();
         ShopController shop = OpenShop();
@@ -121,7 +121,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D3_Mini_shop_buys_its_item_opens_the_main_shop_or_gives_it_free_for_a_video()
+    public void Mini_shop_buys_its_item_opens_the_main_shop_or_gives_it_free_for_a_video()
     {
         Scene();
         int paid = 0, free = 0;
@@ -163,7 +163,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D4_Rewarded_video_closes_with_no_reward_without_an_ad_and_rewards_a_watched_one()
+    public void Rewarded_video_closes_with_no_reward_without_an_ad_and_rewards_a_watched_one()
     {
         Scene();
         var rewards = new List<string>();
@@ -207,7 +207,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D5_Locked_tool_cannot_be_dragged_and_unlocks_by_video_or_purchase()
+    public void Locked_tool_cannot_be_dragged_and_unlocks_by_video_or_purchase()
     {
         Transform ui = Scene();
         BaseTool a = Tool(ui, "cake_a", -2), b = Tool(ui, "cake_b", 0), c = Tool(ui, "cake_c", 2);
@@ -253,7 +253,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D5_A_video_unlock_lasts_a_day_a_present_gift_for_good()
+    public void A_video_unlock_lasts_a_day_a_present_gift_for_good()
     {
         Transform ui = Scene();
         BaseTool a = Tool(ui, "cake_a", 0);
@@ -272,7 +272,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D6_Scene_lock_stays_until_a_video_or_a_levels_or_full_purchase()
+    public void Scene_lock_stays_until_a_video_or_a_levels_or_full_purchase()
     {
         Scene();
         GameObject prefab = Host.NewPrefab("SceneLocked");
@@ -331,7 +331,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D7_Rate_us_cancel_on_auto_shows_the_click_variant_whose_OK_rates()
+    public void Rate_us_cancel_on_auto_shows_the_click_variant_whose_OK_rates()
     {
         Scene();
         Popup<RateUS>("list_rateUS_Auto", "btnOk", "btnCancel");
@@ -362,7 +362,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void D8_Present_opens_one_box_after_the_show_and_keeps_its_reward()
+    public void Present_opens_one_box_after_the_show_and_keeps_its_reward()
     {
         Transform ui = Scene();
         SceneLoadingPrefab();

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Builders for the UGUI tools of a level's tool bar (jobs C1–C9).</summary>
+/// <summary>Builders for the UGUI tools of a level's tool bar.</summary>
 public abstract class ToolsAKit : GameTest
 {
     protected readonly Transform ui;
@@ -50,7 +50,7 @@ public abstract class ToolsAKit : GameTest
 public class ToolsABaseToolTests : ToolsAKit
 {
     [Fact]
-    public void C1_BaseTool_taps_drags_back_and_finishes_once()
+    public void BaseTool_taps_drags_back_and_finishes_once()
     {
         BaseTool t = Tool<BaseTool>(V(-2, -2));
         Sprite used = Resources.Load<Sprite>("Tools/used");
@@ -88,7 +88,7 @@ public class ToolsABaseToolTests : ToolsAKit
     }
 
     [Fact]
-    public void C1_BaseTool_canUse_restrict_and_edge_flip()
+    public void BaseTool_canUse_restrict_and_edge_flip()
     {
         BaseTool t = Tool<BaseTool>(V(0, -2));
         t.canUseSprite = Resources.Load<Sprite>("Tools/mask");
@@ -127,7 +127,7 @@ public class ToolsAHoverTests : ToolsAKit
     }
 
     [Fact]
-    public void C2_CollisionTriggerTool_reports_hover_and_shows_indicators_while_dragging()
+    public void CollisionTriggerTool_reports_hover_and_shows_indicators_while_dragging()
     {
         Target("other", 0, 2);
         var t = Tool<CollisionTriggerTool>(V(0, -2), Target("a", 2, 0), Target("b", -2, 2));
@@ -149,7 +149,7 @@ public class ToolsAHoverTests : ToolsAKit
     }
 
     [Fact]
-    public void C3_CollisionClickTool_tap_squashes_then_pastes_its_index()
+    public void CollisionClickTool_tap_squashes_then_pastes_its_index()
     {
         var pasted = new List<int>();
         var tools = new[] { Tool<CollisionClickTool>(V(-1, -3)), Tool<CollisionClickTool>(V(1, -3)) };
@@ -175,7 +175,7 @@ public class ToolsAHoverTests : ToolsAKit
     }
 
     [Fact]
-    public void C4_CollisionEnterTool_reports_each_zone_entered()
+    public void CollisionEnterTool_reports_each_zone_entered()
     {
         var t = Tool<CollisionEnterTool>(V(0, -2), Target("z1", 2, 0), Target("z2", -2, 0));
         t.OnEnterZone += (x, col) => log.Add("enter " + col.name);
@@ -193,7 +193,7 @@ public class ToolsAHoverTests : ToolsAKit
     }
 
     [Fact]
-    public void C5_CollisionReplaceTool_pastes_on_a_target_and_goes_back()
+    public void CollisionReplaceTool_pastes_on_a_target_and_goes_back()
     {
         BoxCollider2D a = Target("a", 2, 0), b = Target("b", -2, 0);
         var t1 = Tool<CollisionReplaceTool>(V(-1, -3), a, b);
@@ -214,7 +214,7 @@ public class ToolsAHoverTests : ToolsAKit
     }
 
     [Fact]
-    public void C6_CollisionSpriteTool_hovers_with_a_SpriteDrag()
+    public void CollisionSpriteTool_hovers_with_a_SpriteDrag()
     {
         var t = New<BoxCollider2D>(null, "spriteTool", V(0, -2)).gameObject.AddComponent<CollisionSpriteTool>();
         t.gameObject.AddComponent<SpriteDrag>();
@@ -256,7 +256,7 @@ public class ToolsACleanFixRubTests : ToolsAKit
     }
 
     [Fact]
-    public void C7_CleanTool_puts_each_item_on_the_plate_then_finishes()
+    public void CleanTool_puts_each_item_on_the_plate_then_finishes()
     {
         var t = Cleaner<CleanTool>(V(2, 0), V(2, 2));
         t.cleanCount = 2;
@@ -287,7 +287,7 @@ public class ToolsACleanFixRubTests : ToolsAKit
     }
 
     [Fact]
-    public void C7_RubCleanTool_rubs_the_item_small_before_taking_it()
+    public void RubCleanTool_rubs_the_item_small_before_taking_it()
     {
         var t = Cleaner<RubCleanTool>(V(2, 0));
         t.hoverCount = 3;
@@ -319,7 +319,7 @@ public class ToolsACleanFixRubTests : ToolsAKit
     }
 
     [Fact]
-    public void C8_FixTool_snaps_each_part_on_its_own_slot()
+    public void FixTool_snaps_each_part_on_its_own_slot()
     {
         FixTool a = Part("A", -1, 2), b = Part("B", 1, -2);
         Host.Frame();
@@ -334,7 +334,7 @@ public class ToolsACleanFixRubTests : ToolsAKit
     }
 
     [Fact]
-    public void C8_a_fixed_part_tapped_does_not_jump_loose()
+    public void A_fixed_part_tapped_does_not_jump_loose()
     {
         FixTool a = Part("A", -1, 2);
         Host.Frame();
@@ -351,7 +351,7 @@ public class ToolsACleanFixRubTests : ToolsAKit
     }
 
     [Fact]
-    public void C7_CleanTool_dropped_before_the_plate_gives_the_item_back()
+    public void CleanTool_dropped_before_the_plate_gives_the_item_back()
     {
         var t = Cleaner<CleanTool>(V(2, 0));
         t.toPlateTriggerPos = New<Transform>(t.transform, "plateTrigger", V(0, -2));
@@ -375,7 +375,7 @@ public class ToolsACleanFixRubTests : ToolsAKit
     }
 
     [Fact]
-    public void C9_SpriteRubFadeTool_fades_each_sprite_then_finishes()
+    public void SpriteRubFadeTool_fades_each_sprite_then_finishes()
     {
         var sprites = new[] { Target("a", 2, 0), Target("b", -2, 0) };
         Target("c", 0, 2).gameObject.AddComponent<SpriteRenderer>();
@@ -405,7 +405,7 @@ public class ToolsACleanFixRubTests : ToolsAKit
     }
 
     [Fact]
-    public void C9_RubTool_reports_success_on_each_rub_past_the_count_and_restarts_per_drag()
+    public void RubTool_reports_success_on_each_rub_past_the_count_and_restarts_per_drag()
     {
         var t = Tool<RubTool>(V(0, -3), Target("a", 2, 0));
         t.rubCount = 2;

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Builders for jobs C10–C19: a tool as a scene holds it, hair/targets, indicators, the star prefab.</summary>
+/// <summary>Builders for the scene tools: a tool as a scene holds it, hair/targets, indicators, the star prefab.</summary>
 public abstract class ToolsB : GameTest
 {
     protected readonly List<BaseTool> done = new List<BaseTool>();
@@ -89,7 +89,7 @@ public abstract class ToolsB : GameTest
 public class ToolsBStayTests : ToolsB
 {
     [Fact]
-    public void C10_ShaveTool_shaves_each_hair_held_on_then_finishes()
+    public void ShaveTool_shaves_each_hair_held_on_then_finishes()
     {
         BoxCollider2D h1 = Box("hair1", V(1, 0)), h2 = Box("hair2", V(2, 1));
         ShaveTool shave = Tool<ShaveTool>(V(-3, -2));
@@ -123,7 +123,7 @@ public class ToolsBStayTests : ToolsB
     }
 
     [Fact]
-    public void C10_AnimationTool_plays_in_place_then_finishes()
+    public void AnimationTool_plays_in_place_then_finishes()
     {
         BoxCollider2D spot = Box("spot", V(1, 1));
         AnimationTool tool = Tool<AnimationTool>(V(-3, -2));
@@ -165,7 +165,7 @@ public class ToolsBStayTests : ToolsB
 public class ToolsBFoamTests : ToolsB
 {
     [Fact]
-    public void C11_FoamTool_fills_check_points_and_FoamCleanTool_rinses()
+    public void FoamTool_fills_check_points_and_FoamCleanTool_rinses()
     {
         FoamTool foam = Tool<FoamTool>(V(3, -3));
         foam.checkData = Foam(out foam.foamPrefab, out foam.foamAddContainer);
@@ -203,7 +203,7 @@ public class ToolsBFoamTests : ToolsB
     }
 
     [Fact]
-    public void C12_FoamToolNoHand_foams_under_the_pointer_and_the_cleaner_finishes()
+    public void FoamToolNoHand_foams_under_the_pointer_and_the_cleaner_finishes()
     {
         FoamToolNoHand foam = Tool<FoamToolNoHand>(V(3, -3));
         foam.checkData = Foam(out foam.foamPrefab, out foam.foamAddContainer);
@@ -238,7 +238,7 @@ public class ToolsBFoamTests : ToolsB
 public class ToolsBPaintTests : ToolsB
 {
     [Fact]
-    public void C13_ScribbleTool_paints_the_source_cleaners_erase_and_ResetStatus_fades()
+    public void ScribbleTool_paints_the_source_cleaners_erase_and_ResetStatus_fades()
     {
         RenderTexturePainter canvas = Canvas(Vector3.zero), scratch = Canvas(V(2, 2));
         ScribbleTool pen = Tool<ScribbleTool>(V(-3, -3));
@@ -281,7 +281,7 @@ public class ToolsBPaintTests : ToolsB
     }
 
     [Fact]
-    public void C14_MakeupTool_brushes_colour_on_and_MakeupCleanTool_removes_it()
+    public void MakeupTool_brushes_colour_on_and_MakeupCleanTool_removes_it()
     {
         RenderTexturePainter face = Canvas(Vector3.zero);
         MakeupTool brush = Tool<MakeupTool>(V(-3, -3));
@@ -316,7 +316,7 @@ public class OkView : ToolPopView
 public class ToolsBPageTests : ToolsB
 {
     [Fact]
-    public void C15_NextPageTool_tap_shows_loading_then_the_next_scene()
+    public void NextPageTool_tap_shows_loading_then_the_next_scene()
     {
         SceneLoadingPrefab();
         NextPageTool next = Tool<NextPageTool>(V(3, -3), false);
@@ -334,7 +334,7 @@ public class ToolsBPageTests : ToolsB
     }
 
     [Fact]
-    public void C16_PopViewTool_opens_its_view_on_the_target_and_finishes_on_success()
+    public void PopViewTool_opens_its_view_on_the_target_and_finishes_on_success()
     {
         BoxCollider2D table = Box("table", V(1, 1));
         OkView view = New<OkView>(null, "view");
@@ -401,7 +401,7 @@ public class ToolsBSpriteTests : ToolsB
     static Vector3[] Line(float y, int from, int to) => Enumerable.Range(from, to - from + 1).Select(i => V(-2 + i * 0.25f, y)).ToArray();
 
     [Fact]
-    public void C17_Sprite_tools_hover_clamp_foam_rinse_and_scribble()
+    public void Sprite_tools_hover_clamp_foam_rinse_and_scribble()
     {
         BoxCollider2D target = Box("target", V(1, 1)), zone = Box("zone", V(-2, 2), 1);
         var trigger = Sprite<SpriteCollisionTriggerTool>(V(-3, -3));
@@ -459,7 +459,7 @@ public class ToolsBSpriteTests : ToolsB
 public class ToolsBBarTests : ToolsB
 {
     [Fact]
-    public void C18_ToolsPlate_pops_hides_blocks_and_second_bar_loads_and_selects()
+    public void ToolsPlate_pops_hides_blocks_and_second_bar_loads_and_selects()
     {
         ToolsPlate plate = New<ToolsPlate>(null, "plate", V(0, -3));
         BaseTool a = Tool<BaseTool>(V(-1, -3)), b = Tool<BaseTool>(V(1, -3));
@@ -525,7 +525,7 @@ public class ToolsBBarTests : ToolsB
     }
 
     [Fact]
-    public void C19_StepCollect_steps_and_ScrollMap_moves_by_page()
+    public void StepCollect_steps_and_ScrollMap_moves_by_page()
     {
         StepCollect steps = New<StepCollect>(null, "steps");
         steps.steps = Enumerable.Range(0, 3).Select(i => New<Transform>(steps.transform, "s" + i).gameObject).ToArray();
