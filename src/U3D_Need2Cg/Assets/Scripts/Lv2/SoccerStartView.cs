@@ -15,10 +15,10 @@ public class SoccerStartView : SoundView
     protected override void Init()
     {
         base.Init();
-        viewEffect.OnShowStart += OnShowEnd;
+        viewEffect.OnShowStart += OnShowStart;
     }
 
-    void OnShowEnd()
+    void OnShowStart()
     {
         EventTriggerListener.Get(btnConfirm).OnDown += (go, eventData) => { OnClickYes(); };
         EventTriggerListener.Get(btnConfirm).showEffect = false;

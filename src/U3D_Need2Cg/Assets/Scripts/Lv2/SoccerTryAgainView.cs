@@ -23,10 +23,10 @@ public class SoccerTryAgainView : SoundView
     protected override void Init()
     {
         base.Init();
-        viewEffect.OnShowStart += OnShowEnd;
+        viewEffect.OnShowStart += OnShowStart;
     }
 
-    void OnShowEnd()
+    void OnShowStart()
     {
         EventTriggerListener.Get(btnConfirm).OnDown += (go, eventData) =>
         {
