@@ -332,9 +332,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
     {
         tool_default_Image.transform.DOKill();
 
-        float a = 45f;
-        Vector3 tr = m_cacheDefaultRotate + new Vector3(0, 0, a);
-        tool_default_Image.transform.localEulerAngles = tr;
+        tool_default_Image.transform.localEulerAngles = m_cacheDefaultRotate + new Vector3(0, 0, 45f);
         tool_default_Image.transform.DOLocalRotate(m_cacheDefaultRotate, 0.5f).SetEase(Ease.OutElastic);
     }
 
