@@ -52,7 +52,7 @@ public class CarWireView : PopView
     void OnLineDrag(UGUIDrag drag, PointerEventData data)
     {
 
-        CollisionEnterTool current = ((UGUIDrag)drag).transform.GetComponent<CollisionEnterTool>();
+        CollisionEnterTool current = drag.transform.GetComponent<CollisionEnterTool>();
         Vector3 tmp = drag.dragTarget.localPosition - current.transform.localPosition;
         Vector3 k = (tmp.y >= 0 && tmp.x >= 0) || (tmp.y < 0 && tmp.x < 0) ? Vector3.forward : Vector3.back;
         current.transform.localRotation = Quaternion.Euler(k * Mathf.Atan2(Mathf.Abs(tmp.y), Mathf.Abs(tmp.x)) * Mathf.Rad2Deg);

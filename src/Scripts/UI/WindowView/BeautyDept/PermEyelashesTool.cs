@@ -49,7 +49,7 @@ public class PermEyelashesTool : RubTool
 
         if (lashSprite != null)
         {
-            float alhpa = (float)getCount(col.name) / (float)rubCount;
+            float alhpa = (float)getCount(col.name) / rubCount;
             lashSprite.success.color = new Color(1, 1, 1, alhpa);
         }
     }
