@@ -168,7 +168,7 @@ public class LogoView : PopView
 
     public IEnumerator PlayPlaceItemSuccessAnim(FixPiece tool)
     {
-        if (m_finishPiece >= 4)
+        if (m_finishPiece >= PIECE_COUNT)
         {
             yield return StartCoroutine(LoadSpriteAndReplace(LogoBasePath + "Logo_" + shooseIndex + "/logo_" + shooseIndex + "_finish.png",lstPieceGourps[shooseIndex].pieceShadowRoot,true, (t) =>
                 {
