@@ -53,7 +53,7 @@ public class HairCutView : PopView
         {
             hide();
         };
-        scissorTool.OnRubEvent += (tool, drag) =>
+        scissorTool.OnRubEvent += (tool, col) =>
         {
             if (scissorAni.speed == 0)
             {
