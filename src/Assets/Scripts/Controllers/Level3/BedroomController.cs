@@ -251,8 +251,8 @@ public class BedroomController : UIController
     void OnCombRub(HairRubTool tool, Collider2D col)
     {
         girl.ChangeHair(null);
-        GameObject octpos = (GameObject)Instantiate(Resources.Load("18stepfinish"));
-        octpos.transform.position = tool.drag.dragTarget.position;
+        GameObject particle = (GameObject)Instantiate(Resources.Load("18stepfinish"));
+        particle.transform.position = tool.drag.dragTarget.position;
     }
 
     void OnCombSuccess(RubTool tool, Collider2D col)
