@@ -13,8 +13,8 @@ public class SpriteRubFadeTool : RubTool
         SpriteRenderer r = col.transform.GetComponent<SpriteRenderer>();
         if (r != null)
         {
-            float alpp = (float)(rubCount - getCount(col.name)) / rubCount;
-            r.color = new Color(r.color.r, r.color.g, r.color.b, alpp);
+            float alpha = (float)(rubCount - getCount(col.name)) / rubCount;
+            r.color = new Color(r.color.r, r.color.g, r.color.b, alpha);
         }
     }
 
