@@ -183,7 +183,7 @@ public class Plate : MonoBehaviour {
 			float placeX = desinationX - plateWidth / 2 + intervalDistance * placeIndex;
 			Vector3 newPosition = new Vector3 (placeX, emptySprite.position.y, emptySprite.position.z);
 
-			GameObject emptySpriteObject = Instantiate(emptySprite.gameObject,newPosition,emptySprite.rotation) as GameObject;
+			GameObject emptySpriteObject = Instantiate(emptySprite.gameObject,newPosition,emptySprite.rotation);
 			SpriteRenderer emptySpriteRenderer = emptySpriteObject.GetComponent<SpriteRenderer> ();
 			if (emptySpriteRenderer == null) 
 				return;

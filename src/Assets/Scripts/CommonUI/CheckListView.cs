@@ -35,7 +35,7 @@ public class CheckListItem : MonoBehaviour
         {
             var oriScale = done.transform.localScale;
             done.transform.localScale = Vector3.zero;
-            var tweener = done.transform.DOKill();
+            done.transform.DOKill();
             var seq = DOTween.Sequence();
             seq.Append(done.transform.DOScale(oriScale * 1.2f, 0.5f).OnComplete(delegate
             {
