@@ -160,8 +160,8 @@ public class LockIcon : MonoBehaviour, IPointerClickHandler
 
         m_isLocked = false;
 
-        GameObject gameObject = (Instantiate(Resources.Load("17unlock")) as GameObject);
-        gameObject.transform.position = transform.position;
+        GameObject unlockEffect = (Instantiate(Resources.Load("17unlock")) as GameObject);
+        unlockEffect.transform.position = transform.position;
 
         if (UnlockedAction != null) {
             UnlockedAction(this);
