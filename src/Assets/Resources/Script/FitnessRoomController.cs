@@ -437,14 +437,9 @@ public class FitnessRoomController : UIController
         toolsPlate.HideTools();
         AudioManager.Instance.PlayBgMusic(storyBGM, false);
 		yield return new WaitForSeconds(1.5f);
-		string voice0 = "Lv1/haley1";
-		string text = "I still can't believe Evelyn cheated with Jason behind my back. It's her locker; there's an envelope there...";
-		storyTalk.Add(new StoryAnimationTalk(StoryAnimationTalk.Side.Right, text, voice0, null, haleyName, 1.2f, 6.2f));
+		storyTalk.Add(new StoryAnimationTalk(StoryAnimationTalk.Side.Right, "I still can't believe Evelyn cheated with Jason behind my back. It's her locker; there's an envelope there...", "Lv1/haley1", null, haleyName, 1.2f, 6.2f));
 		storyTalk.Add(new StoryAnimationTalk("Lv1/DoorLocker", 0, 0.5f));
-		string voice1 = "Lv1/haley2";
-		string text1 =
-			"What's this? I think it's my shoe! The shoe I wore on the rehearsal day before I fell to the floor and broke my leg. Why did she keep my shoe? I want to know the truth.";
-		storyTalk.Add(new StoryAnimationTalk(StoryAnimationTalk.Side.Right, text1, voice1, null, haleyName, 0, 11.8f));
+		storyTalk.Add(new StoryAnimationTalk(StoryAnimationTalk.Side.Right, "What's this? I think it's my shoe! The shoe I wore on the rehearsal day before I fell to the floor and broke my leg. Why did she keep my shoe? I want to know the truth.", "Lv1/haley2", null, haleyName, 0, 11.8f));
 		PlayStoryTalk(true, () =>
 		{
             delayLevelDone(0.5f);
