@@ -108,7 +108,7 @@ public class StudioController : UIController
     bool isFixed = false;
     DataNoteView dataNoteView;
     TapePoint fixedTapePoint = null;
-    int curCutConpress = 0;
+    int curCutProgress = 0;
 
     protected override void Start()
     {
@@ -696,12 +696,12 @@ public class StudioController : UIController
         }
 
         List<Vector3> path = new List<Vector3>();
-        foreach (var point in cutPaths[curCutConpress].points)
+        foreach (var point in cutPaths[curCutProgress].points)
         {
             path.Add(point.position);
         }
 
-        cutPaths[curCutConpress].col.enabled = false;
+        cutPaths[curCutProgress].col.enabled = false;
 
         tool.transform.DOMove(col.transform.position, 0.2f).OnComplete(() =>
         {
@@ -717,7 +717,7 @@ public class StudioController : UIController
                 ChangeProgress();
                 showStepParticles(tool.transform.position);
 
-                if (++curCutConpress > 3)
+                if (++curCutProgress > 3)
                 {
                     for (int i = 0; i < arrTapeRenderer.Length; i++)
                     {
@@ -731,7 +731,7 @@ public class StudioController : UIController
                 }
                 else
                 {
-                    cutPaths[curCutConpress].col.enabled = true;
+                    cutPaths[curCutProgress].col.enabled = true;
                 }
                 aniScissor.speed = 0f;
                 OnScissorDragEnd(tool);
@@ -747,7 +747,7 @@ public class StudioController : UIController
             m_finger = FingerTips.Create();
         }
 
-        var seam = skirtFoldListener[curCutConpress - 4];
+        var seam = skirtFoldListener[curCutProgress - 4];
         seam.gameObject.SetActive(true);
         seam.OnDragging += FoldSkirt;
 
@@ -767,7 +767,7 @@ public class StudioController : UIController
             m_finger = null;
         }
 
-        if (curCutConpress > 6)
+        if (curCutProgress > 6)
         {
             return;
         }
@@ -776,7 +776,7 @@ public class StudioController : UIController
         go.SetActive(false);
         ChangeProgress();
         showStepParticles(go.transform.position);
-        if (++curCutConpress > 6)
+        if (++curCutProgress > 6)
         {
             scissorTool.finishTool();
         }
