@@ -866,19 +866,19 @@ public class StudioController : UIController
 
     protected override void onToolDone(BaseTool tool)
     {
-        bool flag = false;
-        foreach(var loop in toolsList)
+        bool inToolsList = false;
+        foreach(var tools in toolsList)
         {
-            for(int i = 0; i < loop.Length; i++)
+            for(int i = 0; i < tools.Length; i++)
             {
-                if(loop[i] == tool)
+                if(tools[i] == tool)
                 {
-                    flag = true;
+                    inToolsList = true;
                     break;
                 }
             }
         }
-        if(!flag)
+        if(!inToolsList)
         {
             return;
         }
