@@ -889,8 +889,6 @@ public class StudioController : UIController
             return;
         }
         Debug.Log("toolDone-------------------->" + toolName);
-        var toolsFinishedDic = this.toolsFinishedDic;
-
         toolsFinishedDic[toolName] = true;
         toolsFinishedCount++;
         Debug.Log(toolsFinishedCount + " / " + toolsTotalCount);
