@@ -404,9 +404,9 @@ public class PartyController : UIController
 	private void ShowCakeView(Vector3 startPos)
 	{
 		string path = "PopView/CakeView";
-		GameObject popViewPrefab = Instantiate(Resources.Load<GameObject>(path));
-		popViewPrefab.transform.SetParent(uiCanvas, false);
-		CakeView view = popViewPrefab.transform.GetComponent<CakeView>();
+		GameObject popView = Instantiate(Resources.Load<GameObject>(path));
+		popView.transform.SetParent(uiCanvas, false);
+		CakeView view = popView.transform.GetComponent<CakeView>();
 		view.OnClose += (obj) =>
 		{
 			if (cakeContainer.childCount > 0)
