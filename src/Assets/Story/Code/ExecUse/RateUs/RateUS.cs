@@ -18,8 +18,8 @@ public class RateUS : SoundView
 
 		if (callBack != null) 
 		{
-			RateUS cra = obj.GetComponent<RateUS>();
-			cra.OnCloseCallBack += callBack;
+			RateUS rateUS = obj.GetComponent<RateUS>();
+			rateUS.OnCloseCallBack += callBack;
 		}
 	}
 	
